@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets giftID on the prefab asset. The instance copies it, and Start then reads it.
+/// </summary>
+public class GiftListPartsCreator
+{
+    public static GameObject CreateParts(int giftID)
+    {
+        var instance = Resources.Load("Prefabs/GiftDialog/GiftListParts") as GameObject;
+
+        var parts = instance.GetComponent<GiftListParts>();
+        parts.Init(giftID);
+
+        return instance;
+    }
+}

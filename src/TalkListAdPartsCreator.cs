@@ -1,0 +1,17 @@
+using DG.Tweening;
+using UUTS;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TalkListAdPartsCreator
+{
+    /// <summary>
+    /// Returns the loaded prefab, not an instance; the caller must Instantiate it.
+    /// </summary>
+    public static GameObject CreateParts()
+    {
+        GameObject debugOption = (GameObject)Resources.Load("Prefabs/TalkListScene/TalkListAdParts");
+        TalkListAdParts script = debugOption.GetComponent<TalkListAdParts>();
+        return debugOption;
+    }
+}

@@ -1,0 +1,38 @@
+using System.Xml.Schema;
+using UnityEngine;
+using UnityEngine.UI;
+
+
+public class UserNameDialogCreator
+{
+    /// <summary>
+    /// Sets firstLaunch before activation, so that OnEnable's startAnimation uses the normal
+    /// target, and calls Init after activation.
+    /// </summary>
+    public static GameObject CreateDialog()
+    {
+        var uiFab = Resources.Load("Prefabs/UserNameDialog") as GameObject;
+		var t_prefab = UnityEngine.Object.Instantiate(uiFab);
+        UserNameDialog dialog = t_prefab.GetComponent<UserNameDialog>();
+
+        dialog.firstLaunch = 0;
+        dialog.gameObject.SetActive(true);
+        dialog.Init();
+        return t_prefab;
+    }
+
+    /// <summary>
+    /// Never calls SetActive, so the instance shows only if the prefab is saved active;
+    /// FirstLaunchInit runs after its OnEnable.
+    /// </summary>
+    public static GameObject CreateFirstLaunchDialog()
+    {
+		var uiFab = Resources.Load("Prefabs/UserNameDialog") as GameObject;
+		var t_prefab = UnityEngine.Object.Instantiate(uiFab);
+		UserNameDialog dialog = t_prefab.GetComponent<UserNameDialog>();
+
+        dialog.firstLaunch = 1;
+        dialog.FirstLaunchInit();
+        return t_prefab;
+    }
+}
