@@ -186,8 +186,8 @@ public class AlbumStorySingleParts : MonoBehaviour {
 		for (int i = 0; i < gachaDatas.Count; i++)
 		{
 			int tmpI = i;
-			JSONNode data = gachaDatas[tmpI];
-			JSONNode v = data["Info"];
+			JSONNode gachaData = gachaDatas[tmpI];
+			JSONNode v = gachaData["Info"];
 			// Only entries that carry a CharacterID are considered; the rest of the Dia_Gacha list
 			// is skipped.
 			if ( v["CharacterID"] != null)

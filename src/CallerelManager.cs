@@ -1544,7 +1544,7 @@ public class CallerelManager : MonoBehaviour {
 	/// <returns>The ad network.</returns>
 	/// <param name="adType">Ad type.</param>
 	/// <param name="index">Index.</param>
-	public int GetAdNetwork(Callerel.AdType adType, int index)
+	public int GetAdNetwork(Callerel.AdType adType, int index = 0)
 	{
 		int siteNum = (int)adType;
 		if (adSetting.ContainsKey(siteNum.ToString())) {

@@ -128,7 +128,7 @@ public class ChartSingleContents : MonoBehaviour
 		// Two-digit character ID; for example, character 3 gives "chara03".
 		string eventAssetName = $"chara{_characterID:00}";
 		Canvas activeSceneCanvas = Common.GetActiveSceneCanvas();
-		GameObject original = ScenarioDialogCreator.CreateReadAgainmDialog(eventAssetName, scenarioNo, _characterID);
+		GameObject original = ScenarioDialogCreator.CreateReadAgainmDialog(eventAssetName, scenarioNo, _characterID, 0, 1, 1);
 		Object.Instantiate(original, activeSceneCanvas.transform);
 	}
 

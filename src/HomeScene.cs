@@ -541,7 +541,7 @@ public class HomeScene : MonoBehaviour
 		else
 		{
 			AudioManager.Instance.PlaySE("sounds/ses/tap",null);
-			Instantiate(FadeDialogCreator.CreateDelayDialog("", "", 0), canvas.transform);
+			Instantiate(FadeDialogCreator.CreateDialog("", "", 0), canvas.transform);
 			// postCheckEnabled is cleared before leaving for the talk scene, on both the skip path
 			// and the open path.
 			gameManager.postCheckEnabled = false;
@@ -702,7 +702,7 @@ public class HomeScene : MonoBehaviour
 		//待ち時間を超えて選択肢がセットされていればダイアログ選択ができる
 		if (isPassed || endingNo != 0 || blockNo == gameManager.GetGroupLimeMaxBlock(groupID))
 		{
-			Instantiate(FadeDialogCreator.CreateDelayDialog("", "", 0), canvas.transform);
+			Instantiate(FadeDialogCreator.CreateDialog("", "", 0), canvas.transform);
             AudioManager.Instance.PlaySE("sounds/ses/tap",null);
 			gameManager.postCheckEnabled = false;
 			bool assetDLCheck = true;

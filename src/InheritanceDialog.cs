@@ -149,7 +149,7 @@ public class InheritanceDialog : MonoBehaviour
 
         var userKey = CallerelManager.Instance.GetUserKey();
         var password = PlayerPrefs.GetString("callerel_2ic8184hdn", string.Empty);
-        password = AESCryption.Decrypt(password, "YOUR_AES_KEY", "YOUR_AES_IV");
+        password = AESCryption.Decrypt(password, CallerelManager.AES_IV, CallerelManager.AES_Key);
 
         _txtClientUserId.text = userKey;
         _txtClientPassword.text = password;
@@ -203,7 +203,7 @@ public class InheritanceDialog : MonoBehaviour
     {
         var userKey = PlayerPrefs.GetString("client_receive_user", string.Empty);
         var password = PlayerPrefs.GetString("client_receive_password", string.Empty);
-        password = AESCryption.Decrypt(password, "YOUR_AES_KEY", "YOUR_AES_IV");
+        password = AESCryption.Decrypt(password, CallerelManager.AES_IV, CallerelManager.AES_Key);
 
         Debug.Log(string.Format("ReceiveInheritanceData u:{0}", userKey));
 

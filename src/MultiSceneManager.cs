@@ -392,7 +392,7 @@ public class MultiSceneManager : MonoBehaviour
 
 
 
-	public void DownloadingScene(string sceneKey, int param, bool isAll, bool isForce, int[] targetCacheFileNO){
+	public void DownloadingScene(string sceneKey, int param, bool isAll, bool isForce, params int[] targetCacheFileNO){
 
 		// Hashtable.Add throws on a duplicate key, so a leftover entry from an earlier call is
 		// removed first.
@@ -420,6 +420,11 @@ public class MultiSceneManager : MonoBehaviour
 
 	}
 
+
+	public void EmptySceneLoad (string sceneKey, int param = 2)
+	{
+		EmptySceneLoad (sceneKey, param, GetSceneGroup (sceneKey));
+	}
 
 	public void EmptySceneLoad (string sceneKey, int param, int sceneGroup)
 	{

@@ -107,7 +107,7 @@ public class PartTimeScene : MonoBehaviour
     private GameObject dialog;
     private Footer footer;
 
-    private IObservable<Unit> update;  // 機能実行中のみここにユニまとめ
+    private System.IObservable<Unit> update;  // 機能実行中のみここにユニまとめ
 
     private void Awake()
     {

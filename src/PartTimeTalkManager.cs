@@ -158,7 +158,7 @@ public class PartTimeTalkManager : MonoBehaviour
         return kare;
     }
 
-    public JSONNode GetFaceData(int id, int faceId)
+    public JSONNode GetFaceData(int id, int faceId = 1)
     {
         // Face data is keyed "20" + id, so an id of 3 reads pattern "203".
         return faceData["character_pattern"]["20" + id][faceId.ToString()];

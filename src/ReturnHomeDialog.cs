@@ -34,7 +34,7 @@ public class ReturnHomeDialog : MonoBehaviour
             // The scene load is passed as the close callback, so it runs only if Close isn't
             // blocked by the open animation.
             Close(()=> 
-            MultiSceneManager.Instance.EmptySceneLoad("HomeScene", ScreenFader.FadeOutType.NORMAL));
+            MultiSceneManager.Instance.EmptySceneLoad("HomeScene", 2, 1));
         });
 
         _btnYes.SetScaleAnimation(gameObject);

@@ -305,7 +305,7 @@ public class ScenarioCharacterParts : MonoBehaviour
     /// <param name="patternId">顔パターンのID</param>
     /// <param name="grayscale">カラーリングの指定</param>
     /// <param name="noteCharacter">立ち絵キーワード</param>
-    public void SetCharacter(int characterID, int patternId, bool grayscale, string noteCharacter, int animation, float duration, bool isCenter = true)
+    public void SetCharacter(int characterID, int patternId, bool grayscale = false, string noteCharacter = "", int animation = 0, float duration = 0f, bool isCenter = true)
     {
         Debug.Log("セットキャラクター");
         int beforeBlinkID = _blinkID;

@@ -12,7 +12,7 @@ public class ScenarioDialogCreator
 	/// The flags are set on the loaded prefab asset itself, not on an instance, and the asset is
 	/// returned, so the caller receives the prefab with these values.
 	/// </summary>
-	public static GameObject CreateDialog(string key, int no, int charaId, int groupId, int replaceSceneType, int loadingShow = 1)
+	public static GameObject CreateDialog(string key, int no, int charaId = 0, int groupId = 0, int replaceSceneType = 0, int loadingShow = 1)
 	{
 		GameObject uiFab = Resources.Load("Prefabs/ScenarioDialog") as GameObject;
 		ScenarioDialog dialog = uiFab.GetComponent<ScenarioDialog>();

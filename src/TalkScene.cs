@@ -972,8 +972,8 @@ public class TalkScene : MonoBehaviour
                         if (!isRead)
                         {
                             Canvas _canvas = Common.GetActiveSceneCanvas();
-                            GameObject obj = ScenarioDialogCreator.CreateMainEventDialog(tmpScenarioKey, tmpScenarioNo, Param.CharacterID, 0, 1, hurdleNo);
-                            Instantiate(obj, _canvas.transform);
+                            GameObject eventObj = ScenarioDialogCreator.CreateMainEventDialog(tmpScenarioKey, tmpScenarioNo, Param.CharacterID, 0, 1, hurdleNo);
+                            Instantiate(eventObj, _canvas.transform);
                         }
                     }
                 }

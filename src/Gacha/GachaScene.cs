@@ -10,11 +10,6 @@ using UnityEngine.U2D;
 
 namespace Gacha
 {
-    enum GachaRoll {
-        Roll1 = 1,
-        Roll5 = 5,
-    }
-
     public class GachaScene : MonoBehaviour
     {
 

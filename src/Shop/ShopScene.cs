@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.U2D;
 using SimpleJSON;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
