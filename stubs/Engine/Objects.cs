@@ -125,12 +125,24 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform) && !(transform is RectTransform)) ToRectTransform();
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (IsPlaceholder) Stubs.Placeholders.Fill(c);
             if (activeInHierarchy) Stubs.Engine.Awaken(c);
             return c;
+        }
+        // As in Unity, a UI component turns the object's Transform into a RectTransform.
+        void ToRectTransform()
+        {
+            var old = transformValue;
+            var t = new RectTransform { gameObjectValue = this, localPositionValue = old.localPositionValue, localRotationValue = old.localRotationValue, localScaleValue = old.localScaleValue };
+            t.parentValue = old.parentValue;
+            if (old.parentValue != null) old.parentValue.children[old.parentValue.children.IndexOf(old)] = t;
+            foreach (var c in old.children) { c.parentValue = t; t.children.Add(c); }
+            components[components.IndexOf(old)] = t;
+            transformValue = t;
         }
         internal void Attach(Component c)
         {

@@ -52,11 +52,36 @@ namespace Stubs
             all.Clear(); awoken.Clear(); started.Clear(); timers.Clear();
             Coroutines.Clear(); SceneRegistry.Clear(); Resources.Clear(); InputState.Clear();
             OnFrame = null; OnLateFrame = null; Errors.Clear(); OpenedUrls.Clear(); QuitRequested = false;
-            time = unscaledTime = 0; frame = 0; Time.timeScale = 1;
-            foreach (var t in AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes))
-                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsLiteral && !f.IsInitOnly && typeof(Object).IsAssignableFrom(f.FieldType) && !t.IsGenericTypeDefinition)
-                        f.SetValue(null, null);
+            time = unscaledTime = 0; frame = 0;
+            UnityEngine.SceneManagement.SceneManager.ClearEvents();
+            ResetStatics();
+        }
+
+        // A new run of the app starts with every static field of the game and the stand-ins as it was at first:
+        // Objects are gone, collections that began empty are emptied, other values are put back.
+        static List<(FieldInfo field, object value)> statics;
+        static readonly object Empty = new object();
+        static void ResetStatics()
+        {
+            if (statics == null)
+            {
+                statics = new List<(FieldInfo, object)>();
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == "Stubs")))
+                    foreach (var t in SafeTypes(a).Where(t => !t.ContainsGenericParameters && !(t.Namespace ?? "").StartsWith("Stubs")))
+                        foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        {
+                            if (f.IsLiteral || f.IsInitOnly) continue;
+                            object v;
+                            try { v = f.GetValue(null); } catch { continue; }
+                            statics.Add((f, v is ICollection c && c.Count == 0 ? Empty : v));
+                        }
+            }
+            foreach (var (f, v) in statics)
+            {
+                if (typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+                else if (v == Empty) { if (f.GetValue(null) is IList l) l.Clear(); else if (f.GetValue(null) is IDictionary d) d.Clear(); else f.SetValue(null, null); }
+                else f.SetValue(null, v);
+            }
         }
         internal static IEnumerable<Type> SafeTypes(Assembly a)
         {

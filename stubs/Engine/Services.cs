@@ -98,6 +98,8 @@ namespace Stubs
             var comps = classes.Select(t => { var c = (Component)Activator.CreateInstance(t, true); go.Attach(c); return c; }).ToList();
             var canvas = new GameObject("Canvas", true) { IsPlaceholder = true };
             canvas.AddComponent<Canvas>();
+            var scalerType = Type.GetType("UnityEngine.UI.CanvasScaler, Stubs");
+            if (scalerType != null) canvas.AddComponent(scalerType);
             var es = new GameObject("EventSystem", true) { IsPlaceholder = true };
             var esType = Type.GetType("UnityEngine.EventSystems.EventSystem, Stubs");
             if (esType != null) es.AddComponent(esType);
