@@ -103,7 +103,6 @@ public static class Player
                 var input = go?.GetComponent<InputField>();
                 if (input == null) return "no such input\n";
                 input.text = parts.Length > 2 ? parts[2] : "";
-                input.onEndEdit.Invoke(input.text);
                 return "";
             }
             case "key": Stubs.InputState.PressEscape(); return "";

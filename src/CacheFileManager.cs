@@ -14,6 +14,7 @@ using MiniJSON;
 /// Status values are 0 not downloaded, 1 downloading, 2 finished and 3 failed.
 /// </summary>
 public class CacheFileManager : MonoBehaviour {
+	public enum Status { STATUS_NONE, STATUS_LOADING, STATUS_FINISH, STATUS_NG }
 
 	public static CacheFileManager mInstance = null;
 

@@ -139,6 +139,8 @@ namespace UnityEngine
     {
         readonly Stubs.Exchange ex;
 
+        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
+
         public WWW(string url)
         {
             this.url = url;

@@ -225,6 +225,7 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 p) => p;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public int sortingOrder;

@@ -1,0 +1,7 @@
+/// <summary>
+/// Item ids as in ItemNo (TalkLimeScene).
+/// </summary>
+public enum ItemType
+{
+    hpLimitUp = (int)ItemNo.HPMaxUP
+}
