@@ -30,10 +30,21 @@ public static class Player
         ["PartTimeScene"] = new[] { typeof(PartTimeScene) },
     };
 
+    /// <summary>What a scene holds beyond placeholders, where the code needs it (counts of children, objects
+    /// the scene keeps hidden until the code shows them); run after the roots are made, before they wake.</summary>
+    public static readonly Dictionary<string, Action<GameObject>> SceneSetup = new Dictionary<string, Action<GameObject>>
+    {
+    };
+
     /// <summary>Registers the scene table with the engine stand-in.</summary>
     public static void RegisterScenes()
     {
         foreach (var kv in SceneTable) Stubs.SceneRegistry.Register(kv.Key, kv.Value);
+        Stubs.SceneRegistry.OnBuild = scene =>
+        {
+            if (SceneSetup.TryGetValue(scene.name, out var setup))
+                setup(scene.GetRootGameObjects().First(g => g.name == "GameObject"));
+        };
     }
 
     /// <summary>Starts the game server stand-in unless GAME_SERVER_URL names one; returns it (or null).</summary>
