@@ -151,6 +151,8 @@ public class GameManager : MonoBehaviour
         int ending = lime["ending"].AsInt, max = MaxBlock(g, id);
         if (b > max)
         {
+            // A tap after the end event rebuilds the finished talk, as entering it does (reset offer, taps back).
+            if (tap && (g ? ShowedGroupNakabiEvent(id) : ShowedSingleEndEvent(id))) NotificationCenter.DefaultCenter.PostNotification(this, "OnTalkPartReset");
             FinishTalk(g, id, ending);
             return;
         }
@@ -732,6 +734,13 @@ public class GameManager : MonoBehaviour
         };
         if (pointID >= 1)
         {
+            // While points are not loaded AddPoint drops the request without a word: say so and end the run here.
+            if (!CallerelManager.Instance.CanPointRequest())
+            {
+                Instantiate(CommonDialogCreator.CreateDialog("CallerelConnectingError", 0), Common.GetActiveSceneCanvas().transform);
+                CallerelConnectingFinished();
+                return;
+            }
             AddFreePointCount(count, pointID == 1 ? CallerelManager.POINT_KEY_1 : CallerelManager.POINT_KEY_2, gift["reason"].AsInt, 0, received);
             return;
         }

@@ -772,6 +772,11 @@ public class HomeScene : MonoBehaviour
 					gameManager.SetGroupLimeImmediatelyMessagePoint(groupID, 0);
 					SetImmediatelyPoint(hearts, gameManager.GetGroupLimeImmediatelyMessagePoint(groupID));
 					SetPages(page);
+					// The start dash (group tutorial step 3, taps without hearts) ends with its first skip.
+					if (gameManager.GetFinishedGroupTutorial() == 3)
+					{
+						Instantiate(CommonDialogCreator.CreateDialog("StartDashEnd", 0), canvas.transform);
+					}
 				}
 			}
 		}

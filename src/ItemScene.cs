@@ -454,7 +454,7 @@ public class ItemScene : MonoBehaviour
         Debug.Log("OnHPMaxUPClick" + itemID + " 所持数:" + itemCount + " MAXCOUNT:" + itemMaxCount + " 必要ダイヤ:" + itemNeedDia);
 
         //最大値以上であったら
-        if (itemCount < itemMaxCount)
+        if (itemCount < itemMaxCount && this.gameManager.GetPointCount("dia") >= itemNeedDia)
         {
             //体力のMAXを確認
             int playerMaxHP = this.gameManager.GetPlayerMaxHP();

@@ -34,13 +34,14 @@ public class TalkListAdParts : MonoBehaviour
                     //かけらのカウントをRESET
                     MovieAdsManager.Instance.SetFragmentDiamondCount(0);
                     //ダイヤを1つプラス
-                    GameManager.Instance.AddFreePointCount(1, "dia",2);
-                    
-                    // The popup is created after the diamond is added so its before/after balance
-                    // is right.
-                    Canvas canvas = Common.GetActiveSceneCanvas();
-                    GameObject obj = FragmentDiamondDialogCreator.CreateDialog(0);
-                    Instantiate(obj, canvas.transform);
+                    // The popup is created once the server has added the diamond, so its
+                    // before/after balance is right.
+                    GameManager.Instance.AddFreePointCount(1, "dia",2, 0, () =>
+                    {
+                        Canvas canvas = Common.GetActiveSceneCanvas();
+                        GameObject obj = FragmentDiamondDialogCreator.CreateDialog(0);
+                        Instantiate(obj, canvas.transform);
+                    });
 
                     // Refresh hides the button, since the daily limit is now used and fragments
                     // are zero.

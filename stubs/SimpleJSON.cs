@@ -152,6 +152,9 @@ namespace SimpleJSON
         public JSONString(string aData) { data = aData; }
         public override string Value => data;
         internal override void WriteTo(StringBuilder sb) => MiniJSON.Json.WriteString(sb, data);
+        // A string node equals a string (or string node) of the same text: node["Type"] == "Item".
+        public override bool Equals(object obj) => obj is string s ? data == s : obj is JSONString j && data == j.data;
+        public override int GetHashCode() => data.GetHashCode();
     }
 
     public class JSONNumber : JSONNode

@@ -27,13 +27,12 @@ namespace Shop
 	}
 
 	/// <summary>
-	/// Special is -98, Dia -97, Other -96 and Max -95, so these values are neither zero-based nor a
-	/// tab count.
+	/// Special is 0, Dia 1, Other 2 and Max 3: ShopScene walks the tabs as 0..2.
 	/// </summary>
 	public enum ShopTabState
 	{
 		none = -99,
-		Special,
+		Special = 0,
 		Dia,
 		Other,
 		Max

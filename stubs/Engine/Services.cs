@@ -109,8 +109,8 @@ namespace Stubs
             var old = ActiveScene;
             if (mode == LoadSceneMode.Single) activeHandle = s.handle;
             go.SetActive(true);
-            SceneManager.RaiseLoaded(new Scene(s.handle), mode);
             if (mode == LoadSceneMode.Single) SceneManager.RaiseActiveChanged(old, new Scene(s.handle));
+            SceneManager.RaiseLoaded(new Scene(s.handle), mode);
         }
         internal static void Unload(Data d)
         {

@@ -1,0 +1,249 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class HomeTests
+{
+    // Taps a button once it is on screen, interactable and wired (listeners are added in Start).
+    static void Press(TestGame game, string name)
+    {
+        Assert.True(game.Until(() => Player.Find(name)?.GetComponent<Button>().interactable == true), name + " never ready\n" + game.Show());
+        game.Wait(0.2f);
+        game.Do("tap " + name);
+    }
+
+    // Skips the scenario on screen once it has loaded (its first line is being typed).
+    static void SkipScenario(TestGame game)
+    {
+        Assert.True(game.Until(() => game.Show().Contains("text text: ")), game.Show());
+        Press(game, "ButtonSkip");
+    }
+
+    static void EnterName(TestGame game, string last, string first)
+    {
+        game.Do("type InputFieldLastName " + last);
+        game.Do("type InputFieldFirstName " + first);
+        game.Do("tap ButtonInputYes");
+    }
+
+    // A new player: past the title, named, prologue skipped, on home.
+    static TestGame NewPlayerAtHome()
+    {
+        var game = new TestGame();
+        game.Tap("_btnTapToStart");
+        game.Tap("_btnYes");
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        Press(game, "ButtonInputYes");
+        Press(game, "ButtonNameYes");
+        SkipScenario(game);
+        Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("prologue", 0)), game.Show());
+        return game;
+    }
+
+    static int LitHearts(TestGame game) =>
+        game.Find<HomeScene>().transform.Find("imgHPBase").Cast<Transform>().Count(s => s.Find("imgHP").gameObject.activeSelf);
+
+    [Fact]
+    public void FirstLaunchChecksTheNameStoresItAndPlaysThePrologue()
+    {
+        using var game = new TestGame();
+        game.Tap("_btnTapToStart");
+        game.Tap("_btnYes");
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.Wait(1);
+        Assert.DoesNotContain("button btn3", game.Show());
+        EnterName(game, "Yamada", "はなこ");
+        Assert.Contains("入力できない文字が含まれています", game.Show());
+        Assert.DoesNotContain("ButtonNameYes", game.Show());
+        game.Do("tap ButtonErrorYes");
+        EnterName(game, "ヤマダヤマダ", "はなこ");
+        Assert.Contains("文字数オーバーしています", game.Show());
+        game.Do("tap ButtonErrorYes");
+        EnterName(game, "ヤマダ", "");
+        Assert.DoesNotContain("ButtonNameYes", game.Show());
+        game.Do("tap ButtonErrorYes");
+        EnterName(game, "ヤマダ", "はなこ");
+        Assert.Contains("TextUserName: ヤマダ  はなこ", game.Show());
+        Assert.Equal("", SaveData.GetString("username_first_name", ""));
+        game.Do("tap ButtonNameYes");
+        Assert.Equal("はなこ", SaveData.GetString("username_first_name", ""));
+        Assert.Equal("ヤマダ", SaveData.GetString("username_last_name", ""));
+        Assert.True(game.Until(() => game.Find<ScenarioDialog>() != null), game.Show());
+        Assert.Contains("button btn3", game.Show());
+        SkipScenario(game);
+        Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("prologue", 0) && game.Find<ScenarioDialog>() == null), game.Show());
+
+        using var again = game.Restart();
+        again.Tap("_btnTapToStart");
+        Assert.True(again.Until(() => again.Scene == "HomeScene"), again.Show());
+        again.Wait(1);
+        Assert.DoesNotContain("InputFieldLastName", again.Show());
+        Assert.Null(again.Find<ScenarioDialog>());
+    }
+
+    [Fact]
+    public void HomeShowsTheButtonsMarksHeartsAndBadges()
+    {
+        using var game = NewPlayerAtHome();
+        var show = game.Show();
+        Assert.Contains("button btnGroup1\n", show);
+        Assert.Contains("button btnChara1 (off)", show);
+        Assert.Contains("text TextHPRemaining: 00:00", show);
+        Assert.Equal(8, LitHearts(game));
+        var home = game.Find<HomeScene>().transform;
+        Assert.True(home.Find("_btnPresent/imgBatch").gameObject.activeSelf);   // the server's welcome gift
+        Assert.True(game.Until(() => home.Find("_imgTutorialGray").gameObject.activeSelf), game.Show());   // group tutorial starts
+
+        var gm = GameManager.Instance;
+        gm.SetFinishedGroupTutorial(14);
+        gm.SetIsSingleCharacterOpen(1, 1);
+        gm.SetIsSingleCharacterOpen(2, 1);
+        gm.SetCurrentSingleLimeEnding(2, 1);
+        Assert.True(game.Until(() => game.Show().Contains("button btnChara1\n")), game.Show());
+        Assert.Contains("text text: 新着メッセージがあります", game.Show());
+        Assert.Contains("text txtEnd: Bad End", game.Show());
+        Assert.False(home.Find("_imgTutorialGray").gameObject.activeSelf);
+    }
+
+    // A player with character 1 open, waiting for its reply to choice 1 of block 0; dia on the server.
+    static TestGame PlayerWaitingForAReply(int dia)
+    {
+        TestGame first = NewPlayerAtHome();
+        if (dia > 0) first.Server.GrantPoints(first.Server.UserKeys()[0], "dia", 0, dia);
+        var game = first.Restart();
+        game.Tap("_btnTapToStart");
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        var gm = GameManager.Instance;
+        gm.SetFinishedGroupTutorial(14);
+        gm.SetIsSingleCharacterOpen(1, 1);
+        gm.SetSingleLimeBlogkChoice(1, 0, 1);
+        gm.SetSingleLimeBlockChoiceProgPostedTime(1, 0, 1, 0);
+        Assert.True(game.Until(() => game.Show().Contains("button btnChara1\n")), game.Show());
+        return game;
+    }
+
+    [Fact]
+    public void HeartsSkipAPendingReplyAndRefillByVideoItemAndDia()
+    {
+        using var game = PlayerWaitingForAReply(5);
+        var gm = GameManager.Instance;
+        for (int i = 1; i <= 7; i++) game.Do("tap btnChara1");
+        Assert.Equal(1, gm.GetHP());
+        Assert.Equal(7, gm.GetSingleLimeImmediatelyMessagePoint(1));
+        UnityEngine.Random.InitState(Enumerable.Range(0, 100).First(s => new System.Random(s).Next(1, 100) <= 70));
+        game.Do("tap btnChara1");
+        game.Do("tap btnChara1");
+        Assert.Equal(0, gm.GetHP());
+        Assert.Equal(8, gm.GetSingleLimeImmediatelyMessagePoint(1));
+        game.Wait(1.5f);
+        Assert.Equal(0, LitHearts(game));
+        Assert.Contains("text TextHPRemaining: 00:1", game.Show());
+
+        Press(game, "_btnMovieHPRecovery");
+        Assert.True(game.Until(() => gm.GetHP() == 8, 5), game.Show());
+        game.Do("tap btnChara1");
+        game.Do("tap btnChara1");
+        Assert.Equal(1, gm.GetCurrentSingleLime(1)["intBlockNo"].AsInt);
+        Assert.Equal(0, gm.GetSingleLimeImmediatelyMessagePoint(1));
+        Assert.Equal(6, gm.GetHP());
+
+        gm.AddItemCount(1, 1);
+        Press(game, "_btnHPRecovery");
+        Press(game, "HPRecoveryUseConfirmDialog/_btnYes");
+        Assert.Equal(8, gm.GetHP());
+        Assert.Equal(0, gm.GetItemCount(1));
+
+        gm.MinusHP(2);
+        Press(game, "_btnHPRecovery");
+        Assert.True(game.Until(() => game.Show().Contains("消費ダイヤ：3 所持数　　：5")), game.Show());
+        Press(game, "_HPRecoveryDiaUseConfirmDialog/_btnYes");
+        Assert.True(game.Until(() => gm.GetHP() == 8, 5), game.Show());
+        Assert.Equal((0, 2), game.Server.GetBalance(game.Server.UserKeys()[0], "dia"));
+    }
+
+    [Fact]
+    public void HeartRefillsAreRefusedWhenFullShortOfDiaOrPointsNotLoaded()
+    {
+        using var game = PlayerWaitingForAReply(3);
+        var gm = GameManager.Instance;
+        var server = game.Server;
+        string use = "/callerel/Point/use_point";
+
+        gm.AddItemCount(1, 1);
+        Press(game, "_btnHPRecovery");
+        Press(game, "HPRecoveryUseConfirmDialog/_btnYes");
+        Assert.Contains("ハートは満タンです", game.Show());
+        Assert.Equal(1, gm.GetItemCount(1));
+        game.Do("tap HPRecoveryUseConfirmDialog/_btnNo");
+        gm.MinusItemCount(1, 1);
+
+        Press(game, "_btnHPRecovery");
+        Press(game, "_HPRecoveryDiaUseConfirmDialog/_btnYes");
+        Assert.Contains("体力MAXです", game.Show());
+        Assert.Equal(0, server.RequestCount(use));
+
+        game.Do("tap btnChara1");
+        CallerelManager.Instance._isConnecting = true;
+        game.Do("tap _HPRecoveryDiaUseConfirmDialog/_btnYes");
+        CallerelManager.Instance._isConnecting = false;
+        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        Assert.Equal(0, server.RequestCount(use));
+
+        server.FailNext(use, 500);
+        game.Do("tap _HPRecoveryDiaUseConfirmDialog/_btnYes");
+        game.Wait(1);
+        Assert.Equal(7, gm.GetHP());
+        Assert.Equal((0, 3), server.GetBalance(server.UserKeys()[0], "dia"));
+        Press(game, "_btnHPRecovery");
+        Assert.True(game.Until(() => game.Show().Contains("button _btnShop\n")), game.Show());
+        Assert.DoesNotContain("_HPRecoveryDiaUseConfirmDialog/_btnYes", game.Show());
+        Assert.Contains("ダイヤが不足しています", game.Show());
+        Press(game, "_btnShop");
+        Assert.True(game.Until(() => game.Scene == "ShopScene"), game.Show());
+    }
+
+    [Fact]
+    public void FooterMovesBetweenScenesAndANewServerDayLeadsBackToTitle()
+    {
+        using var game = NewPlayerAtHome();
+        foreach (var (button, scene) in new[] { ("btn5", "ShopScene"), ("btn2", "TalkListScene"), ("btn4", "AlbumStoryScene"), ("btn3", "HomeScene") })
+        {
+            Assert.True(game.Until(() => MultiSceneManager.Instance.canSceneMove));
+            Press(game, button);
+            Assert.True(game.Until(() => game.Scene == scene && game.Show().Contains("button btn3\n")), button + "\n" + game.Show());
+        }
+        Press(game, "btn1");
+        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        Assert.Equal("HomeScene", game.Scene);
+
+        game.Server.ClockOffset = TimeSpan.FromDays(1);
+        Stubs.Engine.Broadcast("OnApplicationPause", false);
+        game.Wait(2);
+        Press(game, "btn5");
+        Assert.True(game.Until(() => game.Find<TitleBackDialog>() != null), game.Show());
+        Press(game, "TitleBackDialog(Clone)/_btnClose");
+        Assert.True(game.Until(() => game.Scene == "TitleScene"), game.Show());
+    }
+
+    [Fact]
+    public void FooterAlertsDuringTheTutorials()
+    {
+        using var game = NewPlayerAtHome();
+        var gm = GameManager.Instance;
+        gm.SetSingleTutorial(3);
+        Press(game, "btn5");
+        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        game.Wait(1);
+        Assert.Equal("HomeScene", game.Scene);
+        Press(game, "CommonDialog(Clone)/_btnClose");
+        Assert.True(game.Until(() => game.Find<CommonDialog>() == null), game.Show());
+        gm.SetSingleTutorial(8);
+        gm.SetFinishedGroupTutorial((int)GroupTutorialState.END);
+        Press(game, "btn2");
+        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        game.Wait(1);
+        Assert.Equal("HomeScene", game.Scene);
+    }
+}
