@@ -89,6 +89,9 @@ public static class Player
             t.Find("_TutorialGroupOpenDialog").gameObject.AddComponent<TutorialGroupOpenDialog>();
             t.Find("_TutorialFinishBonusDialog").gameObject.AddComponent<TutorialFinishBonusDialog>();
             t.Find("_HomeSingleTutorialDialog").gameObject.AddComponent<HomeSingleTutorialDialog>();
+            var full = t.Find("HPRecoveryUseConfirmDialog/_txtAlert");
+            full.GetComponent<Text>().text = "ハートは満タンです";
+            full.gameObject.SetActive(false);
             for (int i = 1; i <= 4; i++)
                 foreach (var row in new[] { "Power", "Gauge" }) t.Find("_HomeSingleTutorialDialog/rtDialog/" + row + "/img" + i).GetComponent<Image>();
             foreach (var name in new[] { "HPRecoveryUseConfirmDialog", "_HPRecoveryDiaUseConfirmDialog", "_btnMovieHPRecovery", "_TutorialGroupOpenDialog",
@@ -139,10 +142,16 @@ public static class Player
                 ("_chartDialog", typeof(ChartDialog)), ("_TalkSingleTutorialDialog", typeof(TalkSingleTutorialDialog)) })
                 t.Find(name).gameObject.AddComponent(type);
             var chart = t.Find("_chartDialog");
+            foreach (var name in new[] { "SingleTalkPartResetDialog", "_btnDebugHappy1", "_btnDebugHappy2", "_btnDebugHappy3" }) chart.Find(name).gameObject.SetActive(false);
             chart.Find("_scrollSingleKazui").gameObject.AddComponent<ChartSingleContents>();
             chart.Find("_scrollSingle").gameObject.AddComponent<ChartSingleContents>();
             chart.Find("_scrollGroup").gameObject.AddComponent<ChartGroupContents>();
             t.Find("_btnSingleTutorialClose").SetParent(t.Find("_TalkSingleTutorialDialog"));
+            foreach (var name in new[] { "_txtHurdleTitle", "_txtHurdleItem", "_txtHurdleItem2", "_txtHurdlePayed", "_txtHurdleMessage", "_btnHurdle" })
+                t.Find(name).SetParent(t.Find("_imgHurdle"));
+            foreach (var name in new[] { "TextLeftCharaName", "TextRightCharaName", "ImageBarLeft", "ImageBarPin", "ImageLeftCharaIcon", "ImageRightCharaIcon" })
+                t.Find(name).SetParent(t.Find("Groups"));
+            foreach (var name in new[] { "TextSingleCharaName", "TextSingleRate", "ImageSingleBar", "ImageSingleCharaIcon" }) t.Find(name).SetParent(t.Find("Singles"));
             for (int i = 1; i <= 3; i++)
             {
                 t.Find("ButtonTextChoice" + i).SetParent(t.Find("choiceTexts"));
@@ -274,6 +283,14 @@ public static class Player
             GetField<Component>(scene, name).gameObject.SetActive(false);
         var lvup = GetField<Component>(scene, "lvupDialog").transform;
         Move(lvup, lvup.Find("_objScenario"), "_objConfirm", "_objReadCaution", "_transIcons", "_txtLv", "_btnYes", "_btnNo");
+        var fever = GetField<Component>(scene, "feverDialog").transform;
+        Move(fever, fever.Find("_objConfirmFever"), "_btnFreeFever", "_btnItemFever", "_txtFreeFever", "_txtItemFever", "_imgBadgeFree");
+        Move(fever, fever.Find("_objConfirmItem"), "_objDia", "_objItem", "_btnYes", "_btnNo", "_btnShop");
+        Move(fever, fever.Find("_objConfirmItem/_objDia"), "_txtDiaCount", "_txtShortage");
+        Move(fever, fever.Find("_objConfirmItem/_objItem"), "_txtItemCount");
+        var movie = GetField<Component>(scene, "feverMovieDialog").transform;
+        Move(movie, movie.Find("confirm"), "_txtFeverMovie", "_btnYes", "_btnNo");
+        Move(movie, movie.Find("complete"), "_txtEndTitle", "_txtEnd");
         var diary = GetField<Diary>(scene, "diary");
         Move(diary.transform, diary.content.transform, "BtnLv", "BtnGroup", "ImageSwitch", "ScrollLv", "ScrollGroup", "BtnClose", "debugLv", "debugTalk");
         diary.content.SetActive(false);
@@ -345,8 +362,7 @@ public static class Player
     static IEnumerable<GameObject> Live()
     {
         var all = new List<GameObject>();
-        for (int i = 0; i < SceneManager.sceneCount; i++)
-            foreach (var root in SceneManager.GetSceneAt(i).GetRootGameObjects()) Walk(root, all);
+        foreach (var root in Stubs.SceneRegistry.AllRoots()) Walk(root, all);
         return all;
     }
     static void Walk(GameObject go, List<GameObject> all)
@@ -362,11 +378,11 @@ public static class Player
         Live().Where(g => g.name == name || PathOf(g.transform).EndsWith("/" + name))
               .OrderByDescending(g => g.GetComponents<Button>().Length > 0).ThenByDescending(g => g.GetInstanceID()).FirstOrDefault();
 
-    /// <summary>The active scene's texts and buttons, one a line.</summary>
+    /// <summary>The texts, input fields and buttons on screen (every active object of the loaded scenes), one a line.</summary>
     public static string Show()
     {
         var sb = new StringBuilder($"scene {SceneManager.GetActiveScene().name}\n");
-        foreach (var go in Live().Where(g => g.scene == SceneManager.GetActiveScene() || g.scene.name == "DontDestroyOnLoad"))
+        foreach (var go in Live())
         {
             var text = go.GetComponents<Text>().FirstOrDefault();
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append($"text {go.name}: {text.text.Replace("\n", " ")}\n");

@@ -102,7 +102,7 @@ public class HomeTests
         gm.SetIsSingleCharacterOpen(2, 1);
         gm.SetCurrentSingleLimeEnding(2, 1);
         Assert.True(game.Until(() => game.Show().Contains("button btnChara1\n")), game.Show());
-        Assert.Contains("text text: 新着メッセージがあります", game.Show());
+        Assert.Contains("text text: キーアイテムが必要です", game.Show());   // its first part needs a key
         Assert.Contains("text txtEnd: Bad End", game.Show());
         Assert.False(home.Find("_imgTutorialGray").gameObject.activeSelf);
     }

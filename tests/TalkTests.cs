@@ -13,6 +13,58 @@ public class TalkTests
         System.IO.File.AppendAllText("/tmp/talk/skip.txt", "es=" + (UnityEngine.EventSystems.EventSystem.current == null) + " " + (Player.Find("ButtonSkip") == null) + "\n");
     }
     [Fact]
+    public void Explore2()
+    {
+        using var game = new TestGame();
+        var o = new System.Text.StringBuilder();
+        var gm = GameManager.Instance;
+        void Snap(string label) { o.Append("\n===== " + label + " t=" + Time.time + " coins=" + gm.GetCoinCount() + " key0=" + gm.GetKeyItemCount(0) + " hint=" + gm.GetItemCount(2) + " dia=" + gm.GetPointCount("dia") + "\n" + Lime(false, 1) + " choiceMode=" + game.Find<TalkScene>()?.IsChoiceMode + "\n" + game.Show()); }
+        try {
+        Assert.True(game.Until(() => game.Server.UserKeys().Length == 1));
+        game.Server.GrantPoints(game.Server.UserKeys()[0], "dia", 0, 3);
+        game.Tap("_btnTapToStart");
+        game.Tap("_btnYes");
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.Wait(1);
+        game.Tap("ButtonInputYes");
+        game.Tap("ButtonNameYes");
+        Skip(game);
+        game.Tap("_TutorialGroupOpenDialog/_btnClose");
+        gm.SetFinishedGroupTutorial(14); gm.SetSingleTutorial(8); gm.SetIsSingleCharacterOpen(1, 1); gm.AddCoinCount(350); gm.AddKeyItemCount(0, 1); gm.AddItemCount(2, 1);
+        game.Tap("btn2");
+        game.Wait(2);
+        Snap("talklist");
+        game.Tap("btn3");
+        game.Wait(2);
+        game.Tap("btnChara1");
+        game.Wait(3);
+        Snap("single");
+        game.Tap("_btnHurdle");
+        game.Wait(1);
+        game.Tap("_btnYes");
+        Skip(game);
+        Assert.True(game.Until(() => game.Find<TalkScene>()?.IsChoiceMode == true, 10), game.Show());
+        game.Tap("ButtonHint");
+        game.Wait(1);
+        game.Tap("ButtonHint");
+        game.Wait(1);
+        Snap("hint1");
+        game.Tap("HintUseConfirmDialog/_btnYes");
+        game.Wait(1);
+        Snap("hint1 used");
+        game.Tap("_btnFooterChart");
+        game.Wait(2);
+        Snap("chart");
+        game.Tap("_chartDialog/_btnClose");
+        game.Tap("_btnFooterProfile");
+        game.Wait(2);
+        Snap("profile");
+        } finally {
+        Snap("end");
+        System.IO.File.WriteAllText("/tmp/talk/out2.txt", o + "\n----\n" + string.Join("\n", game.Log));
+        }
+    }
+    [Fact]
     public void Explore()
     {
         using var game = new TestGame();

@@ -54,6 +54,7 @@ sealed class TestGame : IDisposable
     public void Tap(string name)
     {
         Assert.True(Until(() => Player.Find(name) != null), $"{name} never showed\n{Show()}");
+        Stubs.Engine.Step(); // a finger comes a frame after the object shows, when its Start has run
         Do("tap " + name);
     }
     public string[] Log { get { lock (log) return log.ToArray(); } }

@@ -66,6 +66,13 @@ namespace Stubs
             if (statics == null)
             {
                 statics = new List<(FieldInfo, object)>();
+                // Load the game's assemblies now, before their code runs, so their first values are the ones kept.
+                var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+                var seen = new HashSet<string>();
+                while (queue.Count > 0)
+                    foreach (var r in queue.Dequeue().GetReferencedAssemblies())
+                        if (seen.Add(r.Name) && !r.Name.StartsWith("System") && !r.Name.StartsWith("Microsoft") && !r.Name.StartsWith("xunit"))
+                            try { queue.Enqueue(Assembly.Load(r)); } catch (Exception) { }
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == "Stubs")))
                     foreach (var t in SafeTypes(a).Where(t => !t.ContainsGenericParameters && !(t.Namespace ?? "").StartsWith("Stubs")))
                         foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -50,7 +50,8 @@ namespace Stubs
 
         internal static void AddRoot(GameObject go) { var d = Of(go.sceneValue); if (d != null && !d.roots.Contains(go)) d.roots.Add(go); }
         internal static void RemoveRoot(GameObject go) => Of(go.sceneValue)?.roots.Remove(go);
-        internal static IEnumerable<GameObject> AllRoots() =>
+        /// <summary>The root objects of every loaded scene and of DontDestroyOnLoad.</summary>
+        public static IEnumerable<GameObject> AllRoots() =>
             Loaded.Concat(new[] { Of(DontDestroyScene) }).SelectMany(d => d.roots.ToArray()).Where(g => !g.destroyed);
 
         internal static void Clear()
