@@ -231,11 +231,11 @@ public static class Player
         },
         ["Prefabs/ScenarioDialog"] = dialog =>
         {
-            // The text box holds the line, the name and the glyph; the log holds its text and close button. The log,
+            // The text box holds the line, the name and the glyph; the log holds its scroll view and close button. The log,
             // the sound settings and the effect layers stay hidden until the code shows them.
             var t = dialog.transform;
             foreach (var name in new[] { "text", "TextName", "_txtRuby", "ImageGlyph" }) t.Find(name).SetParent(t.Find("ImageTextBox"), false);
-            foreach (var name in new[] { "scrollRect", "TextLog", "ButtonLogClose" }) t.Find(name).SetParent(t.Find("logs"), false);
+            foreach (var name in new[] { "scrollRect", "ButtonLogClose" }) t.Find(name).SetParent(t.Find("logs"), false);
             foreach (var name in new[] { "logs", "RectTransformSoundsDialog", "_imgBlur", "ImageBgDammy", "ImageHaizakiBgFilter" })
                 t.Find(name).gameObject.SetActive(false);
         },

@@ -716,12 +716,13 @@ public class PartTimeScene : MonoBehaviour
             }
         });
 
-        // Destroying the group talk ends the group tutorial and records the close time. Two
-        // seconds later a return-home dialog appears.
+        // Destroying the group talk ends the group tutorial, keeps the coins and records the close
+        // time. Two seconds later a return-home dialog appears.
         group.OnDestroyAsObservable().TakeUntilDestroy(gameObject).Subscribe(_ =>
         {
             // フラグ崩して
             gameManager.SetPartTimeGroupTutorialEnd();
+            gameManager.SetCoinCount(MyCoin.Value);
             gameManager.SetPartTimeCloseTime();
             // ２秒後帰還ダイアログ
             DOVirtual.DelayedCall(2.0f, () =>

@@ -42,6 +42,8 @@ public class HomeTests
         return game;
     }
 
+    static bool Alert(string key) => UnityEngine.Object.FindObjectsOfType<CommonDialog>().Any(d => d.key == key);
+
     static int LitHearts(TestGame game) =>
         game.Find<HomeScene>().transform.Find("imgHPBase").Cast<Transform>().Count(s => s.Find("imgHP").gameObject.activeSelf);
 
@@ -107,10 +109,10 @@ public class HomeTests
         Assert.False(home.Find("_imgTutorialGray").gameObject.activeSelf);
     }
 
-    // A player with character 1 open, waiting for its reply to choice 1 of block 0; dia on the server.
-    static TestGame PlayerWaitingForAReply(int dia)
+    // The next start of a new player, with dia on the server, character 1 open and waiting for its reply to
+    // choice 1 of block 0.
+    static TestGame WaitingForAReply(TestGame first, int dia)
     {
-        TestGame first = NewPlayerAtHome();
         if (dia > 0) first.Server.GrantPoints(first.Server.UserKeys()[0], "dia", 0, dia);
         var game = first.Restart();
         game.Tap("_btnTapToStart");
@@ -127,11 +129,13 @@ public class HomeTests
     [Fact]
     public void HeartsSkipAPendingReplyAndRefillByVideoItemAndDia()
     {
-        using var game = PlayerWaitingForAReply(5);
+        using var first = NewPlayerAtHome();
+        using var game = WaitingForAReply(first, 5);
         var gm = GameManager.Instance;
         for (int i = 1; i <= 7; i++) game.Do("tap btnChara1");
         Assert.Equal(1, gm.GetHP());
         Assert.Equal(7, gm.GetSingleLimeImmediatelyMessagePoint(1));
+        // The video refill is offered at the server's rate (70 %): a draw that offers it.
         UnityEngine.Random.InitState(Enumerable.Range(0, 100).First(s => new System.Random(s).Next(1, 100) <= 70));
         game.Do("tap btnChara1");
         game.Do("tap btnChara1");
@@ -164,9 +168,26 @@ public class HomeTests
     }
 
     [Fact]
+    public void GroupTapsWhileItsFirstWaitRunsSpendHeartsExceptAtTheStartDash()
+    {
+        using var first = NewPlayerAtHome();
+        using var game = WaitingForAReply(first, 0);
+        var gm = GameManager.Instance;
+        Assert.False(gm.hasPassedFirstTimeGroup(2));
+        game.Do("tap btnGroup2");
+        Assert.Equal(7, gm.GetHP());
+        Assert.Equal(1, gm.GetGroupLimeImmediatelyMessagePoint(2));
+        gm.SetFinishedGroupTutorial(3);
+        game.Do("tap btnGroup2");
+        Assert.Equal(7, gm.GetHP());
+        Assert.Equal(2, gm.GetGroupLimeImmediatelyMessagePoint(2));
+    }
+
+    [Fact]
     public void HeartRefillsAreRefusedWhenFullShortOfDiaOrPointsNotLoaded()
     {
-        using var game = PlayerWaitingForAReply(3);
+        using var first = NewPlayerAtHome();
+        using var game = WaitingForAReply(first, 3);
         var gm = GameManager.Instance;
         var server = game.Server;
         string use = "/callerel/Point/use_point";
@@ -185,10 +206,10 @@ public class HomeTests
         Assert.Equal(0, server.RequestCount(use));
 
         game.Do("tap btnChara1");
-        CallerelManager.Instance._isConnecting = true;
+        CallerelManager.Instance._isConnecting = true;   // another point request in flight
         game.Do("tap _HPRecoveryDiaUseConfirmDialog/_btnYes");
         CallerelManager.Instance._isConnecting = false;
-        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        Assert.True(game.Until(() => Alert("CallerelConnectingError")), game.Show());
         Assert.Equal(0, server.RequestCount(use));
 
         server.FailNext(use, 500);
@@ -205,7 +226,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void FooterMovesBetweenScenesAndANewServerDayLeadsBackToTitle()
+    public void FooterMovesReachTheirScenes()
     {
         using var game = NewPlayerAtHome();
         foreach (var (button, scene) in new[] { ("btn5", "ShopScene"), ("btn2", "TalkListScene"), ("btn4", "AlbumStoryScene"), ("btn3", "HomeScene") })
@@ -215,9 +236,14 @@ public class HomeTests
             Assert.True(game.Until(() => game.Scene == scene && game.Show().Contains("button btn3\n")), button + "\n" + game.Show());
         }
         Press(game, "btn1");
-        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        Assert.True(game.Until(() => Alert("PartTimeNotOpen")), game.Show());
         Assert.Equal("HomeScene", game.Scene);
+    }
 
+    [Fact]
+    public void ANewServerDayLeadsBackToTitleOnTheNextMove()
+    {
+        using var game = NewPlayerAtHome();
         game.Server.ClockOffset = TimeSpan.FromDays(1);
         Stubs.Engine.Broadcast("OnApplicationPause", false);
         game.Wait(2);
@@ -225,6 +251,9 @@ public class HomeTests
         Assert.True(game.Until(() => game.Find<TitleBackDialog>() != null), game.Show());
         Press(game, "TitleBackDialog(Clone)/_btnClose");
         Assert.True(game.Until(() => game.Scene == "TitleScene"), game.Show());
+        game.Tap("_btnTapToStart");
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        Assert.False(DateTimeServer.IsDayChange());
     }
 
     [Fact]
@@ -234,15 +263,15 @@ public class HomeTests
         var gm = GameManager.Instance;
         gm.SetSingleTutorial(3);
         Press(game, "btn5");
-        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        Assert.True(game.Until(() => Alert("TutorialSingleForceAlert")), game.Show());
         game.Wait(1);
         Assert.Equal("HomeScene", game.Scene);
         Press(game, "CommonDialog(Clone)/_btnClose");
-        Assert.True(game.Until(() => game.Find<CommonDialog>() == null), game.Show());
+        Assert.True(game.Until(() => !Alert("TutorialSingleForceAlert")), game.Show());
         gm.SetSingleTutorial(8);
         gm.SetFinishedGroupTutorial((int)GroupTutorialState.END);
         Press(game, "btn2");
-        Assert.True(game.Until(() => game.Find<CommonDialog>() != null), game.Show());
+        Assert.True(game.Until(() => Alert("PartTimeTutorialPrompt")), game.Show());
         game.Wait(1);
         Assert.Equal("HomeScene", game.Scene);
     }

@@ -8,11 +8,12 @@ public class PartTimeTests
     static void Press(TestGame game, string name)
     {
         Assert.True(game.Until(() => Player.Find(name)?.GetComponent<Button>()?.interactable == true), name + " never ready\n" + game.Show());
-        game.Wait(0.2f);
+        game.Wait(0.3f);
         game.Do("tap " + name);
     }
 
-    static TestGame Home()
+    // A new player on home: past the title, named, prologue skipped.
+    static TestGame NewPlayerAtHome()
     {
         var game = new TestGame();
         game.Tap("_btnTapToStart");
@@ -27,146 +28,153 @@ public class PartTimeTests
         return game;
     }
 
-    static void Out(string s) => System.IO.File.AppendAllText("/tmp/pt-out.txt", s + "\n");
-    [Fact]
-    public void Explore()
+    // The footer's part-time button, on home.
+    static void OpenCafe(TestGame game)
     {
-        using var game = Home();
-        game.Wait(2);
-        Out(game.Show());
-        GameManager.Instance.SetFinishedGroupTutorial(10);
-        game.Tap("btn1");
-        game.Wait(5);
-        Out("SCENE " + game.Scene);
-        Out(game.Show());
-        System.Func<string> serif = () => { var tu = game.Find<PartTimeTutorial>(); return tu == null ? "(none)" : ((Text)typeof(PartTimeTutorial).GetField("_txtSerif", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tu)).text; };
-        System.Action<string> until = t => Assert.True(game.Until(() => serif() == t, 20), "serif " + serif() + "\n" + game.Show());
-        until("Welcome to the cafe, リコ.");
-        Press(game, "_btnNext");
-        until("Here comes a guest.");
-        game.Wait(4);
-        Press(game, "_btnNext");
-        until("Tap the guest to serve them.");
-        game.Wait(0.5f);
-        Out("mob at " + Player.Find("mob(Clone)")?.transform.position);
-        game.Do("tap mob(Clone)");
-        game.Wait(0.5f);
-        Out("coins " + game.Show());
-        until("Each guest pays coins.");
-        Press(game, "_btnNext");
-        until("Serving fills this bar, then your level rises.");
-        Press(game, "_btnNext");
-        until("Sometimes a regular drops by.");
-        Press(game, "_btnNext");
-        until("Tap them before they leave.");
-        game.Wait(2.5f);
-        Out("kare " + game.Show());
-        game.Do("tap 03(Clone)");
         game.Wait(1);
-        Out("kare tapped " + game.Show());
-        until("Five stamps make a key.");
-        Press(game, "_btnNext");
-        until("Let's get to work!");
-        Press(game, "_btnNext");
-        game.Wait(3);
-        Out("group " + game.Show());
-        Press(game, "close");
-        game.Wait(1);
-        Out("kares " + string.Join(",", Object.FindObjectsOfType<Kare>().Select(k => k.name + k.transform.position + k.circleCollider2d.enabled)));
-        game.Do("tap 02(Clone)");
-        game.Wait(1);
-        for (int i = 0; i < 6; i++) { if (Player.Find("btnNext") == null) break; game.Do("tap btnNext"); game.Wait(1); Out("talk " + i + game.Show()); }
-        game.Wait(5);
-        Out("end " + game.Show());
-        Out("stamps " + GameManager.Instance.GetKeyStamp(0) + " " + GameManager.Instance.GetKeyStamp(1) + " coins " + GameManager.Instance.GetCoinCount() + " exp " + GameManager.Instance.GetPartTimeExp() + " gt " + GameManager.Instance.GetFinishedGroupTutorial());
-        Press(game, "_btnYes");
-        game.Wait(5);
-        Out("home " + game.Scene + game.Show());
         game.Tap("btn1");
         Assert.True(game.Until(() => game.Scene == "PartTimeScene"), game.Show());
-        game.Wait(8);
-        Out("again " + game.Show());
-        Out("mobs " + string.Join(",", Object.FindObjectsOfType<Mob>().Select(k => k.name + k.transform.position)));
-        Out("kares " + string.Join(",", Object.FindObjectsOfType<Kare>().Select(k => k.name + k.transform.position + k.circleCollider2d.enabled)));
-        var sw = System.Diagnostics.Stopwatch.StartNew();
-        for (int i = 0; i < 40 && !game.Show().Contains("_txtTitle"); i++) { game.Until(() => Player.Find("mob(Clone)") != null); game.Do("tap mob(Clone)"); game.Wait(0.7f); Out("tap " + i + " " + game.Find<PartTimeHeader>().transform.Find("TextCoin").GetComponent<Text>().text + " " + game.Find<PartTimeHeader>().debugExp.text + " coinsGM " + GameManager.Instance.GetCoinCount() + " scene# " + Object.FindObjectsOfType<PartTimeScene>().Length); }
-        Out("lvup after " + sw.ElapsedMilliseconds + "ms " + game.Show());
-        Press(game, "_btnClose");
-        for (int i = 0; i < 40 && !game.Show().Contains("シナリオが解放されました"); i++) { game.Until(() => Player.Find("mob(Clone)") != null); game.Do("tap mob(Clone)"); game.Wait(0.7f); Out("tap " + i + " " + game.Find<PartTimeHeader>().transform.Find("TextCoin").GetComponent<Text>().text + " " + game.Find<PartTimeHeader>().debugExp.text + " coinsGM " + GameManager.Instance.GetCoinCount() + " scene# " + Object.FindObjectsOfType<PartTimeScene>().Length); }
-        Out("lvup2 " + game.Show());
+        game.Wait(1);
+    }
+
+    // Past all tutorials (the job test plays the part-time ones), with stamps on each key; at the cafe.
+    static TestGame RegularAtCafe(int stamps = 0)
+    {
+        var game = NewPlayerAtHome();
+        GameManager.Instance.SetFinishedGroupTutorial(14);
+        GameManager.Instance.SetPartTimeTutorialEnd();
+        GameManager.Instance.SetPartTimeGroupTutorialEnd();
+        for (int k = 0; k < 4; k++) GameManager.Instance.SetKeyStamp(k, stamps);
+        OpenCafe(game);
+        return game;
+    }
+
+    static string Header(TestGame game, string text) => game.Find<PartTimeHeader>().transform.Find(text).GetComponent<Text>().text;
+
+    // Taps the newest guest on screen (a press at its position).
+    static void ServeGuest(TestGame game)
+    {
+        Assert.True(game.Until(() => Player.Find("mob(Clone)") != null), game.Show());
+        game.Do("tap mob(Clone)");
+        game.Wait(0.7f);
+    }
+
+    // The tutorial line is fully typed and Next is back: taps Next.
+    static void Next(TestGame game, string line)
+    {
+        Assert.True(game.Until(() => game.Show().Contains("_txtSerif: " + line) && !DG.Tweening.DOTween.IsTweening("ShowSerif")
+            && Player.Find("_btnNext") != null, 20), line + "\n" + game.Show());
+        game.Do("tap _btnNext");
+    }
+
+    [Fact]
+    public void NewPlayerLearnsTheCafeServesGuestsAndALevelUpOpensItsDiaryEntry()
+    {
+        using var game = NewPlayerAtHome();
+        // The group talks of the talk job bring the group tutorial to END; here it is set.
+        GameManager.Instance.SetFinishedGroupTutorial((int)GroupTutorialState.END);
+        OpenCafe(game);
+        Next(game, "Welcome to the cafe");
+        Next(game, "Here comes a guest.");
+        Assert.True(game.Until(() => game.Show().Contains("_txtSerif: Tap the guest to serve them.") && !DG.Tweening.DOTween.IsTweening("ShowSerif")), game.Show());
+        ServeGuest(game);
+        Assert.Equal(("3", "3/40"), (Header(game, "TextCoin"), game.Find<PartTimeHeader>().debugExp.text));
+        Next(game, "Each guest pays coins.");
+        Next(game, "Serving fills this bar, then your level rises.");
+        Next(game, "Sometimes a regular drops by.");
+        Assert.True(game.Until(() => game.Show().Contains("TextContent: Hi! A latte, please.")), game.Show());
+        game.Wait(2);
+        game.Do("tap 03(Clone)");
+        Next(game, "Five stamps make a key.");
+        Next(game, "Let's get to work!");
+        Assert.Equal(("53", 1), (Header(game, "TextCoin"), GameManager.Instance.GetKeyStamp(1)));
+
+        // The group tutorial: a pair comes in, a tap on one starts their talk, the talk pays 150 and a stamp each.
+        Assert.True(game.Until(() => game.Show().Contains("txtTitle: カレとカレとのおしゃべり")), game.Show());
+        Press(game, "close");
+        game.Wait(0.5f);
+        game.Do("tap 02(Clone)");
+        Assert.True(game.Until(() => { if (Player.Find("btnNext") != null) game.Do("tap btnNext"); return Player.Find("_btnYes") != null; }), game.Show());
         Press(game, "_btnYes");
-        game.Wait(3);
-        Out("scenario " + game.Show());
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        Assert.Equal((true, 203L, 2), (GameManager.Instance.GetFinishedGroupTutorial() > (int)GroupTutorialState.END, GameManager.Instance.GetCoinCount(), GameManager.Instance.GetKeyStamp(0)));
+        game.Wait(4); // home's help for the next tutorial step holds input for 3.5 s
+
+        OpenCafe(game);
+        while (!game.Show().Contains("Lv 1 → Lv 2")) ServeGuest(game);
+        Assert.Equal("2", Header(game, "TextLv"));
+        Press(game, "_btnClose");
+        while (!game.Show().Contains("シナリオが解放されました")) ServeGuest(game);
+        Assert.True(GameManager.Instance.GetAnLockDiaryLvTalk(0));
+        Press(game, "_btnYes");
+        Assert.True(game.Until(() => game.Find<ScenarioDialog>() != null), game.Show());
+        game.Wait(2);
         Press(game, "ButtonSkip");
-        game.Wait(3);
-        Out("after scenario " + game.Show());
-        Press(game, "menuBtn");
-        Press(game, "diaryBtn");
-        game.Wait(1);
-        Out("diary " + game.Show());
-        System.Func<string, DiaryTalkListParts> entry = title => Object.FindObjectsOfType<DiaryTalkListParts>().First(d => d.transform.Find("textTitle").GetComponent<Text>().text == title);
-        Stubs.UIInput.Click(entry("Alex and Blake chat").transform.Find("btnWatch").gameObject);
-        game.Wait(2);
-        Out("grouptalk " + game.Show());
-        for (int i = 0; i < 6 && Player.Find("btnNext") != null; i++) { game.Do("tap btnNext"); game.Wait(1.5f); }
-        game.Wait(2);
-        Out("after grouptalk " + game.Show());
-        Press(game, "BtnClose");
-        game.Wait(1);
+        Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("parttime", 0)), game.Show());
+    }
+
+    [Fact]
+    public void TheFifthStampTurnsIntoAKey()
+    {
+        using var game = RegularAtCafe(4);
+        // The first regular comes at once: one alone (a stamp on his key) or a pair (a stamp each, after their talk).
+        Kare kare = null;
+        Assert.True(game.Until(() => (kare = Object.FindObjectsOfType<Kare>().FirstOrDefault(k => k.circleCollider2d.enabled)) != null), game.Show());
+        game.Do("tap " + kare.name);
+        Assert.True(game.Until(() => { if (Player.Find("btnNext") != null) game.Do("tap btnNext"); return game.Show().Contains("の鍵を入手しました！"); }), game.Show());
+        int key = Enumerable.Range(0, 4).Single(k => GameManager.Instance.GetKeyItemCount(k) == 1);
+        Assert.Equal(0, GameManager.Instance.GetKeyStamp(key));
+        Assert.Equal("1", Header(game, "TextKeyItem" + key));
+        Assert.Contains("所持数：0 → 1", game.Show());
+    }
+
+    [Fact]
+    public void DiaFeverIsRefusedWhenShortThenSpendsThreeAndItsVideoGivesTheCoinsAgain()
+    {
+        using var game = RegularAtCafe();
         Press(game, "feverBtn");
-        game.Wait(1);
-        Out("feverdialog " + game.Show());
-        Press(game, "_btnFreeFever");
-        game.Wait(3);
-        Out("fever " + game.Show());
-        for (int i = 0; i < 20; i++) { if (Player.Find("mob(Clone)") != null) game.Do("tap mob(Clone)"); game.Wait(0.5f); }
-        game.Wait(5);
-        Out("after fever " + game.Show());
-        Press(game, "_btnClose");
-        game.Wait(5);
-        Out("after fever2 " + game.Show());
-        Press(game, "_btnYes");
-        game.Wait(3);
-        Out("after video " + game.Show() + " gifts " + GameManager.Instance.GetLocalGifts().Count);
-        Press(game, "_btnClose");
-        game.Wait(1);
-        Press(game, "feverBtn");
-        game.Wait(1);
         Press(game, "_btnItemFever");
-        game.Wait(0.5f);
-        Out("no item no dia " + game.Show());
-        Press(game, "_btnNo");
-        GameManager.Instance.AddItemCount(4, 1);
-        Press(game, "_btnItemFever");
-        game.Wait(0.5f);
-        Out("item " + game.Show());
-        Press(game, "_btnYes");
-        game.Wait(20);
-        Out("after item fever " + game.Show() + " items " + GameManager.Instance.GetItemCount(4));
-        if (Player.Find("_btnNo") != null) Press(game, "_btnNo");
+        Assert.Contains("ダイヤが不足しています", game.Show());
+        Assert.Null(Player.Find("_btnYes"));
+        Assert.NotNull(Player.Find("_btnShop"));
+        Press(game, "_btnClose");
+
         game.Server.GrantPoints(game.Server.UserKeys()[0], "dia", 0, 5);
-        game.Wait(1);
-        Out("dia local " + GameManager.Instance.GetPointCount("dia"));
-        Press(game, "feverBtn");
-        game.Wait(1);
-        Press(game, "_btnItemFever");
-        game.Wait(0.5f);
-        Out("dia " + game.Show());
-        Press(game, "_btnYes");
-        game.Wait(3);
-        Out("dia fever " + game.Show() + " balance " + game.Server.GetBalance(game.Server.UserKeys()[0], "dia"));
-        game.Wait(20);
-        if (Player.Find("_btnNo") != null) Press(game, "_btnNo");
-        var hdr = game.Find<PartTimeHeader>().transform;
-        Out("before leave coin " + hdr.Find("TextCoin").GetComponent<Text>().text + " " + game.Find<PartTimeHeader>().debugExp.text);
+        using var again = game.Restart();
+        again.Tap("_btnTapToStart");
+        Assert.True(again.Until(() => again.Scene == "HomeScene"), again.Show());
+        OpenCafe(again);
+        Press(again, "feverBtn");
+        Press(again, "_btnItemFever");
+        Press(again, "_btnYes");
+        Assert.True(again.Until(() => again.Show().Contains("txtCount: 1")), again.Show());
+        Assert.Equal((0, 2), again.Server.GetBalance(again.Server.UserKeys()[0], "dia"));
+        int before = int.Parse(Header(again, "TextCoin"));
+        for (int i = 0; i < 4; i++) ServeGuest(again);
+        Assert.True(again.Until(() => again.Show().Contains("コイン入手しました")), again.Show());
+        int earned = int.Parse(Header(again, "TextCoin")) - before;
+        Assert.Contains($"_txtTitle: {earned}コイン入手しました", again.Show());
+        Press(again, "_btnYes");
+        Assert.True(again.Until(() => again.Show().Contains($"さらに{earned}コイン入手しました！")), again.Show());
+        Assert.Contains(GameManager.Instance.GetLocalGifts(), g => (int)g["giftItemID"] == 3 && (int)g["count"] == earned);
+    }
+
+    [Fact]
+    public void CoinsAndExperienceOutliveAPauseAndLeavingTheCafe()
+    {
+        using var game = RegularAtCafe();
+        ServeGuest(game);
+        ServeGuest(game);
+        string coins = Header(game, "TextCoin"), exp = game.Find<PartTimeHeader>().debugExp.text;
+        Stubs.Engine.Broadcast("OnApplicationPause", true);
+        Assert.Equal(coins, GameManager.Instance.GetCoinCount().ToString());
+        Assert.Equal(exp, GameManager.Instance.GetPartTimeExp() + "/40");
+        ServeGuest(game);
+        coins = Header(game, "TextCoin");
+        exp = game.Find<PartTimeHeader>().debugExp.text;
         game.Tap("btn3");
         Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
-        Out("home gm coins " + GameManager.Instance.GetCoinCount() + " exp " + GameManager.Instance.GetPartTimeExp() + " lv " + GameManager.Instance.GetPartTimeLv());
-        game.Tap("btn1");
-        Assert.True(game.Until(() => game.Scene == "PartTimeScene"), game.Show());
-        game.Wait(1);
-        hdr = game.Find<PartTimeHeader>().transform;
-        Out("back coin " + hdr.Find("TextCoin").GetComponent<Text>().text + " " + game.Find<PartTimeHeader>().debugExp.text);
-        Out(string.Join("\n", game.Log.Where(l => l.StartsWith("Error")).Take(10)));
+        OpenCafe(game);
+        Assert.Equal((coins, exp), (Header(game, "TextCoin"), game.Find<PartTimeHeader>().debugExp.text));
     }
 }

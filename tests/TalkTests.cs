@@ -1,154 +1,103 @@
-using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class TalkTests
 {
-    static string Lime(bool g, int id) => SaveData.GetString((g ? "gm_lime_g" : "gm_lime_s") + id, "");
-    static void CloseDialogs(TestGame game) { while (Player.Find("CommonDialog(Clone)/_btnClose") != null) { game.Tap("CommonDialog(Clone)/_btnClose"); game.Wait(0.5f); } }
+    static GameManager Gm => GameManager.Instance;
+    static TalkScene Talk(TestGame g) => g.Scene == "TalkScene" ? g.Find<TalkScene>() : null;
+
+    /// <summary>A new player from the start to home: title, name, prologue skipped, the group tutorial's dialog closed.</summary>
+    static TestGame NewPlayer(bool noWaits = false)
+    {
+        var game = new TestGame();
+        if (noWaits) PlayerPrefs.SetInt("test_stay_time", 0); // the dev switch: reply waits 0, only where a test needs speed
+        game.Tap("_btnTapToStart");
+        game.Tap("_btnYes");
+        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.Wait(1);
+        game.Tap("ButtonInputYes");
+        game.Tap("ButtonNameYes");
+        Skip(game);
+        game.Tap("_TutorialGroupOpenDialog/_btnClose");
+        return game;
+    }
+
     static void Skip(TestGame game)
     {
-        Assert.True(game.Until(() => Player.Find("ButtonSkip")?.GetComponent<UnityEngine.UI.Button>().interactable == true), game.Show());
-        for (int i = 0; i < 10 && Player.Find("ButtonSkip") != null; i++) { game.Do("tap ButtonSkip"); game.Until(() => Player.Find("ButtonSkip") == null, 1); }
-        System.IO.File.AppendAllText("/tmp/talk/skip.txt", "es=" + (UnityEngine.EventSystems.EventSystem.current == null) + " " + (Player.Find("ButtonSkip") == null) + "\n");
+        Assert.True(game.Until(() => Player.Find("ButtonSkip")?.GetComponent<Button>().interactable == true), game.Show());
+        for (int i = 0; i < 5 && Player.Find("ButtonSkip") != null; i++) { game.Do("tap ButtonSkip"); game.Until(() => Player.Find("ButtonSkip") == null, 1); }
     }
-    [Fact]
-    public void Explore2()
+
+    static void Close(TestGame game, string dialog = "CommonDialog(Clone)")
     {
-        using var game = new TestGame();
-        var o = new System.Text.StringBuilder();
-        var gm = GameManager.Instance;
-        void Snap(string label) { o.Append("\n===== " + label + " t=" + Time.time + " coins=" + gm.GetCoinCount() + " key0=" + gm.GetKeyItemCount(0) + " hint=" + gm.GetItemCount(2) + " dia=" + gm.GetPointCount("dia") + "\n" + Lime(false, 1) + " choiceMode=" + game.Find<TalkScene>()?.IsChoiceMode + "\n" + game.Show()); }
-        try {
-        Assert.True(game.Until(() => game.Server.UserKeys().Length == 1));
-        game.Server.GrantPoints(game.Server.UserKeys()[0], "dia", 0, 3);
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
         game.Wait(1);
-        game.Tap("ButtonInputYes");
-        game.Tap("ButtonNameYes");
-        Skip(game);
-        game.Tap("_TutorialGroupOpenDialog/_btnClose");
-        gm.SetFinishedGroupTutorial(14); gm.SetSingleTutorial(8); gm.SetIsSingleCharacterOpen(1, 1); gm.AddCoinCount(350); gm.AddKeyItemCount(0, 1); gm.AddItemCount(2, 1);
-        game.Tap("btn2");
-        game.Wait(2);
-        Snap("talklist");
-        game.Tap("btn3");
-        game.Wait(2);
-        game.Tap("btnChara1");
-        game.Wait(3);
-        Snap("single");
-        game.Tap("_btnHurdle");
-        game.Wait(1);
-        game.Tap("_btnYes");
-        Skip(game);
-        Assert.True(game.Until(() => game.Find<TalkScene>()?.IsChoiceMode == true, 10), game.Show());
-        game.Tap("ButtonHint");
-        game.Wait(1);
-        game.Tap("ButtonHint");
-        game.Wait(1);
-        Snap("hint1");
-        game.Tap("HintUseConfirmDialog/_btnYes");
-        game.Wait(1);
-        Snap("hint1 used");
-        game.Tap("_btnFooterChart");
-        game.Wait(2);
-        Snap("chart");
-        game.Tap("_chartDialog/_btnClose");
-        game.Tap("_btnFooterProfile");
-        game.Wait(2);
-        Snap("profile");
-        } finally {
-        Snap("end");
-        System.IO.File.WriteAllText("/tmp/talk/out2.txt", o + "\n----\n" + string.Join("\n", game.Log));
-        }
+        while (Player.Find(dialog + "/_btnClose") != null) { game.Do("tap " + dialog + "/_btnClose"); game.Wait(0.5f); }
     }
-    [Fact]
-    public void Explore()
+
+    /// <summary>Waits for the talk's choices, opens the keyboard and answers.</summary>
+    static void Choose(TestGame game, int choice)
     {
-        using var game = new TestGame();
-        var o = new System.Text.StringBuilder();
-        void Snap(string label) { o.Append("\n===== " + label + " t=" + Time.time + " tut=" + GameManager.Instance.GetFinishedGroupTutorial() + " single=" + GameManager.Instance.GetSingleTutorial() + "\n" + Lime(true, 1) + "\n" + Lime(false, 1) + " choiceMode=" + game.Find<TalkScene>()?.IsChoiceMode + "\n" + game.Show()); }
-        try {
-        PlayerPrefs.SetInt("test_stay_time", 0);
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
-        game.Wait(1);
-        game.Tap("ButtonInputYes");
-        game.Tap("ButtonNameYes");
-        game.Wait(3);
-        Skip(game);
-        game.Tap("_TutorialGroupOpenDialog/_btnClose");
+        Assert.True(game.Until(() => Talk(game)?.IsChoiceMode == true), game.Show());
+        if (Player.Find("ButtonTextChoice" + choice) == null) { game.Tap("ButtonToggle"); game.Wait(0.5f); }
+        game.Tap("ButtonTextChoice" + choice);
+    }
+
+    static bool Posted(bool group, int id, int b, int ch, int p) =>
+        (group ? Gm.GetGroupLimeBlockChoiceProgInfo(id, b, ch, p) : Gm.GetSingleLimeBlockChoiceProgInfo(id, b, ch, p))["intPosted"].AsInt == 1;
+
+    [Fact]
+    public void GroupChoiceBringsTheRepliesAfterTheirWaitAndSavesProgress()
+    {
+        using var game = NewPlayer();
         game.Tap("btnTutorialGroup1");
-        Assert.True(game.Until(() => game.Scene == "TalkScene" && game.Find<TalkScene>()?.IsChoiceMode == true));
-        game.Tap("ButtonToggle");
-        game.Wait(1);
-        game.Tap("ButtonTextChoice1");
-        game.Wait(3);
-        game.Tap("_btnHelpClose");
-        game.Tap("_btnFooterHome");
-        game.Wait(3);
-        for (int i = 0; i < 6 && Player.Find("HomeHelpDialog(Clone)/_btnClose") == null; i++) { game.Tap("_btnPageRight"); game.Wait(0.5f); }
-        game.Tap("HomeHelpDialog(Clone)/_btnClose");
-        game.Wait(2);
-        CloseDialogs(game);
-        Snap("home3");
-        game.Tap("btnGroup1");
-        Assert.True(game.Until(() => game.Scene == "TalkScene" && game.Find<TalkScene>()?.IsChoiceMode == true));
-        game.Wait(2);
-        CloseDialogs(game);
-        Snap("group2");
-        game.Tap("ButtonToggle");
-        game.Wait(1);
-        game.Tap("ButtonTextChoice1");
-        game.Wait(10);
-        Snap("group end");
-        CloseDialogs(game);
-        game.Wait(2);
-        Snap("group end2");
-        Skip(game);
-        CloseDialogs(game);
-        game.Tap("_btnBack");
-        game.Wait(3);
-        Snap("after result");
-        game.Tap("Content");
-        game.Wait(2);
-        Snap("after tap");
-        CloseDialogs(game);
-        if (Player.Find("ButtonResetClose") != null) game.Tap("ButtonResetClose");
-        game.Wait(1);
-        game.Tap("_btnFooterHome");
-        game.Wait(3);
-        CloseDialogs(game);
-        Snap("home single");
+        Assert.True(game.Until(() => Posted(true, 1, 0, 0, 2)), game.Show());
+        Choose(game, 1);
+        Assert.True(game.Until(() => Gm.GetFinishedGroupTutorial() == 1));
+        Assert.Equal(1, Gm.GetGroupLimeBlogkChoice(1, 1));
+        Assert.Equal(55, Gm.GetGroupLimeCurrentFavLeft(1));
+        game.Wait(100);
+        Assert.False(Posted(true, 1, 1, 1, 1));
+        Assert.True(game.Until(() => game.Show().Contains("Hmm, what about me?"), 30), game.Show());
+        Assert.Equal(2, Gm.GetCurrentGroupLime(1)["intBlockNo"].AsInt);
+    }
+
+    [Fact]
+    public void SingleTalkOpensWhenGroupOneEndsAndItsChoiceBringsTheReplyAfterItsWait()
+    {
+        using var first = NewPlayer(noWaits: true);
+        first.Tap("btnTutorialGroup1");
+        Choose(first, 1);
+        first.Tap("_btnHelpClose");
+        Choose(first, 1);
+        Skip(first); // the group's end event
+        Assert.True(first.Until(() => Gm.IsGroupLimeFinish(1)));
+        Assert.Equal(4, Gm.GetCurrentGroupLimeEnding(1));
+        Assert.True(Gm.IsSingleCharacterOpen(1) && Gm.IsSingleCharacterOpen(2));
+        Close(first);
+        Assert.Equal(2, Gm.GetSingleTutorial());
+
+        using var game = first.Restart(); // the finished talk keeps the player until a screen tap: start again
+        game.Tap("_btnTapToStart");
+        game.Tap("_btnPageRight"); // the home help of the group tutorial, then its start-dash notice
+        Close(game, "HomeHelpDialog(Clone)");
+        Close(game);
         game.Tap("btnChara1");
-        game.Wait(3);
-        Snap("single");
+        Assert.True(game.Until(() => Talk(game) != null && Player.Find("_btnSingleTutorialClose") != null), game.Show());
+        Assert.Equal(300, Gm.GetCoinCount()); // the tutorial's gift
         game.Tap("_btnSingleTutorialClose");
         game.Tap("_btnHurdle");
-        game.Wait(2);
-        Snap("hurdle dialog");
-        game.Tap("_btnYes");
-        game.Wait(2);
-        Snap("paid");
-        Skip(game);
-        game.Wait(2);
-        CloseDialogs(game);
-        Assert.True(game.Until(() => game.Find<TalkScene>()?.IsChoiceMode == true, 10), game.Show());
-        Snap("single choice");
-        game.Tap("ButtonToggle");
-        game.Wait(1);
-        game.Tap("ButtonTextChoice1");
-        game.Wait(3);
-        Snap("single chosen");
+        game.Tap("SingleTalkPartResetDialog(Clone)/_btnYes");
+        Skip(game); // LIME 1's event
+        Assert.Equal(0, Gm.GetCoinCount());
+        Assert.Equal(0, Gm.GetKeyItemCount(0));
         PlayerPrefs.SetInt("test_stay_time", 1);
-        game.Wait(125);
-        Snap("single reply");
-        } finally {
-        Snap("end");
-        System.IO.File.WriteAllText("/tmp/talk/out.txt", o + "\n----\n" + string.Join("\n", game.Log));
-        }
+        Choose(game, 1);
+        Assert.True(game.Until(() => Posted(false, 1, 0, 1, 0)));
+        game.Wait(100);
+        Assert.False(Posted(false, 1, 0, 1, 1));
+        Assert.True(game.Until(() => Posted(false, 1, 0, 1, 2), 30), game.Show());
+        Assert.Equal(1, Gm.GetCurrentSingleLime(1)["intBlockNo"].AsInt);
+        Assert.Equal(100, Gm.GetCurrentSingleTalkAndEventPartNo(1)["Fav1"].AsInt);
     }
 }

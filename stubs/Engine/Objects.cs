@@ -404,7 +404,8 @@ namespace UnityEngine
                 var next = t.children.FirstOrDefault(c => c.name == part);
                 if (next == null)
                 {
-                    if (!t.gameObject.IsPlaceholder) return null;
+                    // Copies exist only once the code makes them: a placeholder makes no "X(Clone)".
+                    if (!t.gameObject.IsPlaceholder || part.EndsWith("(Clone)")) return null;
                     next = Stubs.Placeholders.Child(t, part);
                 }
                 t = next;

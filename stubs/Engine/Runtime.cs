@@ -61,6 +61,7 @@ namespace Stubs
         // Objects are gone, collections that began empty are emptied, other values are put back.
         static List<(FieldInfo field, object value)> statics;
         static readonly object Empty = new object();
+        static readonly Type[] core = { typeof(Engine), typeof(Coroutines), typeof(Cloner), typeof(Placeholders), typeof(SceneRegistry), typeof(InputState) };
         static void ResetStatics()
         {
             if (statics == null)
@@ -74,7 +75,7 @@ namespace Stubs
                         if (seen.Add(r.Name) && !r.Name.StartsWith("System") && !r.Name.StartsWith("Microsoft") && !r.Name.StartsWith("xunit"))
                             try { queue.Enqueue(Assembly.Load(r)); } catch (Exception) { }
                 foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == "Stubs")))
-                    foreach (var t in SafeTypes(a).Where(t => !t.ContainsGenericParameters && !(t.Namespace ?? "").StartsWith("Stubs")))
+                    foreach (var t in SafeTypes(a).Where(t => !t.ContainsGenericParameters && !core.Contains(t.DeclaringType ?? t)))
                         foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
                             if (f.IsLiteral || f.IsInitOnly) continue;
@@ -426,6 +427,7 @@ namespace Stubs
     public static class Placeholders
     {
         static readonly Assembly engineAssembly = typeof(Object).Assembly;
+        [ThreadStatic] static int depth;
         static readonly Type[] blankAssets = { typeof(Sprite), typeof(UnityEngine.U2D.SpriteAtlas), typeof(Font), typeof(AudioClip),
             typeof(Material), typeof(Texture), typeof(Texture2D), typeof(ScriptableObject) };
 
@@ -461,13 +463,19 @@ namespace Stubs
             if (blankAssets.Any(b => b.IsAssignableFrom(t))) return Resources.Blank(t, name);
             if (typeof(Component).IsAssignableFrom(t))
             {
+                // A reference back to a class that an enclosing object carries points at that object.
+                for (var up = owner.transform; up != null; up = up.parent)
+                    if (up.gameObject.GetComponentRaw(t) is Component mine) return mine;
+                if (depth > 6) return null;
                 if (t.Assembly != engineAssembly && !owner.gameObject.RootIsAsset)
                 {
                     var live = owner.gameObject.GetComponentRaw(t) ?? Engine.LiveComponents(t).FirstOrDefault(x => x.gameObject.scene == owner.gameObject.scene)
                         ?? Engine.LiveComponents(t).FirstOrDefault();
                     if (live != null) return live;
                 }
-                return Child(owner.transform, name).gameObject.AddComponent(t);
+                depth++;
+                try { return Child(owner.transform, name).gameObject.AddComponent(t); }
+                finally { depth--; }
             }
             if (!typeof(Object).IsAssignableFrom(t) && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
                 return Activator.CreateInstance(t);
