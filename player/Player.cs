@@ -125,6 +125,9 @@ public static class Player
                 "_gacha/Dia", "_objFreeBanner", "_objFreeProgress" })
                 t.Find(name).gameObject.SetActive(false);
             t.Find("_tab/Ticket").GetComponent<Button>().interactable = false;
+            // The draw's phone (as Load<SmartPhone> gives it): the ticket draw's tap button turns on when its intro has played.
+            var phone = Resources.Load<Gacha.SmartPhone>("Prefabs/SmartPhone");
+            if (prefabsSetUp.Add(phone.gameObject)) phone.transform.Find("_btnTap").GetComponent<Button>().interactable = false;
         },
         ["LoadingScene"] = root =>
         {
@@ -308,8 +311,9 @@ public static class Player
             var k = Resources.Load<Kare>("Prefabs/PartTime/Kare/0" + id);
             if (k.id == 0) kare(k).id = id;
         }
-        var tutorial = Resources.Load<TutorialGroupDialog>("Prefabs/PartTime/TutorialGroupDialog");
-        if (prefabsSetUp.Add(tutorial.gameObject)) { kare(GetField<Kare>(tutorial, "chara4")).id = 4; kare(GetField<Kare>(tutorial, "chara5")).id = 5; }
+        // The prefabs as the code loads them (Load<T>, which the stand-in keeps apart from PrefabSetup's Load(path)).
+        var groupTutorial = Resources.Load<TutorialGroupDialog>("Prefabs/PartTime/TutorialGroupDialog");
+        if (prefabsSetUp.Add(groupTutorial.gameObject)) { kare(GetField<Kare>(groupTutorial, "chara4")).id = 4; kare(GetField<Kare>(groupTutorial, "chara5")).id = 5; }
         var frame = Resources.Load<DiaryTalkListParts>("Prefabs/PartTime/LvTalkListFrame");
         if (prefabsSetUp.Add(frame.gameObject)) GetField<GameObject>(frame, "objNew").SetActive(false);
         var group = Resources.Load<GroupTalk>("Prefabs/PartTime/GroupTalk");
@@ -318,8 +322,8 @@ public static class Player
             foreach (var name in new[] { "btnNext", "btnSkip" }) GetField<Button>(group, name).gameObject.SetActive(false);
             Unset(group, "talkManager", "kareL", "kareR");
         }
-        var tutorialPrefab = Resources.Load<PartTimeTutorial>("Prefabs/PartTime/PartTimeTutorial");
-        if (prefabsSetUp.Add(tutorialPrefab.gameObject)) { Unset(tutorialPrefab, "_scene", "talkManager", "kare"); SetField(tutorialPrefab, "nextOk", true); }
+        var tutorial = Resources.Load<PartTimeTutorial>("Prefabs/PartTime/PartTimeTutorial");
+        if (prefabsSetUp.Add(tutorial.gameObject)) { Unset(tutorial, "_scene", "talkManager", "kare"); SetField(tutorial, "nextOk", true); }
     }
 
     // Fields the code fills at run time from the scene: the prefab holds no object for them.

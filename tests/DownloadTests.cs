@@ -28,7 +28,6 @@ public class DownloadTests
     {
         game.Tap("_btnMyPage");
         Assert.True(game.Until(() => game.Scene == "MyPageScene" && MultiSceneManager.Instance.canSceneMove), game.Show());
-        game.Wait(0.5f);
         game.Tap(button);
     }
 
@@ -84,7 +83,6 @@ public class DownloadTests
         using var game = StartAtHome();
         Cache("p1.bin", "p2.bin", "other.bin");
         OpenMyPage(game, "_btnCacheClear");
-        game.Wait(0.5f);
         game.Tap("_btnDo");
         Assert.True(game.Until(() => game.Show().Contains("続けてデータダウンロードをしますか？")), game.Show());
         Assert.False(File.Exists(Cached("p1.bin")) || File.Exists(Cached("p2.bin")));

@@ -108,6 +108,7 @@ public class GachaTests : IDisposable
         OpenGacha(dia: 0, tickets: 1);
         game.Tap("_btnTicketGacha1");
         game.Tap("_btnYes");
+        Assert.True(game.Until(() => Player.Find("_btnTap")?.GetComponent<UnityEngine.UI.Button>().interactable == true), game.Show());
         game.Tap("_btnTap");
         Assert.True(game.Until(() => game.Show().Contains("フルボイスシナリオ-")), game.Show());
         Assert.Equal((0, 0), game.Server.GetBalance(user, "ticket"));
@@ -154,8 +155,6 @@ public class GachaTests : IDisposable
         SaveData.SetString("datetime", DateTimeServer.GetNowTime().ToString("yyyy-MM-dd") + " 23:59:59");
         game.Wait(1.5f);
         game.Tap("_btnDiaGacha1");
-        Assert.True(game.Until(() => Player.Find("TitleBackDialog(Clone)/_btnClose") != null));
-        game.Wait(0.5f);
         game.Tap("TitleBackDialog(Clone)/_btnClose");
         Assert.True(game.Until(() => game.Scene == "TitleScene"), game.Show());
         Assert.Equal(100, Dia);

@@ -37,14 +37,16 @@ public class PartTimeTests
         game.Wait(1);
     }
 
-    // Past all tutorials (the job test plays the part-time ones), with stamps on each key; at the cafe.
-    static TestGame RegularAtCafe(int stamps = 0)
+    // Past all tutorials (the job test plays the part-time ones), with stamps on each key and a level; at the cafe.
+    static TestGame RegularAtCafe(int stamps = 0, int lv = 1, int exp = 0)
     {
         var game = NewPlayerAtHome();
         GameManager.Instance.SetFinishedGroupTutorial(14);
         GameManager.Instance.SetPartTimeTutorialEnd();
         GameManager.Instance.SetPartTimeGroupTutorialEnd();
         for (int k = 0; k < 4; k++) GameManager.Instance.SetKeyStamp(k, stamps);
+        GameManager.Instance.SetPartTimeLv(lv);
+        GameManager.Instance.SetPartTimeExp(exp);
         OpenCafe(game);
         return game;
     }
@@ -57,6 +59,12 @@ public class PartTimeTests
         Assert.True(game.Until(() => Player.Find("mob(Clone)") != null), game.Show());
         game.Do("tap mob(Clone)");
         game.Wait(0.7f);
+    }
+
+    static void ServeUntil(TestGame game, string shown)
+    {
+        for (int i = 0; i < 40 && !game.Show().Contains(shown); i++) ServeGuest(game);
+        Assert.Contains(shown, game.Show());
     }
 
     // The tutorial line is fully typed and Next is back: taps Next.
@@ -101,10 +109,10 @@ public class PartTimeTests
         game.Wait(4); // home's help for the next tutorial step holds input for 3.5 s
 
         OpenCafe(game);
-        while (!game.Show().Contains("Lv 1 → Lv 2")) ServeGuest(game);
+        ServeUntil(game, "Lv 1 → Lv 2");
         Assert.Equal("2", Header(game, "TextLv"));
         Press(game, "_btnClose");
-        while (!game.Show().Contains("シナリオが解放されました")) ServeGuest(game);
+        ServeUntil(game, "シナリオが解放されました");
         Assert.True(GameManager.Instance.GetAnLockDiaryLvTalk(0));
         Press(game, "_btnYes");
         Assert.True(game.Until(() => game.Find<ScenarioDialog>() != null), game.Show());
@@ -176,5 +184,18 @@ public class PartTimeTests
         Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
         OpenCafe(game);
         Assert.Equal((coins, exp), (Header(game, "TextCoin"), game.Find<PartTimeHeader>().debugExp.text));
+    }
+
+    [Fact]
+    public void TheLevelStopsAt80()
+    {
+        using var game = RegularAtCafe(lv: 79, exp: 817);
+        ServeGuest(game);
+        Assert.Contains("Lv 79 → Lv 80", game.Show());
+        Press(game, "_btnClose");
+        ServeGuest(game);
+        Stubs.Engine.Broadcast("OnApplicationPause", true);
+        Assert.Equal((80, 0), (GameManager.Instance.GetPartTimeLv(), GameManager.Instance.GetPartTimeExp()));
+        Assert.Equal("80", Header(game, "TextLv"));
     }
 }

@@ -14,14 +14,16 @@ public class TalkTests
         if (noWaits) PlayerPrefs.SetInt("test_stay_time", 0); // the dev switch: reply waits 0, only where a test needs speed
         game.Tap("_btnTapToStart");
         game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
-        game.Wait(1);
+        At(game, "HomeScene");
         game.Tap("ButtonInputYes");
         game.Tap("ButtonNameYes");
         Skip(game);
         game.Tap("_TutorialGroupOpenDialog/_btnClose");
         return game;
     }
+
+    /// <summary>Waits for the scene and its entry to settle (taps during a scene change are dropped).</summary>
+    static void At(TestGame game, string scene) { Assert.True(game.Until(() => game.Scene == scene), game.Show()); game.Wait(1); }
 
     static void Skip(TestGame game)
     {
@@ -99,5 +101,140 @@ public class TalkTests
         Assert.True(game.Until(() => Posted(false, 1, 0, 1, 2), 30), game.Show());
         Assert.Equal(1, Gm.GetCurrentSingleLime(1)["intBlockNo"].AsInt);
         Assert.Equal(100, Gm.GetCurrentSingleTalkAndEventPartNo(1)["Fav1"].AsInt);
+    }
+
+    /// <summary>A player past the tutorials with character c's talk open, entered from home.</summary>
+    static void OpenSingle(TestGame game, int c, int part = 1)
+    {
+        Gm.SetFinishedGroupTutorial(14);
+        Gm.SetSingleTutorial(8);
+        Gm.SetIsSingleCharacterOpen(c, 1);
+        Gm.DebugModeHappySingleTalk(c, part); // parts before `part` answered at their best, its hurdle open
+        game.Tap("btn2"); // home again, drawn with that state
+        At(game, "TalkListScene");
+        game.Tap("btn3");
+        At(game, "HomeScene");
+        game.Tap("btnChara" + c);
+        Assert.True(game.Until(() => Talk(game) != null), game.Show());
+    }
+
+    static int ServerDia(TestGame game) { var (paid, free) = game.Server.GetBalance(game.Server.UserKeys()[0], "dia"); return paid + free; }
+
+    [Fact]
+    public void HintSpendsItsItemOrTwoDiaAndTheHurdleCoinsAndAKey()
+    {
+        using var first = NewPlayer(noWaits: true);
+        first.Server.GrantPoints(first.Server.UserKeys()[0], "dia", 0, 3);
+        using var game = first.Restart(); // points are read at the title
+        game.Tap("_btnTapToStart");
+        At(game, "HomeScene");
+        OpenSingle(game, 1);
+        Assert.True(game.Until(() => Talk(game).IsChoiceMode), game.Show());
+        game.Tap("ButtonHint"); // opens the keyboard
+        game.Tap("ButtonHint");
+        game.Tap("HintDiaUseConfirmDialog/_btnYes");
+        Assert.True(game.Until(() => Gm.IsSingleCharacterHintOpen(1, 0)));
+        Assert.Equal(1, ServerDia(game));
+        Choose(game, 1);
+
+        // LIME 2: 600 coins and a key; short of coins the dialog offers the shop and the café instead.
+        game.Tap("_btnHurdle");
+        Assert.True(game.Until(() => Player.Find("SingleTalkPartResetDialog(Clone)/_btnShop") != null));
+        Assert.Null(Player.Find("SingleTalkPartResetDialog(Clone)/_btnYes"));
+        game.Tap("SingleTalkPartResetDialog(Clone)/_btnClose");
+        Gm.AddCoinCount(650);
+        Gm.AddKeyItemCount(0, 1);
+        game.Wait(1);
+        game.Tap("_btnHurdle");
+        game.Tap("SingleTalkPartResetDialog(Clone)/_btnYes");
+        Skip(game);
+        Assert.Equal(50, Gm.GetCoinCount());
+        Assert.Equal(0, Gm.GetKeyItemCount(0));
+        Assert.True(Gm.IsSingleCharacterHurdleOpen(1, 1));
+
+        // One dia left: the hint is refused (the shop instead); with a hint item it is spent.
+        Assert.True(game.Until(() => Talk(game).IsChoiceMode), game.Show());
+        game.Tap("ButtonHint");
+        game.Tap("ButtonHint");
+        Assert.True(game.Until(() => Player.Find("HintDiaUseConfirmDialog/_btnShop") != null));
+        Assert.Null(Player.Find("HintDiaUseConfirmDialog/_btnYes"));
+        game.Tap("HintDiaUseConfirmDialog/_btnClose");
+        Gm.AddItemCount(2, 1);
+        game.Tap("ButtonHint");
+        game.Tap("HintUseConfirmDialog/_btnYes");
+        Assert.True(Gm.IsSingleCharacterHintOpen(1, 1));
+        Assert.Equal(0, Gm.GetItemCount(2));
+        Assert.Equal(1, ServerDia(game));
+
+        game.Tap("_btnFooterChart");
+        Assert.True(game.Until(() => game.Show().Contains("Alex進行度") && game.Show().Contains("LIME2")), game.Show());
+        game.Tap("_chartDialog/_btnClose");
+        game.Tap("_btnFooterProfile");
+        Assert.True(game.Until(() => game.Show().Contains("A barista who spends most days at the corner cafe.")), game.Show());
+    }
+
+    [Fact]
+    public void TalkListShowsTheOpenTalksAndOpensThem()
+    {
+        using var game = NewPlayer();
+        game.Tap("btn2");
+        At(game, "TalkListScene");
+        Assert.True(game.Until(() => game.Show().Contains("かけらの数：0 / 3") && game.Show().Contains("txtName: Corner Cafe")), game.Show());
+        Assert.Null(Player.Find("btnGroup2"));
+        game.Tap("btnGroup1");
+        Assert.True(game.Until(() => Talk(game)?.Param.GroupID == 1 && Posted(true, 1, 0, 0, 2)), game.Show());
+        game.Tap("ButtonBack");
+        At(game, "TalkListScene");
+    }
+
+    [Fact]
+    public void AffectionDecidesTheSingleEnding()
+    {
+        using var game = NewPlayer(noWaits: true);
+        OpenSingle(game, 1, 3);
+        Choose(game, 1); // excellent: LIME 3 at 100 %
+        Skip(game);
+        Assert.True(game.Until(() => Gm.IsSingleLimeFinish(1)), game.Show());
+        Assert.Equal(2, Gm.GetCurrentSingleLimeEnding(1));
+        Assert.True(Gm.IsSingleCharacterEndingRoot(1, 2));
+
+        using var again = game.Restart();
+        again.Tap("_btnTapToStart");
+        At(again, "HomeScene");
+        OpenSingle(again, 2, 3);
+        Choose(again, 3); // good: 50 %
+        Skip(again);
+        Assert.True(again.Until(() => Gm.IsSingleLimeFinish(2)), again.Show());
+        Assert.Equal(3, Gm.GetCurrentSingleLimeEnding(2));
+
+        OpenSingle(again, 3, 1); // after a good answer (50 %) LIME 2 stays shut: lack of affection
+        Choose(again, 2);
+        Assert.True(again.Until(() => Player.Find("LackLikabilityDialog(Clone)") != null), again.Show());
+        Assert.False(Gm.IsSingleCharacterHurdleOpen(3, 1));
+    }
+
+    [Fact]
+    public void ABadEndIsSetOnceAndRefusesFurtherChoices()
+    {
+        using var game = NewPlayer(noWaits: true);
+        OpenSingle(game, 1, 2);
+        Choose(game, 3); // its last line is a bad end
+        Assert.True(game.Until(() => Gm.GetCurrentSingleLimeEnding(1) == 1), game.Show());
+        Assert.True(Gm.IsBadEnd("Single", 1, 1));
+        game.Wait(2);
+        game.Tap("ButtonToggle");
+        Assert.Null(Player.Find("ButtonTextChoice1"));
+        Assert.Equal(1, Gm.GetCurrentSingleLimeEnding(1));
+        Assert.Equal(1, Gm.GetCurrentSingleLime(1)["intBlockNo"].AsInt);
+
+        using var again = game.Restart(); // entering the talk again shows the bad end
+        again.Tap("_btnTapToStart");
+        At(again, "HomeScene");
+        again.Tap("btn2");
+        At(again, "TalkListScene");
+        again.Tap("btn3");
+        At(again, "HomeScene");
+        again.Tap("btnChara1");
+        Assert.True(again.Until(() => Player.Find("BadEndDialog(Clone)") != null), again.Show());
     }
 }
