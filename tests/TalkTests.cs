@@ -139,8 +139,7 @@ public class TalkTests
 
         // LIME 2: 600 coins and a key; short of coins the dialog offers the shop and the café instead.
         game.Tap("_btnHurdle");
-        Assert.True(game.Until(() => Player.Find("SingleTalkPartResetDialog(Clone)/_btnShop") != null));
-        Assert.Null(Player.Find("SingleTalkPartResetDialog(Clone)/_btnYes"));
+        Assert.True(game.Until(() => Player.Find("SingleTalkPartResetDialog(Clone)/_btnShop") != null && Player.Find("SingleTalkPartResetDialog(Clone)/_btnYes") == null));
         game.Tap("SingleTalkPartResetDialog(Clone)/_btnClose");
         Gm.AddCoinCount(650);
         Gm.AddKeyItemCount(0, 1);
@@ -156,8 +155,7 @@ public class TalkTests
         Assert.True(game.Until(() => Talk(game).IsChoiceMode), game.Show());
         game.Tap("ButtonHint");
         game.Tap("ButtonHint");
-        Assert.True(game.Until(() => Player.Find("HintDiaUseConfirmDialog/_btnShop") != null));
-        Assert.Null(Player.Find("HintDiaUseConfirmDialog/_btnYes"));
+        Assert.True(game.Until(() => Player.Find("HintDiaUseConfirmDialog/_btnShop") != null && Player.Find("HintDiaUseConfirmDialog/_btnYes") == null));
         game.Tap("HintDiaUseConfirmDialog/_btnClose");
         Gm.AddItemCount(2, 1);
         game.Tap("ButtonHint");
@@ -191,6 +189,13 @@ public class TalkTests
     public void AffectionDecidesTheSingleEnding()
     {
         using var game = NewPlayer(noWaits: true);
+        OpenSingle(game, 3); // a good answer (50 %) leaves LIME 2 shut: lack of affection
+        Choose(game, 2);
+        Assert.True(game.Until(() => Player.Find("LackLikabilityDialog(Clone)/_btnNo") != null), game.Show());
+        Assert.False(Gm.IsSingleCharacterHurdleOpen(3, 1));
+        game.Tap("LackLikabilityDialog(Clone)/_btnNo");
+        game.Tap("_btnFooterHome");
+        At(game, "HomeScene");
         OpenSingle(game, 1, 3);
         Choose(game, 1); // excellent: LIME 3 at 100 %
         Skip(game);
@@ -198,7 +203,7 @@ public class TalkTests
         Assert.Equal(2, Gm.GetCurrentSingleLimeEnding(1));
         Assert.True(Gm.IsSingleCharacterEndingRoot(1, 2));
 
-        using var again = game.Restart();
+        using var again = game.Restart(); // the finished talk keeps the player until a screen tap: start again
         again.Tap("_btnTapToStart");
         At(again, "HomeScene");
         OpenSingle(again, 2, 3);
@@ -206,11 +211,6 @@ public class TalkTests
         Skip(again);
         Assert.True(again.Until(() => Gm.IsSingleLimeFinish(2)), again.Show());
         Assert.Equal(3, Gm.GetCurrentSingleLimeEnding(2));
-
-        OpenSingle(again, 3, 1); // after a good answer (50 %) LIME 2 stays shut: lack of affection
-        Choose(again, 2);
-        Assert.True(again.Until(() => Player.Find("LackLikabilityDialog(Clone)") != null), again.Show());
-        Assert.False(Gm.IsSingleCharacterHurdleOpen(3, 1));
     }
 
     [Fact]

@@ -367,6 +367,7 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentValue) return;
+            if (p != null && p.IsChildOf(this)) { Debug.LogError($"{name} can't be parented under its own child {p.name}"); return; }
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
             bool was = gameObject.activeInHierarchy;
             SetParentRaw(p);
