@@ -165,7 +165,7 @@ public class TalkTests
         Assert.Equal(1, ServerDia(game));
 
         game.Tap("_btnFooterChart");
-        Assert.True(game.Until(() => game.Show().Contains("Alex進行度") && game.Show().Contains("LIME2")), game.Show());
+        Assert.True(game.Until(() => game.Show().Contains("_txtChartTitle: Alex進行度") && game.Show().Contains("_txtCoin: 50")), game.Show());
         game.Tap("_chartDialog/_btnClose");
         game.Tap("_btnFooterProfile");
         Assert.True(game.Until(() => game.Show().Contains("A barista who spends most days at the corner cafe.")), game.Show());
@@ -189,10 +189,10 @@ public class TalkTests
     public void AffectionDecidesTheSingleEnding()
     {
         using var game = NewPlayer(noWaits: true);
-        OpenSingle(game, 3); // a good answer (50 %) leaves LIME 2 shut: lack of affection
+        OpenSingle(game, 2); // a good answer (50 %) leaves LIME 2 shut: lack of affection
         Choose(game, 2);
         Assert.True(game.Until(() => Player.Find("LackLikabilityDialog(Clone)/_btnNo") != null), game.Show());
-        Assert.False(Gm.IsSingleCharacterHurdleOpen(3, 1));
+        Assert.False(Gm.IsSingleCharacterHurdleOpen(2, 1));
         game.Tap("LackLikabilityDialog(Clone)/_btnNo");
         game.Tap("_btnFooterHome");
         At(game, "HomeScene");
