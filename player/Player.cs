@@ -146,9 +146,21 @@ public static class Player
                 t.Find(name).gameObject.AddComponent(type);
             var chart = t.Find("_chartDialog");
             foreach (var name in new[] { "SingleTalkPartResetDialog", "_btnDebugHappy1", "_btnDebugHappy2", "_btnDebugHappy3" }) chart.Find(name).gameObject.SetActive(false);
-            chart.Find("_scrollSingleKazui").gameObject.AddComponent<ChartSingleContents>();
-            chart.Find("_scrollSingle").gameObject.AddComponent<ChartSingleContents>();
-            chart.Find("_scrollGroup").gameObject.AddComponent<ChartGroupContents>();
+            // The chart's contents: each row is its own image (not the chart's), their read and retry buttons are the rows'.
+            foreach (var (name, type, rows) in new[] { ("_scrollSingleKazui", typeof(ChartSingleContents), "Event1/Read1 Event2/Read2 Talk1/Retry1 Talk2/Retry2 Talk3/Retry3"),
+                ("_scrollSingle", typeof(ChartSingleContents), "Event1/Read1 Event2/Read2 Talk1/Retry1 Talk2/Retry2 Talk3/Retry3"), ("_scrollGroup", typeof(ChartGroupContents), "Event1/Read1 Talk1/Retry1") })
+            {
+                var c = chart.Find(name);
+                var contents = c.gameObject.AddComponent(type);
+                foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Image)))
+                    f.SetValue(contents, c.Find(f.Name).GetComponent<Image>());
+                foreach (var row in rows.Split(' '))
+                {
+                    var button = c.Find("_btn" + row.Split('/')[1]);
+                    button.SetParent(c.Find("_img" + row.Split('/')[0]));
+                    button.name = "btn" + row.Split('/')[1];
+                }
+            }
             t.Find("_btnSingleTutorialClose").SetParent(t.Find("_TalkSingleTutorialDialog"));
             foreach (var name in new[] { "_txtHurdleTitle", "_txtHurdleItem", "_txtHurdleItem2", "_txtHurdlePayed", "_txtHurdleMessage", "_btnHurdle" })
                 t.Find(name).SetParent(t.Find("_imgHurdle"));

@@ -62,6 +62,15 @@ public class TalkTests
         Assert.False(Posted(true, 1, 1, 1, 1));
         Assert.True(game.Until(() => game.Show().Contains("Hmm, what about me?"), 30), game.Show());
         Assert.Equal(2, Gm.GetCurrentGroupLime(1)["intBlockNo"].AsInt);
+
+        game.Tap("_btnFooterProfile"); // the group's profile, then its chart: retrying resets the group
+        Assert.True(game.Until(() => game.Show().Contains("Two friends who run a small cafe on the corner.")), game.Show());
+        game.Tap("ButtonClose");
+        game.Tap("_btnFooterRetry");
+        Assert.True(game.Until(() => game.Show().Contains("Corner Cafe進行度")), game.Show());
+        game.Tap("btnRetry1");
+        game.Tap("GroupResetDialog(Clone)/_btnYes");
+        Assert.True(game.Until(() => Gm.GetGroupLimeBlogkChoice(1, 1) == 0 && Gm.GetGroupLimeCurrentFavLeft(1) == 50), game.Show());
     }
 
     [Fact]
@@ -83,6 +92,9 @@ public class TalkTests
         game.Tap("_btnTapToStart");
         game.Tap("_btnPageRight"); // the home help of the group tutorial, then its start-dash notice
         Close(game, "HomeHelpDialog(Clone)");
+        Close(game);
+        game.Tap("btnGroup1"); // the single tutorial holds the groups until the first single talk
+        Assert.True(game.Until(() => game.Show().Contains("カレがあなたを待っています")), game.Show());
         Close(game);
         game.Tap("btnChara1");
         Assert.True(game.Until(() => Talk(game) != null && Player.Find("_btnSingleTutorialClose") != null), game.Show());
@@ -236,5 +248,58 @@ public class TalkTests
         At(again, "HomeScene");
         again.Tap("btnChara1");
         Assert.True(again.Until(() => Player.Find("BadEndDialog(Clone)") != null), again.Show());
+    }
+
+    [Fact]
+    public void RedoByVideoTakesBackTheChoiceAndASecondVideoOpensTheHint()
+    {
+        using var game = NewPlayer();
+        Gm.SetPartTimeGroupTutorialEnd(); // the redo offer comes after the café's tutorial
+        game.Tap("btnTutorialGroup1");
+        Assert.True(game.Until(() => Talk(game)?.IsChoiceMode == true));
+        game.Tap("ButtonToggle");
+        game.Wait(0.5f);
+        Random.InitState(3); // the offer's roll (server rate 50 %) comes out under the rate
+        game.Tap("ButtonTextChoice1");
+        game.Tap("_btnRedoingMovie");
+        game.Tap("_btnRedoingMovieYes");
+        Assert.True(game.Until(() => Player.Find("_btnHintYes") != null), game.Show());
+        Assert.Equal(0, Gm.GetGroupLimeBlogkChoice(1, 1));
+        Assert.Equal(50, Gm.GetGroupLimeCurrentFavLeft(1));
+        game.Tap("_btnHintYes");
+        Assert.True(game.Until(() => Gm.IsGroupHintOpen(1, 1)));
+    }
+
+    [Fact]
+    public void TheGroupTutorialsStartDashEndsWithItsFirstSkip()
+    {
+        using var game = NewPlayer();
+        game.Tap("btnTutorialGroup1");
+        Choose(game, 1);
+        game.Tap("_btnHelpClose");
+        game.Tap("_btnFooterHome");
+        game.Tap("_btnPageRight"); // the home help's two pages, then the start dash
+        Close(game, "HomeHelpDialog(Clone)");
+        Assert.Equal(3, Gm.GetFinishedGroupTutorial());
+        Close(game);
+        for (int i = 0; i < 10; i++) { game.Tap("btnGroup1"); game.Wait(0.2f); } // taps without hearts fill the gauge
+        Assert.Equal(2, Gm.GetCurrentGroupLime(1)["intBlockNo"].AsInt);
+        Assert.True(game.Until(() => game.Show().Contains("The start bonus has ended.")), game.Show());
+        Close(game);
+        Assert.True(Gm.GetFinishedGroupTutorial() >= 4);
+
+        game.Tap("btnGroup1"); // the first bad-end point, the keyboard gives a hint item, the hint spends it
+        Assert.True(game.Until(() => Talk(game)?.IsChoiceMode == true), game.Show());
+        for (int i = 0; i < 5 && Gm.GetFinishedGroupTutorial() < 6; i++) Close(game);
+        Assert.Equal(6, Gm.GetFinishedGroupTutorial());
+        game.Tap("ButtonToggle");
+        Assert.True(game.Until(() => Gm.GetFinishedGroupTutorial() == 7 && Gm.GetItemCount(2) == 1), game.Show());
+        Close(game);
+        game.Tap("ButtonHint");
+        game.Tap("HintUseConfirmDialog/_btnYes");
+        Assert.True(game.Until(() => Gm.GetFinishedGroupTutorial() == 9 && Gm.IsGroupHintOpen(1, 2) && Gm.GetItemCount(2) == 0));
+        game.Tap("ButtonTextChoice2"); // the bad-end answer is refused at this step
+        Assert.True(game.Until(() => game.Show().Contains("One of these answers ends the talk.")), game.Show());
+        Assert.Equal(0, Gm.GetGroupLimeBlogkChoice(1, 2));
     }
 }

@@ -204,6 +204,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
+            if (!activeInHierarchy) return; // as in Unity, inactive objects get no messages
             bool found = false;
             foreach (var c in components.ToArray())
             {

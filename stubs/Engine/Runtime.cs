@@ -464,7 +464,7 @@ namespace Stubs
             if (typeof(Component).IsAssignableFrom(t))
             {
                 // A reference back to a class that an enclosing object carries points at that object.
-                for (var up = owner.transform; up != null; up = up.parent)
+                for (var up = owner.transform; up != null && t.Assembly != engineAssembly; up = up.parent)
                     if (up.gameObject.GetComponentRaw(t) is Component mine) return mine;
                 if (depth > 6) return null;
                 if (t.Assembly != engineAssembly && !owner.gameObject.RootIsAsset)

@@ -419,8 +419,11 @@ namespace UnityEngine
         public static bool GetMouseButton(int b) => b == 0 && Stubs.InputState.held;
         public static bool GetMouseButtonUp(int b) => b == 0 && Stubs.InputState.up;
         public static bool GetKeyDown(KeyCode k) => k == KeyCode.Escape && Stubs.InputState.escape;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int i) => throw new ArgumentException("Index out of bounds.");
+        // A press is a finger on the screen: a touch that begins in its first frame and ends in the next.
+        public static int touchCount => Stubs.InputState.down || Stubs.InputState.up ? 1 : 0;
+        public static Touch GetTouch(int i) => i == 0 && touchCount == 1
+            ? new Touch { position = Stubs.InputState.mouse, phase = Stubs.InputState.down ? TouchPhase.Began : TouchPhase.Ended }
+            : throw new ArgumentException("Index out of bounds.");
         public static bool multiTouchEnabled { get; set; } = true;
     }
 
