@@ -378,7 +378,10 @@ public static class Player
     static IEnumerable<GameObject> Live()
     {
         var all = new List<GameObject>();
-        foreach (var root in Stubs.SceneRegistry.AllRoots()) Walk(root, all);
+        // A copy of a UI prefab made with no parent has no canvas: Unity draws it nowhere.
+        foreach (var root in Stubs.SceneRegistry.AllRoots())
+            if (!(root.name.EndsWith("(Clone)") && root.GetComponentsInChildren<Canvas>(true).Length == 0
+                  && root.GetComponentsInChildren<Graphic>(true).Length > 0 && root.GetComponentsInChildren<Collider2D>(true).Length == 0)) Walk(root, all);
         return all;
     }
     static void Walk(GameObject go, List<GameObject> all)
