@@ -425,7 +425,8 @@ public static class Player
             {
                 var go = parts.Length > 1 ? Find(line.Trim().Substring(4).Trim()) : null;
                 if (go == null) return "no such object\n";
-                if (go.GetComponents<Button>().Length == 0) Stubs.InputState.PressAt(go.transform.position);
+                // A finger on the screen: the press (touch and mouse) and, on UI, the pointer click.
+                Stubs.InputState.PressAt(go.transform.position);
                 Stubs.UIInput.Click(go);
                 return "";
             }

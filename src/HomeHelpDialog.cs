@@ -39,13 +39,11 @@ public class HomeHelpDialog : MonoBehaviour {
         _btnPageRight.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/button00");
             _tips.Next();
-            SetPagePoint(dialogType);
         });
 
         _btnPageLeft.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/button00");
             _tips.Back();
-            SetPagePoint(dialogType);
         });
 
         // tip2の説明アニメーション
