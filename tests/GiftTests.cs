@@ -176,7 +176,7 @@ public class GiftTests
         Click(ad, "_btn");
         Assert.True(run.Until(() => game.Server.GetBalance(user, "dia") == (0, 1)), run.Show());
         Assert.Equal(0, MovieAdsManager.Instance.GetFragmentDiamondCount());
-        Assert.Contains("ダイヤをゲットしました", run.Show());
+        Assert.True(run.Until(() => run.Show().Contains("ダイヤをゲットしました")), run.Show());
         Assert.Contains("所持数 : 0 → 1", run.Show());
         Assert.False(ad.transform.Find("_btn").gameObject.activeSelf);
     }
