@@ -8,13 +8,8 @@ public class DownloadTests
     static TestGame StartAtHome()
     {
         var game = new TestGame();
-        SaveData.SetString("username_first_name", "はなこ");
-        SaveData.SetString("username_last_name", "ヤマダ");
-        SaveData.SetInt("gm_tutorial_group", 12);
-        SaveData.SetInt("gm_tutorial_single", 8);
         SaveData.SetInt("gm_single_open_3", 1);
-        SaveData.SetInt("PolicyAcceptKey", 1);
-        SaveData.Save();
+        TestGame.SavePlayerPastTheTutorials();
         game.Tap("_btnTapToStart");
         Assert.True(game.Until(() => game.Scene == "HomeScene" && MultiSceneManager.Instance.canSceneMove), game.Show());
         return game;

@@ -15,13 +15,8 @@ public class GachaTests : IDisposable
     void OpenGacha(int dia, int tickets = 0, int day = 0)
     {
         first = new TestGame();
-        SaveData.SetString("username_first_name", "はなこ");
-        SaveData.SetString("username_last_name", "ヤマダ");
-        SaveData.SetInt("gm_tutorial_group", 12);
-        SaveData.SetInt("gm_tutorial_single", 8);
-        SaveData.SetInt("PolicyAcceptKey", 1);
         if (day > 0) SaveData.SetString("first_login_day", DateTime.Now.AddDays(-day).ToString("yyyy-MM-dd"));
-        SaveData.Save();
+        TestGame.SavePlayerPastTheTutorials();
         Assert.True(first.Until(() => first.Server.UserKeys().Length == 1 && first.Show().Contains("_btnTapToStart")), first.Show());
         user = first.Server.UserKeys()[0];
         first.Server.GrantPoints(user, "dia", 0, dia);

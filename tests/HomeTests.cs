@@ -1,47 +1,10 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class HomeTests
 {
-    // Taps a button once it is on screen, interactable and wired (listeners are added in Start).
-    static void Press(TestGame game, string name)
-    {
-        Assert.True(game.Until(() => Player.Find(name)?.GetComponent<Button>().interactable == true), name + " never ready\n" + game.Show());
-        game.Wait(0.2f);
-        game.Do("tap " + name);
-    }
-
-    // Skips the scenario on screen once it has loaded (its first line is being typed).
-    static void SkipScenario(TestGame game)
-    {
-        Assert.True(game.Until(() => game.Show().Contains("text text: ")), game.Show());
-        Press(game, "ButtonSkip");
-    }
-
-    static void EnterName(TestGame game, string last, string first)
-    {
-        game.Do("type InputFieldLastName " + last);
-        game.Do("type InputFieldFirstName " + first);
-        game.Do("tap ButtonInputYes");
-    }
-
-    // A new player: past the title, named, prologue skipped, on home.
-    static TestGame NewPlayerAtHome()
-    {
-        var game = new TestGame();
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
-        Press(game, "ButtonInputYes");
-        Press(game, "ButtonNameYes");
-        SkipScenario(game);
-        Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("prologue", 0)), game.Show());
-        return game;
-    }
-
     static bool Alert(string key) => UnityEngine.Object.FindObjectsOfType<CommonDialog>().Any(d => d.key == key);
 
     static int LitHearts(TestGame game) =>
@@ -51,22 +14,20 @@ public class HomeTests
     public void FirstLaunchChecksTheNameStoresItAndPlaysThePrologue()
     {
         using var game = new TestGame();
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.StartAsNewPlayerAndReachHome();
         game.Wait(1);
         Assert.DoesNotContain("button btn3", game.Show());
-        EnterName(game, "Yamada", "はなこ");
+        game.EnterName("Yamada", "はなこ");
         Assert.Contains("入力できない文字が含まれています", game.Show());
         Assert.DoesNotContain("ButtonNameYes", game.Show());
         game.Do("tap ButtonErrorYes");
-        EnterName(game, "ヤマダヤマダ", "はなこ");
+        game.EnterName("ヤマダヤマダ", "はなこ");
         Assert.Contains("文字数オーバーしています", game.Show());
         game.Do("tap ButtonErrorYes");
-        EnterName(game, "ヤマダ", "");
+        game.EnterName("ヤマダ", "");
         Assert.DoesNotContain("ButtonNameYes", game.Show());
         game.Do("tap ButtonErrorYes");
-        EnterName(game, "ヤマダ", "はなこ");
+        game.EnterName("ヤマダ", "はなこ");
         Assert.Contains("TextUserName: ヤマダ  はなこ", game.Show());
         Assert.Equal("", SaveData.GetString("username_first_name", ""));
         game.Do("tap ButtonNameYes");
@@ -74,7 +35,7 @@ public class HomeTests
         Assert.Equal("ヤマダ", SaveData.GetString("username_last_name", ""));
         Assert.True(game.Until(() => game.Find<ScenarioDialog>() != null), game.Show());
         Assert.Contains("button btn3", game.Show());
-        SkipScenario(game);
+        game.SkipScenario();
         Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("prologue", 0) && game.Find<ScenarioDialog>() == null), game.Show());
 
         using var again = game.Restart();
@@ -88,7 +49,7 @@ public class HomeTests
     [Fact]
     public void HomeShowsTheButtonsMarksHeartsAndBadges()
     {
-        using var game = NewPlayerAtHome();
+        using var game = TestGame.NewPlayerAtHome();
         var show = game.Show();
         Assert.Contains("button btnGroup1\n", show);
         Assert.Contains("button btnChara1 (off)", show);
@@ -129,7 +90,7 @@ public class HomeTests
     [Fact]
     public void HeartsSkipAPendingReplyAndRefillByVideoItemAndDia()
     {
-        using var first = NewPlayerAtHome();
+        using var first = TestGame.NewPlayerAtHome();
         using var game = WaitingForAReply(first, 5);
         var gm = GameManager.Instance;
         for (int i = 1; i <= 7; i++) game.Do("tap btnChara1");
@@ -145,7 +106,7 @@ public class HomeTests
         Assert.Equal(0, LitHearts(game));
         Assert.Contains("text TextHPRemaining: 00:1", game.Show());
 
-        Press(game, "_btnMovieHPRecovery");
+        game.PressWhenInteractable("_btnMovieHPRecovery");
         Assert.True(game.Until(() => gm.GetHP() == 8, 5), game.Show());
         game.Do("tap btnChara1");
         game.Do("tap btnChara1");
@@ -154,15 +115,15 @@ public class HomeTests
         Assert.Equal(6, gm.GetHP());
 
         gm.AddItemCount(1, 1);
-        Press(game, "_btnHPRecovery");
-        Press(game, "HPRecoveryUseConfirmDialog/_btnYes");
+        game.PressWhenInteractable("_btnHPRecovery");
+        game.PressWhenInteractable("HPRecoveryUseConfirmDialog/_btnYes");
         Assert.Equal(8, gm.GetHP());
         Assert.Equal(0, gm.GetItemCount(1));
 
         gm.MinusHP(2);
-        Press(game, "_btnHPRecovery");
+        game.PressWhenInteractable("_btnHPRecovery");
         Assert.True(game.Until(() => game.Show().Contains("消費ダイヤ：3 所持数　　：5")), game.Show());
-        Press(game, "_HPRecoveryDiaUseConfirmDialog/_btnYes");
+        game.PressWhenInteractable("_HPRecoveryDiaUseConfirmDialog/_btnYes");
         Assert.True(game.Until(() => gm.GetHP() == 8, 5), game.Show());
         Assert.Equal((0, 2), game.Server.GetBalance(game.Server.UserKeys()[0], "dia"));
     }
@@ -170,7 +131,7 @@ public class HomeTests
     [Fact]
     public void GroupTapsWhileItsFirstWaitRunsSpendHeartsExceptAtTheStartDash()
     {
-        using var first = NewPlayerAtHome();
+        using var first = TestGame.NewPlayerAtHome();
         using var game = WaitingForAReply(first, 0);
         var gm = GameManager.Instance;
         Assert.False(gm.hasPassedFirstTimeGroup(2));
@@ -186,22 +147,22 @@ public class HomeTests
     [Fact]
     public void HeartRefillsAreRefusedWhenFullShortOfDiaOrPointsNotLoaded()
     {
-        using var first = NewPlayerAtHome();
+        using var first = TestGame.NewPlayerAtHome();
         using var game = WaitingForAReply(first, 3);
         var gm = GameManager.Instance;
         var server = game.Server;
         string use = "/callerel/Point/use_point";
 
         gm.AddItemCount(1, 1);
-        Press(game, "_btnHPRecovery");
-        Press(game, "HPRecoveryUseConfirmDialog/_btnYes");
+        game.PressWhenInteractable("_btnHPRecovery");
+        game.PressWhenInteractable("HPRecoveryUseConfirmDialog/_btnYes");
         Assert.Contains("ハートは満タンです", game.Show());
         Assert.Equal(1, gm.GetItemCount(1));
         game.Do("tap HPRecoveryUseConfirmDialog/_btnNo");
         gm.MinusItemCount(1, 1);
 
-        Press(game, "_btnHPRecovery");
-        Press(game, "_HPRecoveryDiaUseConfirmDialog/_btnYes");
+        game.PressWhenInteractable("_btnHPRecovery");
+        game.PressWhenInteractable("_HPRecoveryDiaUseConfirmDialog/_btnYes");
         Assert.Contains("体力MAXです", game.Show());
         Assert.Equal(0, server.RequestCount(use));
 
@@ -217,25 +178,25 @@ public class HomeTests
         game.Wait(1);
         Assert.Equal(7, gm.GetHP());
         Assert.Equal((0, 3), server.GetBalance(server.UserKeys()[0], "dia"));
-        Press(game, "_btnHPRecovery");
+        game.PressWhenInteractable("_btnHPRecovery");
         Assert.True(game.Until(() => game.Show().Contains("button _btnShop\n")), game.Show());
         Assert.DoesNotContain("_HPRecoveryDiaUseConfirmDialog/_btnYes", game.Show());
         Assert.Contains("ダイヤが不足しています", game.Show());
-        Press(game, "_btnShop");
+        game.PressWhenInteractable("_btnShop");
         Assert.True(game.Until(() => game.Scene == "ShopScene"), game.Show());
     }
 
     [Fact]
     public void FooterMovesReachTheirScenes()
     {
-        using var game = NewPlayerAtHome();
+        using var game = TestGame.NewPlayerAtHome();
         foreach (var (button, scene) in new[] { ("btn5", "ShopScene"), ("btn2", "TalkListScene"), ("btn4", "AlbumStoryScene"), ("btn3", "HomeScene") })
         {
             Assert.True(game.Until(() => MultiSceneManager.Instance.canSceneMove));
-            Press(game, button);
+            game.PressWhenInteractable(button);
             Assert.True(game.Until(() => game.Scene == scene && game.Show().Contains("button btn3\n")), button + "\n" + game.Show());
         }
-        Press(game, "btn1");
+        game.PressWhenInteractable("btn1");
         Assert.True(game.Until(() => Alert("PartTimeNotOpen")), game.Show());
         Assert.Equal("HomeScene", game.Scene);
     }
@@ -243,13 +204,13 @@ public class HomeTests
     [Fact]
     public void ANewServerDayLeadsBackToTitleOnTheNextMove()
     {
-        using var game = NewPlayerAtHome();
+        using var game = TestGame.NewPlayerAtHome();
         game.Server.ClockOffset = TimeSpan.FromDays(1);
         Stubs.Engine.Broadcast("OnApplicationPause", false);
         game.Wait(2);
-        Press(game, "btn5");
+        game.PressWhenInteractable("btn5");
         Assert.True(game.Until(() => game.Find<TitleBackDialog>() != null), game.Show());
-        Press(game, "TitleBackDialog(Clone)/_btnClose");
+        game.PressWhenInteractable("TitleBackDialog(Clone)/_btnClose");
         Assert.True(game.Until(() => game.Scene == "TitleScene"), game.Show());
         game.Tap("_btnTapToStart");
         Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
@@ -259,18 +220,18 @@ public class HomeTests
     [Fact]
     public void FooterAlertsDuringTheTutorials()
     {
-        using var game = NewPlayerAtHome();
+        using var game = TestGame.NewPlayerAtHome();
         var gm = GameManager.Instance;
         gm.SetSingleTutorial(3);
-        Press(game, "btn5");
+        game.PressWhenInteractable("btn5");
         Assert.True(game.Until(() => Alert("TutorialSingleForceAlert")), game.Show());
         game.Wait(1);
         Assert.Equal("HomeScene", game.Scene);
-        Press(game, "CommonDialog(Clone)/_btnClose");
+        game.PressWhenInteractable("CommonDialog(Clone)/_btnClose");
         Assert.True(game.Until(() => !Alert("TutorialSingleForceAlert")), game.Show());
         gm.SetSingleTutorial(8);
         gm.SetFinishedGroupTutorial((int)GroupTutorialState.END);
-        Press(game, "btn2");
+        game.PressWhenInteractable("btn2");
         Assert.True(game.Until(() => Alert("PartTimeTutorialPrompt")), game.Show());
         game.Wait(1);
         Assert.Equal("HomeScene", game.Scene);

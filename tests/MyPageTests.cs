@@ -27,27 +27,20 @@ public class MyPageTests
         return game;
     }
 
-    static void Name(TestGame game, string last, string first)
-    {
-        game.Do("type InputFieldLastName " + last);
-        game.Do("type InputFieldFirstName " + first);
-        game.Tap("ButtonInputYes");
-    }
-
     [Fact]
     public void RenameFollowsTheKanaRule()
     {
         using var game = ToMyPage();
         game.Tap("ButtonUserName");
         game.Wait(0.5f);
-        Name(game, "Bob", "ユキ");
+        game.EnterName("Bob", "ユキ");
         Assert.Contains("入力できない文字が含まれています", game.Show());
         game.Tap("ButtonErrorYes");
-        Name(game, "さとうさとうさ", "ユキ");
+        game.EnterName("さとうさとうさ", "ユキ");
         Assert.Contains("文字数オーバーしています", game.Show());
         game.Tap("ButtonErrorYes");
         Assert.Equal("はなこ", SaveData.GetString("username_first_name", ""));
-        Name(game, "さとう", "ユキ");
+        game.EnterName("さとう", "ユキ");
         game.Tap("ButtonNameYes");
         Assert.True(game.Until(() => game.Show().Contains("text TextUserName: さとう ユキ")), game.Show());
         Assert.Equal("ユキ", SaveData.GetString("username_first_name", ""));

@@ -5,29 +5,6 @@ using Xunit;
 
 public class PartTimeTests
 {
-    static void Press(TestGame game, string name)
-    {
-        Assert.True(game.Until(() => Player.Find(name)?.GetComponent<Button>()?.interactable == true), name + " never ready\n" + game.Show());
-        game.Wait(0.3f);
-        game.Do("tap " + name);
-    }
-
-    // A new player on home: past the title, named, prologue skipped.
-    static TestGame NewPlayerAtHome()
-    {
-        var game = new TestGame();
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
-        Press(game, "ButtonInputYes");
-        Press(game, "ButtonNameYes");
-        Assert.True(game.Until(() => game.Show().Contains("text text:")), game.Show());
-        game.Wait(2);
-        Press(game, "ButtonSkip");
-        Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("prologue", 0)), game.Show());
-        return game;
-    }
-
     // The footer's part-time button, on home.
     static void OpenCafe(TestGame game)
     {
@@ -40,7 +17,7 @@ public class PartTimeTests
     // Past all tutorials (the job test plays the part-time ones), with stamps on each key and a level; at the cafe.
     static TestGame RegularAtCafe(int stamps = 0, int lv = 1, int exp = 0)
     {
-        var game = NewPlayerAtHome();
+        var game = TestGame.NewPlayerAtHome();
         GameManager.Instance.SetFinishedGroupTutorial(14);
         GameManager.Instance.SetPartTimeTutorialEnd();
         GameManager.Instance.SetPartTimeGroupTutorialEnd();
@@ -61,9 +38,15 @@ public class PartTimeTests
         game.Wait(0.7f);
     }
 
+    // Serves guests until the text shows. A tap can land on a regular pair instead (they arrive at random), which
+    // starts their talk and holds the guests until it is read: such a talk is read through before the next serve.
     static void ServeUntil(TestGame game, string shown)
     {
-        for (int i = 0; i < 40 && !game.Show().Contains(shown); i++) ServeGuest(game);
+        for (int i = 0; i < 40 && !game.Show().Contains(shown); i++)
+        {
+            Assert.True(game.Until(() => { if (Player.Find("btnNext") != null) game.Do("tap btnNext"); return Player.Find("btnNext") == null; }), game.Show());
+            ServeGuest(game);
+        }
         Assert.Contains(shown, game.Show());
     }
 
@@ -78,7 +61,7 @@ public class PartTimeTests
     [Fact]
     public void NewPlayerLearnsTheCafeServesGuestsAndALevelUpOpensItsDiaryEntry()
     {
-        using var game = NewPlayerAtHome();
+        using var game = TestGame.NewPlayerAtHome();
         // The group talks of the talk job bring the group tutorial to END; here it is set.
         GameManager.Instance.SetFinishedGroupTutorial((int)GroupTutorialState.END);
         OpenCafe(game);
@@ -99,11 +82,11 @@ public class PartTimeTests
 
         // The group tutorial: a pair comes in, a tap on one starts their talk, the talk pays 150 and a stamp each.
         Assert.True(game.Until(() => game.Show().Contains("txtTitle: カレとカレとのおしゃべり")), game.Show());
-        Press(game, "close");
+        game.PressWhenInteractable("close");
         game.Wait(0.5f);
         game.Do("tap 02(Clone)");
         Assert.True(game.Until(() => { if (Player.Find("btnNext") != null) game.Do("tap btnNext"); return Player.Find("_btnYes") != null; }), game.Show());
-        Press(game, "_btnYes");
+        game.PressWhenInteractable("_btnYes");
         Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
         Assert.Equal((true, 203L, 2), (GameManager.Instance.GetFinishedGroupTutorial() > (int)GroupTutorialState.END, GameManager.Instance.GetCoinCount(), GameManager.Instance.GetKeyStamp(0)));
         game.Wait(4); // home's help for the next tutorial step holds input for 3.5 s
@@ -111,13 +94,12 @@ public class PartTimeTests
         OpenCafe(game);
         ServeUntil(game, "Lv 1 → Lv 2");
         Assert.Equal("2", Header(game, "TextLv"));
-        Press(game, "_btnClose");
+        game.PressWhenInteractable("_btnClose");
         ServeUntil(game, "シナリオが解放されました");
         Assert.True(GameManager.Instance.GetAnLockDiaryLvTalk(0));
-        Press(game, "_btnYes");
+        game.PressWhenInteractable("_btnYes");
         Assert.True(game.Until(() => game.Find<ScenarioDialog>() != null), game.Show());
-        game.Wait(2);
-        Press(game, "ButtonSkip");
+        game.SkipScenario();
         Assert.True(game.Until(() => GameManager.Instance.IsReadScenario("parttime", 0)), game.Show());
     }
 
@@ -140,21 +122,21 @@ public class PartTimeTests
     public void DiaFeverIsRefusedWhenShortThenSpendsThreeAndItsVideoGivesTheCoinsAgain()
     {
         using var game = RegularAtCafe();
-        Press(game, "feverBtn");
-        Press(game, "_btnItemFever");
+        game.PressWhenInteractable("feverBtn");
+        game.PressWhenInteractable("_btnItemFever");
         Assert.Contains("ダイヤが不足しています", game.Show());
         Assert.Null(Player.Find("_btnYes"));
         Assert.NotNull(Player.Find("_btnShop"));
-        Press(game, "_btnClose");
+        game.PressWhenInteractable("_btnClose");
 
         game.Server.GrantPoints(game.Server.UserKeys()[0], "dia", 0, 5);
         using var again = game.Restart();
         again.Tap("_btnTapToStart");
         Assert.True(again.Until(() => again.Scene == "HomeScene"), again.Show());
         OpenCafe(again);
-        Press(again, "feverBtn");
-        Press(again, "_btnItemFever");
-        Press(again, "_btnYes");
+        again.PressWhenInteractable("feverBtn");
+        again.PressWhenInteractable("_btnItemFever");
+        again.PressWhenInteractable("_btnYes");
         Assert.True(again.Until(() => again.Show().Contains("txtCount: 1")), again.Show());
         Assert.Equal((0, 2), again.Server.GetBalance(again.Server.UserKeys()[0], "dia"));
         int before = int.Parse(Header(again, "TextCoin"));
@@ -162,7 +144,7 @@ public class PartTimeTests
         Assert.True(again.Until(() => again.Show().Contains("コイン入手しました")), again.Show());
         int earned = int.Parse(Header(again, "TextCoin")) - before;
         Assert.Contains($"_txtTitle: {earned}コイン入手しました", again.Show());
-        Press(again, "_btnYes");
+        again.PressWhenInteractable("_btnYes");
         Assert.True(again.Until(() => again.Show().Contains($"さらに{earned}コイン入手しました！")), again.Show());
         Assert.Contains(GameManager.Instance.GetLocalGifts(), g => (int)g["giftItemID"] == 3 && (int)g["count"] == earned);
     }
@@ -192,7 +174,7 @@ public class PartTimeTests
         using var game = RegularAtCafe(lv: 79, exp: 817);
         ServeGuest(game);
         Assert.Contains("Lv 79 → Lv 80", game.Show());
-        Press(game, "_btnClose");
+        game.PressWhenInteractable("_btnClose");
         ServeGuest(game);
         Stubs.Engine.Broadcast("OnApplicationPause", true);
         Assert.Equal((80, 0), (GameManager.Instance.GetPartTimeLv(), GameManager.Instance.GetPartTimeExp()));

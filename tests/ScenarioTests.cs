@@ -18,12 +18,9 @@ public class ScenarioTests
     static TestGame NewPlayer()
     {
         var game = new TestGame();
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
+        game.StartAsNewPlayerAndReachHome();
         game.Tap("InputFieldLastName");
-        game.Do("type InputFieldLastName ヤマダ");
-        game.Do("type InputFieldFirstName はなこ");
-        game.Do("tap ButtonInputYes");
+        game.EnterName("ヤマダ", "はなこ");
         game.Tap("ButtonNameYes");
         Assert.True(game.Until(() => game.Find<ScenarioDialog>() != null && game.Show().Contains("text text: ")), game.Show());
         return game;
@@ -31,8 +28,7 @@ public class ScenarioTests
 
     static void Skip(TestGame game)
     {
-        Assert.True(game.Until(() => game.Show().Contains("button ButtonSkip\n")), game.Show());
-        game.Do("tap ButtonSkip");
+        game.SkipScenario();
         Assert.True(game.Until(() => game.Find<ScenarioDialog>() == null), game.Show());
     }
 

@@ -15,9 +15,7 @@ public class ShopTests : System.IDisposable
     {
         var game = new TestGame();
         games.Add(game);
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.StartAsNewPlayerAndReachHome();
         if (freeDia > 0)
         {
             game.Server.GrantPoints(game.Server.UserKeys()[0], "dia", 0, freeDia);

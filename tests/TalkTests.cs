@@ -12,12 +12,7 @@ public class TalkTests
     {
         var game = new TestGame();
         if (noWaits) PlayerPrefs.SetInt("test_stay_time", 0); // the dev switch: reply waits 0, only where a test needs speed
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        At(game, "HomeScene");
-        game.Tap("ButtonInputYes");
-        game.Tap("ButtonNameYes");
-        Skip(game);
+        game.PlayFirstLaunchToHome();
         game.Tap("_TutorialGroupOpenDialog/_btnClose");
         return game;
     }

@@ -59,6 +59,69 @@ sealed class TestGame : IDisposable
     }
     public string[] Log { get { lock (log) return log.ToArray(); } }
 
+    /// <summary>Taps a button once it is on screen, interactable and wired (listeners are added in Start).</summary>
+    public void PressWhenInteractable(string name)
+    {
+        Assert.True(Until(() => Player.Find(name)?.GetComponent<UnityEngine.UI.Button>()?.interactable == true), name + " never ready\n" + Show());
+        Wait(0.3f);
+        Do("tap " + name);
+    }
+
+    /// <summary>Types a name into the name dialog's two fields and confirms it.</summary>
+    public void EnterName(string lastName, string firstName)
+    {
+        Do("type InputFieldLastName " + lastName);
+        Do("type InputFieldFirstName " + firstName);
+        Tap("ButtonInputYes");
+    }
+
+    /// <summary>Skips the scenario on screen once it has loaded (its first line is being typed) and settled.</summary>
+    public void SkipScenario()
+    {
+        Assert.True(Until(() => Show().Contains("text text: ")), Show());
+        Wait(2);
+        PressWhenInteractable("ButtonSkip");
+    }
+
+    /// <summary>A first start: past the title and the terms, on home (where the name dialog opens).</summary>
+    public void StartAsNewPlayerAndReachHome()
+    {
+        Tap("_btnTapToStart");
+        Tap("_btnYes");
+        Assert.True(Until(() => Scene == "HomeScene"), Show());
+    }
+
+    /// <summary>A new player: past the title, given the offered name, prologue skipped, on home.</summary>
+    public static TestGame NewPlayerAtHome()
+    {
+        var game = new TestGame();
+        game.PlayFirstLaunchToHome();
+        return game;
+    }
+
+    /// <summary>The first launch of a new player: the title and terms, the offered name, the prologue skipped.</summary>
+    public void PlayFirstLaunchToHome()
+    {
+        StartAsNewPlayerAndReachHome();
+        Wait(1); // taps during the scene change are dropped
+        PressWhenInteractable("ButtonInputYes");
+        PressWhenInteractable("ButtonNameYes");
+        SkipScenario();
+        Assert.True(Until(() => GameManager.Instance.IsReadScenario("prologue", 0)), Show());
+    }
+
+    /// <summary>The save of a player named ヤマダ はなこ, past the talk tutorials (group at step 12) and the terms;
+    /// written at once, so set any other keys first.</summary>
+    public static void SavePlayerPastTheTutorials()
+    {
+        SaveData.SetString("username_first_name", "はなこ");
+        SaveData.SetString("username_last_name", "ヤマダ");
+        SaveData.SetInt("gm_tutorial_group", 12);
+        SaveData.SetInt("gm_tutorial_single", 8);
+        SaveData.SetInt("PolicyAcceptKey", 1);
+        SaveData.Save();
+    }
+
     public void Dispose()
     {
         if (ownServer) Server.Stop();

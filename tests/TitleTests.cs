@@ -12,9 +12,7 @@ public class TitleTests
         using var game = new TestGame();
         Assert.True(game.Until(() => game.Server.UserKeys().Length == 1 && game.Show().Contains("ユーザーID:" + game.Server.UserKeys()[0])), game.Show());
         Assert.Equal(game.Server.UserKeys()[0], CallerelManager.Instance.GetUserKey());
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.StartAsNewPlayerAndReachHome();
         Assert.Equal(1, SaveData.GetInt("PolicyAcceptKey", 0));
     }
 
@@ -34,9 +32,7 @@ public class TitleTests
         Assert.Equal("TitleScene", game.Scene);
         Assert.Null(Player.Find("FirstWakeupPolicyDialog(Clone)"));
         Assert.Equal(0, SaveData.GetInt("PolicyAcceptKey", 0));
-        game.Tap("_btnTapToStart");
-        game.Tap("_btnYes");
-        Assert.True(game.Until(() => game.Scene == "HomeScene"), game.Show());
+        game.StartAsNewPlayerAndReachHome();
         using var again = game.Restart();
         Assert.True(Ready(again), again.Show());
         again.Tap("_btnTapToStart");
