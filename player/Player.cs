@@ -323,7 +323,7 @@ public static class Player
             var k = Resources.Load<Kare>("Prefabs/PartTime/Kare/0" + id);
             if (k.id == 0) kare(k).id = id;
         }
-        // The prefabs as the code loads them (Load<T>, which the stand-in keeps apart from PrefabSetup's Load(path)).
+        // The part-time prefabs, set up once.
         var groupTutorial = Resources.Load<TutorialGroupDialog>("Prefabs/PartTime/TutorialGroupDialog");
         if (prefabsSetUp.Add(groupTutorial.gameObject)) { kare(GetField<Kare>(groupTutorial, "chara4")).id = 4; kare(GetField<Kare>(groupTutorial, "chara5")).id = 5; }
         var frame = Resources.Load<DiaryTalkListParts>("Prefabs/PartTime/LvTalkListFrame");

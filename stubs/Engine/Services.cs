@@ -275,7 +275,9 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)
         {
-            string key = path + "|" + (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) ? "prefab" : type.Name);
+            // One prefab a path, whichever type asks for it, as in Unity.
+            bool prefab = typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type == typeof(Object) && path.StartsWith("Prefabs/"));
+            string key = path + "|" + (prefab ? "prefab" : type.Name);
             if (cache.TryGetValue(key, out var hit) && hit != null) return Pick(hit, type);
             var made = Make(path, type);
             if (made != null) cache[key] = made;
