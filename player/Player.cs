@@ -221,6 +221,8 @@ public static class Player
             for (int i = 1; i <= 5; i++) footer.transform.Find("btn" + i).SetSiblingIndex(i - 1);
             foreach (var name in new[] { "_imgTimeSale", "_txtNowTime" }) footer.transform.Find(name).SetParent(footer.transform.Find("btn5"), false);
         },
+        // The terms cell at the foot of the shop's pages: its class and its two buttons.
+        ["Prefabs/Shop/Cell_Policy"] = cell => cell.AddComponent<PolicyCell>(),
         ["Prefabs/HomeScene/HomeHelpDialog"] = dialog =>
         {
             // Two tip pages, in order, and a page point for each.

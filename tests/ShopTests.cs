@@ -114,6 +114,19 @@ public class ShopTests : System.IDisposable
     }
 
     [Fact]
+    public void TheShopFootOpensThePaymentAndTradeLawTexts()
+    {
+        var game = NewPlayer();
+        game.Tap("btn5");
+        game.Tap("_btnLaw");
+        Assert.True(Shown(game, "_txtPolicy: Payment Services Act notice"), game.Show());
+        game.Tap("_btnClose");
+        Assert.True(game.Until(() => Player.Find("_txtPolicy") == null), game.Show());
+        game.Tap("_btnPolicy");
+        Assert.True(Shown(game, "_txtPolicy: Specified Commercial Transactions notice"), game.Show());
+    }
+
+    [Fact]
     public void ShopRefusesWhenTheBalanceIsShort()
     {
         var game = NewPlayer();
