@@ -446,9 +446,15 @@ public static class Player
         }
     }
 
-    static void Main()
+    static void Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
+        if (args.Length > 0 && args[0] == "server")
+        {
+            // The game server stand-in alone, until stopped: starts given its URL in GAME_SERVER_URL share its accounts.
+            Console.WriteLine("game server at " + new Stubs.GameServer().Start());
+            Thread.Sleep(Timeout.Infinite);
+        }
         var server = StartServer();
         RegisterScenes();
         Stubs.SceneRegistry.Load("TitleScene", LoadSceneMode.Single);

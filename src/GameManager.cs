@@ -121,12 +121,20 @@ public class GameManager : MonoBehaviour
         if (talkScene != null && postCheckEnabled) PostCheck(talkScene, false);
     }
 
+    // The save is written when the app goes to the background or quits, so values set since the
+    // last scene move are kept.
     void OnApplicationPause(bool pauseStatus)
     {
+        if (pauseStatus) SaveData.Save();
         if (!pauseStatus && !_showingMovieReward && PlayerPrefs.GetInt("test_time_server", 1) == 1)
         {
             StartCoroutine(DateTimeServer.RequestServerTime());
         }
+    }
+
+    void OnApplicationQuit()
+    {
+        SaveData.Save();
     }
 
     static TalkScene ActiveTalkScene()

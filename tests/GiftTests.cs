@@ -150,6 +150,23 @@ public class GiftTests
     }
 
     [Fact]
+    public void TheDaysMovieRewardIsKeptWhenTheAppQuitsRightAfterIt()
+    {
+        using var game = new TestGame();
+        ToHome(game);
+        Open(game, "_btnLoginBonus");
+        Open(game, "_btnYes");
+        Assert.True(game.Until(() => MovieAdsManager.Instance.GetFragmentDiamondCount() == 1), game.Show());
+        Stubs.Engine.Broadcast("OnApplicationQuit"); // what the player's quit sends
+
+        var next = ToHome(game.Restart(), false);
+        Open(next, "_btnLoginBonus");
+        Assert.True(next.Until(() => next.Show().Contains("受け取り済み")), next.Show());
+        Assert.Null(Player.Find("_btnYes"));
+        Assert.Equal(1, MovieAdsManager.Instance.GetFragmentDiamondCount());
+    }
+
+    [Fact]
     public void ThreeFragmentsSwapForOneFreeDiaOnce()
     {
         using var game = new TestGame();
