@@ -1,5 +1,6 @@
 // The start: does what the Unity player would do (the scene table, the frame loop in real time) and reads
-// the player's commands from standard input: show, tap NAME, type NAME TEXT, key escape, wait SECONDS, quit.
+// the player's commands from standard input: show, tap NAME, type NAME TEXT, slide NAME VALUE, key escape,
+// wait SECONDS, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -409,6 +410,8 @@ public static class Player
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append($"text {go.name}: {text.text.Replace("\n", " ")}\n");
             var input = go.GetComponents<InputField>().FirstOrDefault();
             if (input != null) sb.Append($"input {go.name}: {input.text}\n");
+            var slider = go.GetComponents<Slider>().FirstOrDefault();
+            if (slider != null) sb.Append($"slider {go.name}: {slider.value.ToString(System.Globalization.CultureInfo.InvariantCulture)}\n");
             var button = go.GetComponents<Button>().FirstOrDefault();
             if (button != null) sb.Append($"button {go.name}{(button.interactable ? "" : " (off)")}\n");
         }
@@ -440,9 +443,17 @@ public static class Player
                 input.text = parts.Length > 2 ? parts[2] : "";
                 return "";
             }
+            case "slide":
+            {
+                // A finger dragging the slider to VALUE: its value changes and its listeners hear it.
+                var slider = parts.Length > 2 ? Find(parts[1])?.GetComponent<Slider>() : null;
+                if (slider == null || !float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value)) return "no such slider\n";
+                if (slider.interactable) slider.value = value;
+                return "";
+            }
             case "key": Stubs.InputState.PressEscape(); return "";
             case "quit": return null;
-            default: return "commands: show, tap NAME, type NAME TEXT, key escape, wait SECONDS, quit\n";
+            default: return "commands: show, tap NAME, type NAME TEXT, slide NAME VALUE, key escape, wait SECONDS, quit\n";
         }
     }
 
