@@ -492,7 +492,7 @@ public class GameManager : MonoBehaviour
     public IEnumerator Share(string text, string url, string imagePath)
     {
         yield return new WaitForEndOfFrame();
-        Debug.Log("Share: " + text + " " + url + " " + imagePath);
+        new NativeShare().AddFile(imagePath).SetText(text).SetUrl(url).Share();
     }
 
     // ### master data ###

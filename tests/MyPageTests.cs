@@ -103,7 +103,7 @@ public class MyPageTests
         game.Tap("_btnOfficialSite");
         Assert.Equal("https://www.game-studio.example/app/", Stubs.Engine.OpenedUrls.Last());
         game.Tap("ButtonShare");
-        Assert.True(game.Until(() => game.Log.Any(l => l.StartsWith("Share: ") && l.Contains("http://app-site.example/share/"))));
+        Assert.True(game.Until(() => Stubs.Plugins.Shares.Any(s => s.url == "http://app-site.example/share/" && s.imagePath.EndsWith("/app_share.png"))));
         game.Tap("ButtonBackTitle");
         game.Wait(0.5f);
         game.Tap("_btnCloseSingle");

@@ -11,6 +11,8 @@ namespace Stubs
         public static readonly List<string> Events = new List<string>();
         // Local notifications scheduled and not cleared or cancelled.
         public static readonly List<(int id, long delayMs, string title, string message)> Notifications = new List<(int, long, string, string)>();
+        // What was handed to the native share, in order.
+        public static readonly List<(string text, string url, string imagePath)> Shares = new List<(string, string, string)>();
         // The last URL a WebViewObject loaded.
         public static string WebViewUrl;
 
