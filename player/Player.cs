@@ -312,6 +312,10 @@ public static class Player
         var diary = GetField<Diary>(scene, "diary");
         Move(diary.transform, diary.content.transform, "BtnLv", "BtnGroup", "ImageSwitch", "ScrollLv", "ScrollGroup", "BtnClose", "debugLv", "debugTalk");
         diary.content.SetActive(false);
+        // The debug buttons of the header and the diary stay hidden on the release screen.
+        foreach (var button in new[] { scene.header.kareDebugBtn, scene.header.kareDebugBtn1, scene.header.kareDebugBtn2, scene.header.kareDebugBtn3,
+            scene.header.kareDebugBtn3Next, diary.debugLv, diary.debugTalk })
+            button.gameObject.SetActive(false);
         Func<Kare, Kare> kare = k =>
         {
             k.tag = "kare";
