@@ -296,9 +296,8 @@ public class AlbumStoryScene : MonoBehaviour
     {
         Debug.Log("AlbumSingleStoryToggle");
 
-        // This toggle walks the group list content, not _contentSingle, so it only finds single
-        // parts that sit under the group content.
-        foreach (Transform child in content.transform)
+        // This toggle walks the single list content, where the single parts are placed.
+        foreach (Transform child in _contentSingle.transform)
         {
             Debug.Log("オブジェクトネーム" + child.name);
             if (child.name.Equals("AlbumStorySingleParts(Clone)"))
