@@ -151,7 +151,7 @@ public class ChartGroupContents : MonoBehaviour
     private void SetTalkView(Transform transformBase, int param)
     {
         // 自分でプロローグパートを攻略しているかどうかで攻略状態が決まる
-        bool clear = gameManager.IsReadScenario("prologue", 0);
+        bool clear = gameManager.IsReadScenario("prologue", _groupID - 1);
         bool isReadNow = false;
         if (clear) isReadNow = true;
 
