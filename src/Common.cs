@@ -444,7 +444,7 @@ public class Common : MonoBehaviour
     public static bool IsEiSuuji(string s)
     {
         // 半角アルファベット+数字
-        if (Regex.IsMatch(s, "^[a-z0-9]+$"))
+        if (Regex.IsMatch(s, "^[a-zA-Z0-9]+$"))
         {
             return true;
         }

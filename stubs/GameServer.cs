@@ -320,7 +320,7 @@ namespace Stubs
                 case "/callerel/EndPoint/inheritanceUserDataSave":
                 {
                     form.TryGetValue("client_password", out string pw);
-                    if (u == null || pw == null || !Regex.IsMatch(pw, "^[a-z0-9]{5,12}$") || !form.TryGetValue("savedata", out string save)) return Status(400);
+                    if (u == null || pw == null || !Regex.IsMatch(pw, "^[a-zA-Z0-9]{5,12}$") || !form.TryGetValue("savedata", out string save)) return Status(400);
                     u.Code = pw;
                     u.SaveData = save;
                     u.CodeTime = Now;

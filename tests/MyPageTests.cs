@@ -135,9 +135,9 @@ public class MyPageTests
         a.Do("type _inputField abcd");
         a.Tap("_btnSend");
         Assert.NotNull(Player.Find("_txtSendAlert"));
-        a.Do("type _inputField abc123");
+        a.Do("type _inputField Abc123"); // half-width letters of either case and digits
         a.Tap("_btnSend");
-        Assert.True(a.Until(() => a.Show().Contains("text _txtClientPassword: abc123")), a.Show());
+        Assert.True(a.Until(() => a.Show().Contains("text _txtClientPassword: Abc123")), a.Show());
         Assert.Contains("text _txtClientUserId: " + userA, a.Show());
 
         using var b = ToMyPage(new TestGame(null, a.Server));
@@ -146,7 +146,7 @@ public class MyPageTests
         Receive(b, userA, "abc124");
         Assert.NotNull(Player.Find("_txtReceiveAlert"));
         Assert.Equal(userB, CallerelManager.Instance.GetUserKey());
-        Receive(b, userA, "abc123");
+        Receive(b, userA, "Abc123");
         Assert.True(b.Until(() => a.Server.GetHistory(userA).Any(h => h.StartsWith("transfer completed"))));
         Assert.Equal(userA, CallerelManager.Instance.GetUserKey());
         Assert.Equal("あきこ", SaveData.GetString("username_first_name", ""));
