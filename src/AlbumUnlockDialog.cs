@@ -141,6 +141,7 @@ public class AlbumUnlockDialog : CommonSelectDialog
     {
         // Earlier listeners are removed, so only the latest action runs on a press.
         _btnYes.onClick.RemoveAllListeners();
+        _yesActionSet = true;
         _btnYes.onClick.AddListener(() =>
         {
 

@@ -19,6 +19,9 @@ public class CommonSelectDialog : MonoBehaviour
     [SerializeField] Text _txtNoButton;
     [SerializeField] Text _txtCloseSingleButton;
     private bool _DialogType;
+    protected bool _yesActionSet;
+    private bool _noActionSet;
+    private bool _closeSingleActionSet;
     [SerializeField] RectTransform _rtDialog = null;
 
     // Use this for initialization
@@ -26,14 +29,14 @@ public class CommonSelectDialog : MonoBehaviour
     {
         // These default handlers only close; the set*Action methods replace them with ones that
         // also run an action.
-        _btnYes.onClick.AddListener(() => {
+        if (!_yesActionSet) _btnYes.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/button00", null);
             _dialogEffext.endAnimation(() => {
             Destroy(gameObject);
             });
         });
 
-        _btnNo.onClick.AddListener(() => {
+        if (!_noActionSet) _btnNo.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/cancell", null);
             _dialogEffext.endAnimation(() => {
             Destroy(gameObject);
@@ -47,7 +50,7 @@ public class CommonSelectDialog : MonoBehaviour
             });
         });
 
-        _btnCloseSingle.onClick.AddListener(() => {
+        if (!_closeSingleActionSet) _btnCloseSingle.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/button00", null);
             _dialogEffext.endAnimation(() => {
             Destroy(gameObject);
@@ -65,12 +68,13 @@ public class CommonSelectDialog : MonoBehaviour
 
     /// <summary>
     /// Removing all listeners first keeps the default close from also being attached; if Start runs
-    /// after this call, its AddListener adds a second close listener.
+    /// after this call, it skips adding the default close listener.
     /// </summary>
     public virtual void setYesAction(Action action)
     {
         //ボタン消去
         _btnYes.onClick.RemoveAllListeners();
+        _yesActionSet = true;
         //ボタンセット
         _btnYes.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/button00", null);
@@ -86,6 +90,7 @@ public class CommonSelectDialog : MonoBehaviour
     {
         //ボタン消去
         _btnNo.onClick.RemoveAllListeners();
+        _noActionSet = true;
         //ボタンセット
         _btnNo.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/cancell", null);
@@ -99,6 +104,7 @@ public class CommonSelectDialog : MonoBehaviour
     {
         //ボタン消去
         _btnCloseSingle.onClick.RemoveAllListeners();
+        _closeSingleActionSet = true;
         //ボタンセット
         _btnCloseSingle.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/button00", null);
