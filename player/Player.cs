@@ -257,6 +257,13 @@ public static class Player
             foreach (var name in new[] { "logs", "RectTransformSoundsDialog", "_imgBlur", "ImageBgDammy", "ImageHaizakiBgFilter" })
                 t.Find(name).gameObject.SetActive(false);
         },
+        ["Prefabs/GiftDialog/GiftDialog"] = dialog =>
+        {
+            // The received items and their close button sit in the received dialog, hidden until gifts are received.
+            var received = dialog.transform.Find("_receivedDialog");
+            foreach (var name in new[] { "_receiveItems", "_btnReceiveClose" }) dialog.transform.Find(name).SetParent(received, false);
+            received.gameObject.SetActive(false);
+        },
         ["Prefabs/TalkScene/ResultDialog"] = dialog =>
         {
             // The video reward's dialog holds its buttons, texts, items and light; it stays hidden until the video

@@ -180,6 +180,8 @@ public class GiftDialog : MonoBehaviour
                 }
             }
 
+            _receivedDialog.gameObject.SetActive(true);
+
             // Clearing prevents the same gifts from being added again on the next notification.
             CallerelManager.Instance._receivedGifts.Clear();
         }
