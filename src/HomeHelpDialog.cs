@@ -98,12 +98,13 @@ public class HomeHelpDialog : MonoBehaviour {
         
         }, true).SetLoops(-1).SetId("HomeHelp");
 
-        // Paired with the flag reset in OnDestroy. Hiding through the close button only disables
-        // the object, so the flag stays set.
+        // Paired with the flag reset in OnDisable and OnDestroy. OnEnable sets it again when the
+        // object is shown again.
         GameManager.Instance.setIsThereDialog(true);
     }
 
     void OnDisable() {
+        GameManager.Instance.setIsThereDialog(false);
 
         // Kills the demonstration loop and removes the page trigger, but only when _tips is still
         // present.
@@ -212,6 +213,7 @@ public class HomeHelpDialog : MonoBehaviour {
     }
 
     void OnEnable() {
+        GameManager.Instance.setIsThereDialog(true);
         startAnimation();
     }
 
