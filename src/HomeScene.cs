@@ -1269,7 +1269,7 @@ public class HomeScene : MonoBehaviour
 			txtEnd.gameObject.SetActive(true);
 			txtEnd.text = "Bad End";
 		}
-		else if (endingNo == 0 && isOpen || blockNo <= gameManager.GetSingleLimeMaxBlock(characterID))
+		else if (endingNo == 0 && (isOpen || blockNo <= gameManager.GetSingleLimeMaxBlock(characterID)))
 		{
 			text.gameObject.SetActive(false);
 			txtEnd.gameObject.SetActive(false);
@@ -2277,7 +2277,7 @@ public class HomeScene : MonoBehaviour
 			counter++;
 			if (counter % 3 == 0 && !isSwiping)
 			{
-				SetPages(page);
+				SetPages(page, false);
 			}
 			int hpRemaining = gameManager.GetHPRecoveryRemaining();
 			SetHP();
