@@ -140,9 +140,9 @@ public class Kare : MonoBehaviour, ITap {
             var name = (string)node[i];
             faceParts[i - 1].sprite = atlas.GetSprite(name.Remove(name.Length - 4, 4));
         }
-        // i ends at node.Count, so the first part cleared is faceParts[node.Count], not the part
+        // i ends at node.Count, so the first part cleared is faceParts[node.Count - 1], the part
         // after the last one filled.
-        for (; i < faceParts.Length; i++) {
+        for (i--; i < faceParts.Length; i++) {
             faceParts[i].sprite = null;
         }
     }
