@@ -371,9 +371,9 @@ public class MultiSceneManager : MonoBehaviour
 	{
 		_activeScene = activeScene;
 		_loadScenes = list;
-		// The count includes scenes from the list that are already loaded, and those raise no
-		// sceneLoaded event.
-		_loadSceneCount = _loadScenes.Count;
+		// The count covers only scenes from the list that are not loaded yet, since already
+		// loaded scenes raise no sceneLoaded event.
+		_loadSceneCount = 0;
 		_loadSceneCallback = unityAction;
 
 		currentSceneGroup = list;
@@ -386,7 +386,12 @@ public class MultiSceneManager : MonoBehaviour
 					_loadedScenes.Add(_scene, new JSONNumber(1));
 				}
 				SceneManager.LoadSceneAsync(_scene, LoadSceneMode.Additive);
+				_loadSceneCount++;
 			}
+		}
+
+		if (_loadSceneCallback != null && _loadSceneCount <= 0) {
+			_loadSceneCallback ();
 		}
 	}
 
@@ -523,7 +528,7 @@ public class MultiSceneManager : MonoBehaviour
 		for(int i = 0; i <= SceneGroup4.Count - 1; i++){
 			string se = (string)SceneGroup4 [i];
 			if(se.Equals(nowScene.name)){
-				return 3;
+				return 4;
 			}
 		}
 
