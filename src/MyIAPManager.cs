@@ -26,6 +26,8 @@ public class MyIAPManager : MonoBehaviour ,IStoreListener
 
 	private static MyIAPManager mInstance = null;
 
+	private bool mAwoken = false;
+
 	/// <summary>
 	/// Set by Purchase and cleared on initialize failure, on purchase failure and at the end of
 	/// ProcessPurchase, so callers can show a loading state in between.
@@ -55,6 +57,11 @@ public class MyIAPManager : MonoBehaviour ,IStoreListener
 	// Use this for initialization
 	void Awake()
 	{
+		if (mAwoken) {
+			return;
+		}
+		mAwoken = true;
+
 		gameManager = GameManager.Instance;
 
 		isPurchasing = false;
