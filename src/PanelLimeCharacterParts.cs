@@ -599,10 +599,17 @@ public class PanelLimeCharacterParts : MonoBehaviour
         
       });
     }
-    else
+    else if(_talkInfoText != null)
     {
       // Already-read or non-writing bubbles show their text at once.
       ShowText();
+    }
+    else
+    {
+      // Calls, stamps and images have no text: keep the size from Init and only hide the pencil.
+      gameManager.postCheckEnabled = true;
+      imgPencil.gameObject.SetActive(false);
+      NotificationCenter.DefaultCenter.PostNotification(this,"ScrollBottom");
     }
 	}
   /// <summary>
