@@ -354,13 +354,12 @@ public class PartTimeScene : MonoBehaviour
                  }
              });
 
-        // A tap on a kare needs both a press and a release over a kare collider. SelectMany does
-        // not cancel the earlier press stream, so each earlier press that hit a kare adds another
-        // listener for releases.
+        // A tap on a kare needs both a press and a release over a kare collider. Each press that
+        // hit a kare listens only for the next release.
         update.Where(_ => isTapOk && !isDialog && Input.GetMouseButtonDown(0))
             .Select(_ => Physics2D.OverlapPoint(cam.ScreenToWorldPoint(Input.mousePosition)))
             .Where(collider => collider && collider.tag == "kare")
-            .SelectMany(update.Where(_ => isTapOk && !isDialog && Input.GetMouseButtonUp(0))
+            .SelectMany(update.Where(_ => Input.GetMouseButtonUp(0)).First().Where(_ => isTapOk && !isDialog)
             .Select(_ => Physics2D.OverlapPoint(cam.ScreenToWorldPoint(Input.mousePosition)))
             .Where(collider => collider && collider.tag == "kare"))
             .Subscribe(collider => collider.GetComponent<ITap>().Tap());
@@ -1530,9 +1529,9 @@ public class PartTimeScene : MonoBehaviour
         // the one for leaving that level.
         ShowLvUpDialog(MyLv.Value);
 
-        // The surplus carries over. Decrementing first re-runs the MyExp handler against the old
-        // threshold.
-        MyExp.Value -= nextLvExp;
+        // The surplus carries over. It is written back after the level and threshold update, so
+        // the MyExp handler checks it against the new threshold.
+        int surplusExp = MyExp.Value - nextLvExp;
 
         MyLv.Value += 1;
 
@@ -1540,6 +1539,8 @@ public class PartTimeScene : MonoBehaviour
         nextLvExp = gameManager.partTimeLvReward[MyLv.Value]["NextLvExp"].AsInt;
 
         gameManager.SetPartTimeLv(MyLv.Value);
+
+        MyExp.Value = surplusExp;
 
         // レベルアップ経験値デバッグ
         header.SetDebugExp(MyExp.Value, nextLvExp);
