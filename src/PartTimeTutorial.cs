@@ -259,6 +259,7 @@ public class PartTimeTutorial : MonoBehaviour
                 break;
             case "hide_finger_coin":
                 {
+                    _transFinger.DOKill(false);
                     _transFinger.gameObject.SetActive(false);
                     _scene.header.canvasCoinFrame.overrideSorting = false;
                 }
@@ -353,7 +354,7 @@ public class PartTimeTutorial : MonoBehaviour
                     .SetId(gameObject.name);
 
                     // タップイベント受け取り登録
-                    MessageBroker.Default.Receive<TapInfo>().TakeUntilDestroy(gameObject).Subscribe( tap =>
+                    MessageBroker.Default.Receive<TapInfo>().Where(tap => tap.charaId != 0).First().TakeUntilDestroy(gameObject).Subscribe( tap =>
                     {
                         if ( tap.charaId != 0 )
                         {
