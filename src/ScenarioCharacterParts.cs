@@ -2,6 +2,7 @@ using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.U2D;
@@ -581,9 +582,9 @@ public class ScenarioCharacterParts : MonoBehaviour
             Match match = pattern.Match(noteCharacter);
             if (match.Success)
             {
-                // float.Parse follows the current culture, so a locale that uses a comma decimal
-                // separator would fail on "1.5".
-                scale = float.Parse(match.Groups["Scale"].ToString());
+                // The value is parsed with the invariant culture, so "1.5" reads the same on
+                // every locale.
+                scale = float.Parse(match.Groups["Scale"].ToString(), CultureInfo.InvariantCulture);
                 this.transform.DOScale(scale, 0);
 
                 this.transform.localPosition = new Vector3(this.transform.localPosition.x, _basePosY + 50);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using SimpleJSON;
 using DG.Tweening;
@@ -1062,7 +1063,7 @@ public class ScenarioDialog : MonoBehaviour
         Match m = regex.Match(note);
         if (m.Success)
         {
-            fade_end_value = float.Parse(m.Groups["Value"].ToString());
+            fade_end_value = float.Parse(m.Groups["Value"].ToString(), CultureInfo.InvariantCulture);
         }
 
         return fade_end_value;
@@ -1083,14 +1084,14 @@ public class ScenarioDialog : MonoBehaviour
         {
             _imgBlur.color = new Color(1f, 1f, 1f, 0f);
             _imgBlur.gameObject.SetActive(true);
-            var val = float.Parse(m.Groups["Value"].ToString());
+            var val = float.Parse(m.Groups["Value"].ToString(), CultureInfo.InvariantCulture);
             _imgBlur.DOFade(1f, val);
         }
         else if (m2.Success)
         {
             _imgBlur.color = new Color(1f, 1f, 1f, 1f);
             _imgBlur.gameObject.SetActive(true);
-            var val = float.Parse(m2.Groups["Value"].ToString());
+            var val = float.Parse(m2.Groups["Value"].ToString(), CultureInfo.InvariantCulture);
             Sequence action1 = DOTween.Sequence().Append(_imgBlur.DOFade(0f, val)).AppendCallback(() =>
             {
                 _imgBlur.gameObject.SetActive(false);
