@@ -661,8 +661,13 @@ public class ScenarioDialog : MonoBehaviour
         // Runs once effect_duration seconds have passed (0 means the next tween update). An empty
         // text line counts as already typed here. An auto line advances only if typing has also
         // finished. If the typing is still running, the next click advances it instead.
+        if (_timerAction1 != null)
+        {
+            _timerAction1.Kill();
+        }
         _timerAction1 = DOTween.Sequence().AppendInterval(currentBoxEffectDuration).AppendCallback(() =>
          {
+             bool isAutoFinish = (bool)mmCurrentScenario["auto"] && (bool)mmCurrentScenario["finish"];
              isCurrentBoxEffectFinish = true;
              if (string.IsNullOrEmpty((string)mmCurrentScenario["text"]))
              {
@@ -686,7 +691,7 @@ public class ScenarioDialog : MonoBehaviour
 
              // An auto line flagged "finish" ends the scenario from the timer, even if the advance
              // above has already moved on.
-             if ((bool)mmCurrentScenario["auto"] && (bool)mmCurrentScenario["finish"])
+             if (isAutoFinish)
              {
                  isFinish = true;
                  FinishScenario();
