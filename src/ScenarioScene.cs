@@ -320,14 +320,17 @@ public class ScenarioScene : MonoBehaviour
             //autoがtrueだったら次のシナリオを実施
             if (mmCurrentScenario["auto"])
             {
-                // The timer is not disposed, so it still fires after a skip or a scene change.
+                // The timer is disposed with this object and does nothing once the line has already advanced.
+                int scheduledProg = currentScenarioProg;
                 Observable
                   .Timer(TimeSpan.FromSeconds(duration))
+                  .Where(_ => scheduledProg == currentScenarioProg)
                   .Subscribe(_ =>
                   {
                       currentScenarioProg = currentScenarioProg + 1;
                       ShowText();
-                  }); 
+                  })
+                  .AddTo(this); 
             }
 
             switch (effectID)
@@ -561,13 +564,16 @@ public class ScenarioScene : MonoBehaviour
                 {
                     waitTime = mmCurrentScenario["character"][0]["duration"];
                 }
+                int waitProg = currentScenarioProg;
                 Observable
                   .Timer(TimeSpan.FromSeconds(waitTime))
+                  .Where(_ => waitProg == currentScenarioProg)
                   .Subscribe(_ =>
                   {
                       currentScenarioProg = currentScenarioProg + 1;
                       ShowText();
-                  });
+                  })
+                  .AddTo(this);
             }			
         });
         #endregion
