@@ -43,6 +43,7 @@ public class TitleScene : MonoBehaviour
 	float timeleft = 0.0f; //Tween中の経過時間格納用
 	public int loadSceneMax;
 	int typeChara = 1;
+	System.Action _retryConnectSuccess;
 	// Use this for initialization
 	void Awake ()
 	{
@@ -209,6 +210,7 @@ public class TitleScene : MonoBehaviour
 			}
 		} else {
 			Debug.Log ("佐藤　ポイント　ロード　失敗");
+			_retryConnectSuccess = _actionConnectSuccess;
 			RetryDialog.gameObject.SetActive (true);
 		}
 		Debug.Log ("個人チュートリアル　：　" + GameManager.Instance.GetSingleTutorial ());
@@ -277,10 +279,10 @@ public class TitleScene : MonoBehaviour
 			_imgBlockWall.raycastTarget = true;
 		});
 
-		// Hides the dialog and retries with no success callback.
+		// Hides the dialog and retries with the success callback of the failed request.
 		_btnRetry.onClick.AddListener (() => {
 			AudioManager.Instance.PlaySE("sounds/ses/button00");
-			CallerelStartRequest();
+			CallerelStartRequest(_retryConnectSuccess);
 			RetryDialog.gameObject.SetActive(false);
 		});
 

@@ -66,6 +66,8 @@ public class TitleTests
         game.Tap("_btnRetry");
         Assert.True(Ready(game), game.Show());
         Assert.Null(Player.Find("_btnRetry"));
+        // The start's logo overlay is lifted after the retry, as after a first request that works.
+        Assert.True(game.Until(() => !Player.Find("_canvasGroupLogoWarning").GetComponent<CanvasGroup>().blocksRaycasts), game.Show());
         Assert.Single(game.Server.UserKeys());
 
         game.Server.RefuseNext("get_point", 500);
