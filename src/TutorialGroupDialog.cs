@@ -78,6 +78,7 @@ public class TutorialGroupDialog : MonoBehaviour
         close.onClick.AddListener(() =>
         {
             AudioManager.Instance.PlaySEOneShot("sounds/ses/cancell", null);
+            DOTween.Kill("Diary1", false);
             // comp runs before the dialog is destroyed, so the caller is notified before the
             // object goes away.
             comp.Invoke();
