@@ -271,7 +271,7 @@ public class HomeScene : MonoBehaviour
 		{
 			// Single tutorial steps 2 to 7 lock the player onto the home screen. My Page, gacha
 			// and group buttons show an alert instead of leaving.
-			if (gameManager.GetSingleTutorial() >= 2 && gameManager.GetSingleTutorial() <= 7)
+			if (gameManager.GetSingleTutorial() >= (int)SingleTutorialState.START_TIME && gameManager.GetSingleTutorial() <= (int)SingleTutorialState.END_COMMENT)
 			{
 				Debug.Log("個人チュートリアル中");
 				GameObject loadingObject = CommonDialogCreator.CreateDialog("TutorialSingleForceAlert", 0);
@@ -304,7 +304,7 @@ public class HomeScene : MonoBehaviour
 		//ガチャ
 		_btnGacha.onClick.AddListener(() => 
 		{
-			if (gameManager.GetSingleTutorial() >= 2 && gameManager.GetSingleTutorial() <= 7)
+			if (gameManager.GetSingleTutorial() >= (int)SingleTutorialState.START_TIME && gameManager.GetSingleTutorial() <= (int)SingleTutorialState.END_COMMENT)
 			{
 				Debug.Log("個人チュートリアル中");
 				GameObject loadingObject = CommonDialogCreator.CreateDialog("TutorialSingleForceAlert", 0);
@@ -608,7 +608,7 @@ public class HomeScene : MonoBehaviour
 	/// </summary>
 	void OnGroupClick(int groupID, bool firstTime = false)
 	{
-		if (gameManager.GetSingleTutorial() >= 2 && gameManager.GetSingleTutorial() <= 7)
+		if (gameManager.GetSingleTutorial() >= (int)SingleTutorialState.START_TIME && gameManager.GetSingleTutorial() <= (int)SingleTutorialState.END_COMMENT)
 		{
 			Debug.Log("個人チュートリアル中");
 			GameObject loadingObject = CommonDialogCreator.CreateDialog("TutorialSingleForceAlert", 0);
@@ -616,7 +616,7 @@ public class HomeScene : MonoBehaviour
 			return;
 		}
 		// Group tutorial step 10 sends the player to the part-time tutorial instead.
-		if (gameManager.GetFinishedGroupTutorial() == 10)
+		if (gameManager.GetFinishedGroupTutorial() == (int)GroupTutorialState.END)
 		{
 			GameObject loadingObject = CommonDialogCreator.CreateDialog("PartTimeTutorialPrompt", 0);
 			GameObject.Instantiate(loadingObject, Common.GetActiveSceneCanvas().transform);
@@ -1769,7 +1769,7 @@ public class HomeScene : MonoBehaviour
 			// scene.
 			if (MultiSceneManager.Instance._activeScene.Equals("HomeScene"))
             {
-                gameManager.SetFinishedGroupTutorial(10);
+                gameManager.SetFinishedGroupTutorial((int)GroupTutorialState.END);
 				
 				Observable.Timer(TimeSpan.FromSeconds(0.8f))
                 .Subscribe(_ => 
@@ -1782,7 +1782,7 @@ public class HomeScene : MonoBehaviour
                 
             }
 
-		}else if(gameManager.GetFinishedGroupTutorial() == 10)
+		}else if(gameManager.GetFinishedGroupTutorial() == (int)GroupTutorialState.END)
         {
 			_imgPartTimeTutorialHand.gameObject.SetActive(true);
         }
