@@ -192,7 +192,7 @@ public class AlbumStoryScene : MonoBehaviour
                 if (ret >= 1)
                 {
                     //無いやつをハッシュにぶち込む
-                    rebuildResourceList.Add(((int)ret).ToString(), new JSONNumber(ret));
+                    rebuildResourceList.Add(ret.ToString(), new JSONNumber(ret));
                 }
             }
             //エンディングロットが解放されていたら
@@ -206,7 +206,7 @@ public class AlbumStoryScene : MonoBehaviour
                 if (ret >= 1)
                 {
                     //無いやつをハッシュにぶち込む
-                    rebuildResourceList.Add(((int)ret).ToString(), new JSONNumber(ret));
+                    rebuildResourceList.Add(ret.ToString(), new JSONNumber(ret));
                 }
             }
             //キャラクソが持ってたら
@@ -219,7 +219,7 @@ public class AlbumStoryScene : MonoBehaviour
                 if (ret >= 1)
                 {
                     //無いやつをハッシュにぶち込む
-                    rebuildResourceList.Add(((int)ret).ToString(), new JSONNumber(ret));
+                    rebuildResourceList.Add(ret.ToString(), new JSONNumber(ret));
                 }
             }
         }
@@ -242,14 +242,14 @@ public class AlbumStoryScene : MonoBehaviour
                 if (ret >= 1)
                 {
                     //キャラ1が無いやつをハッシュにぶち込む
-                    rebuildResourceList.Add(((int)ret).ToString(), new JSONNumber(ret));
+                    rebuildResourceList.Add(ret.ToString(), new JSONNumber(ret));
                 }
 
                 ret = FileManager.Instance.GetNotExistsCacheFileIDOfSpriteAtlas("SpriteAtlas/character" + c2.ToString());
                 if (ret >= 1)
                 {
                     //キャラ2が無いやつをハッシュにぶち込む
-                    rebuildResourceList.Add(((int)ret).ToString(), new JSONNumber(ret));
+                    rebuildResourceList.Add(ret.ToString(), new JSONNumber(ret));
                 }
             }
         }

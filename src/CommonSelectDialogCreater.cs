@@ -12,7 +12,7 @@ public class CommonSelectDialogCreater
     {
 
         GameObject prefab = (GameObject)Resources.Load("Prefabs/Common/CommonSelectDialog");
-        GameObject go = (GameObject)MonoBehaviour.Instantiate(prefab, Common.GetActiveSceneCanvas().transform);
+        GameObject go = MonoBehaviour.Instantiate(prefab, Common.GetActiveSceneCanvas().transform);
         go.gameObject.SetActive(true);
         CommonSelectDialog comDlg = go.GetComponent<CommonSelectDialog>();
         //ボタンの処理をセットする
