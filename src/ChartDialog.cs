@@ -108,8 +108,7 @@ public class ChartDialog : MonoBehaviour
         // The file name is the id padded to two digits, so id 3 loads "infos/PersonChart03". If
         // the resource is missing, Instantiate throws.
         TextAsset textAsset = Instantiate(Resources.Load(string.Format("infos/PersonChart{0:00}", _characterID))) as TextAsset;
-        string ChartJson = textAsset.text;
-        _chart = JSON.Parse(ChartJson);
+        _chart = JSON.Parse(textAsset.text);
         _partInfo = gameManager.GetCurrentSingleTalkAndEventPartNo(_characterID);
         _talkPartNo = (int)_partInfo["Talk"];
         _eventPartNo = (int)_partInfo["Event"];

@@ -90,15 +90,11 @@ public class ChartGroupContents : MonoBehaviour
         // The chart file name is the group id padded to two digits, so group 2 loads
         // "infos/GroupChart02".
         TextAsset textAsset = Instantiate(Resources.Load(string.Format("infos/GroupChart{0:00}", _groupID))) as TextAsset;
-        string ChartJson = textAsset.text;
-        _chart = JSON.Parse(ChartJson);
+        _chart = JSON.Parse(textAsset.text);
 
         // Bad End
         textAsset = (Instantiate(Resources.Load("infos/Quest")) as TextAsset);
-        string questJson = textAsset.text;
-
-        var quest = JSON.Parse(questJson);
-        badEndInfos = quest["badends"].AsArray;
+        badEndInfos = JSON.Parse(textAsset.text)["badends"].AsArray;
     }
 
     private void SetContent()

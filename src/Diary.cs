@@ -70,15 +70,13 @@ public class Diary : MonoBehaviour
 	public DiaryTalkListParts CreateLvTalkListParts()
 	{
 		var resouce = Resources.Load<DiaryTalkListParts>("Prefabs/PartTime/LvTalkListFrame");
-		var parts = Instantiate(resouce, ScrollLv.content);
-		return parts;
+		return Instantiate(resouce, ScrollLv.content);
 	}
 
 	public DiaryTalkListParts CreateGroupTalkListParts()
 	{
 		var resouce = Resources.Load<DiaryTalkListParts>("Prefabs/PartTime/GroupTalkListFrame");
-		var parts = Instantiate(resouce, ScrollGroup.content);
-		return parts;
+		return Instantiate(resouce, ScrollGroup.content);
 	}
 
 	private void LvTalkDiary()

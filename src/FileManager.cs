@@ -30,8 +30,7 @@ public class FileManager : MonoBehaviour
 				// Both tables are parsed once, on first access; later calls reuse the parsed
 				// nodes.
 				TextAsset asset = (TextAsset)Instantiate(Resources.Load("infos/FileInfos"));
-				string str = asset.text;
-				var n = JSON.Parse (str);
+				var n = JSON.Parse (asset.text);
 				mInstance._fileInfoList = n.AsObject;
 				mInstance._fileInfos = mInstance._fileInfoList ["Files"].AsObject;
 				mInstance._spriteAtlasInfos = mInstance._fileInfoList ["SpriteAtlas"].AsObject;
@@ -41,8 +40,7 @@ public class FileManager : MonoBehaviour
 				mInstance._assetBundleInfos = new JSONObject();
 
 				TextAsset asset2 = (TextAsset)Instantiate(Resources.Load("infos/CacheFiles"));
-				string str2 = asset2.text;
-				var n2 = JSON.Parse (str2);
+				var n2 = JSON.Parse (asset2.text);
 				JSONObject obj = n2.AsObject;
 				// CacheFiles keys must run "1".."Count" with no gaps; each key becomes its
 				// bundles' cache file ID.
@@ -86,8 +84,7 @@ public class FileManager : MonoBehaviour
 			spriteAtlas = AssetBundleManager.GetSpriteAtlas (System.IO.Path.GetFileNameWithoutExtension (spriteAtlasName), readPathABN);
 			if (spriteAtlas == null) {
 				Debug.Log ("assetbundleにもない");
-				int fileid = _assetBundleInfos[readPathABN]["CacheFileID"];
-				return fileid;
+				return _assetBundleInfos[readPathABN]["CacheFileID"];
 			} else {
 				Debug.Log ("assetbundleにはある");
 			}
@@ -138,8 +135,7 @@ public class FileManager : MonoBehaviour
 
 	public T load<T>(string _path) where T : UnityEngine.Object
 	{
-		T obj = Resources.Load<T>(_path);
-		return obj; 
+		return Resources.Load<T>(_path);
 	}
 
 	public T GetAsset<T> (string filename) where T : UnityEngine.Object

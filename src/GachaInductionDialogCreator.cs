@@ -7,8 +7,6 @@ public class GachaInductionDialogCreator : MonoBehaviour
 	/// </summary>
 	public static GameObject CreateDialog() {
 
-		GameObject prefab = Resources.Load<GameObject>("Prefabs/HomeScene/GachaInductionDialog");
-	
-		return prefab;
+		return Resources.Load<GameObject>("Prefabs/HomeScene/GachaInductionDialog");
 	}
 }

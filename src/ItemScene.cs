@@ -89,10 +89,9 @@ public class ItemScene : MonoBehaviour
 
         // ファイルを読み込む
         TextAsset newTxtAsset = Instantiate(Resources.Load("infos/Item")) as TextAsset;
-        String jsonStr = newTxtAsset.text;
 
         // JSONデータを作る
-        JSONNode node = JSONNode.Parse(jsonStr);
+        JSONNode node = JSONNode.Parse(newTxtAsset.text);
         // Every entry under "items" must have "ID" and "Key"; SetState reads these for each entry.
         items = node["items"].AsArray;
     }

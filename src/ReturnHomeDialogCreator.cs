@@ -10,7 +10,6 @@ public class ReturnHomeDialogCreator
     public static GameObject CreateDialog()
     {
         // Returns null if no prefab exists at this Resources path.
-        var dialog = UnityEngine.Resources.Load<GameObject>("Prefabs/PartTime/ReturnHomeDialog");
-        return dialog;
+        return UnityEngine.Resources.Load<GameObject>("Prefabs/PartTime/ReturnHomeDialog");
     }
 }

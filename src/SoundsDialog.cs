@@ -33,14 +33,11 @@ public class SoundsDialog : MonoBehaviour
     /// </summary>
     private void SetSoundsVisual()
     {
-        float bgm = PlayerPrefs.GetFloat("sounds_bgm", 0.5f);
-        SlideBgm.value = bgm;
+        SlideBgm.value = PlayerPrefs.GetFloat("sounds_bgm", 0.5f);
 
-        float se = PlayerPrefs.GetFloat("sounds_se", 0.5f);
-        SliderSe.value = se;
+        SliderSe.value = PlayerPrefs.GetFloat("sounds_se", 0.5f);
 
-        float voice = PlayerPrefs.GetFloat("sounds_voice", 1f);
-        SliderVoice.value = voice;
+        SliderVoice.value = PlayerPrefs.GetFloat("sounds_voice", 1f);
     }
     // Use this for initialization
     void Start()

@@ -146,8 +146,7 @@ public class StillOpenDialog : MonoBehaviour
 
         // The prefab text holds a {0} slot filled with the price, e.g. "{0}" becomes "1500"; this
         // must run before any text change.
-        string text = _txtDescription.text;
-        _txtDescription.text = string.Format(text, cost);
+        _txtDescription.text = string.Format(_txtDescription.text, cost);
 
         startAnimation();
     }

@@ -39,8 +39,7 @@ public class TalkHelpDialog : MonoBehaviour
 
         // ゲージを80%にする
         // 会話ゲージを一瞬で会話進捗度を合わせる処理
-        float fillAmount = (float)percent / 100;
-        ImageBarLeft.fillAmount = fillAmount;
+        ImageBarLeft.fillAmount = (float)percent / 100;
     }
 
     // Update is called once per frame

@@ -550,8 +550,7 @@ public class TalkScene : MonoBehaviour
 
                 TextSingleCharaName.text = (string)character1["Name"];
                 string iconName = string.Format("single_name_chara{0:00}", Param.CharacterID);
-                Sprite spriteIcon = _spriteAtlasLimeTalks.GetSprite(iconName);
-                ImageSingleCharaIcon.sprite = spriteIcon;
+                ImageSingleCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(iconName);
                 SetSingleFavRating();
 
                 //会話内容
@@ -605,11 +604,9 @@ public class TalkScene : MonoBehaviour
             TextLeftCharaName.text = (string)character1["Name"];
             TextRightCharaName.text = (string)character2["Name"];
             string spriteAtlasNameLeft = string.Format("group_name_chara{0:00}", (int)character1["ID"]);
-            Sprite spriteLeft = _spriteAtlasLimeTalks.GetSprite(spriteAtlasNameLeft);
-            ImageLeftCharaIcon.sprite = spriteLeft;
+            ImageLeftCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(spriteAtlasNameLeft);
             string spriteName = string.Format("group_name_chara{0:00}", (int)character2["ID"]);
-            Sprite spriteRight = _spriteAtlasLimeTalks.GetSprite(spriteName);
-            ImageRightCharaIcon.sprite = spriteRight;
+            ImageRightCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(spriteName);
             SetFavRating();
 
             //会話内容
@@ -1500,14 +1497,11 @@ public class TalkScene : MonoBehaviour
         else if (choice1[0]["Stamp"] != null)
         {
             //	スタンプ
-            Sprite chosic1 = _spriteAtlasLimeTalks.GetSprite((string)choice1[0]["Stamp"]);
-            ImageStamp1.sprite = chosic1;
+            ImageStamp1.sprite = _spriteAtlasLimeTalks.GetSprite((string)choice1[0]["Stamp"]);
             ImageStamp1.SetNativeSize();
-            Sprite chosic2 = _spriteAtlasLimeTalks.GetSprite((string)choice2[0]["Stamp"]);
-            ImageStamp2.sprite = chosic2;
+            ImageStamp2.sprite = _spriteAtlasLimeTalks.GetSprite((string)choice2[0]["Stamp"]);
             ImageStamp2.SetNativeSize();
-            Sprite chosic3 = _spriteAtlasLimeTalks.GetSprite((string)choice3[0]["Stamp"]);
-            ImageStamp3.sprite = chosic3;
+            ImageStamp3.sprite = _spriteAtlasLimeTalks.GetSprite((string)choice3[0]["Stamp"]);
             ImageStamp3.SetNativeSize();
             // The stamp buttons use the same string-key shuffle as the text buttons: a random
             // digit 1–9, "+", then the choice number. The sorted order of those keys decides which
@@ -2249,8 +2243,7 @@ public class TalkScene : MonoBehaviour
             }
         }
         // The title font is loaded from Resources each time a title is made.
-        Font font = Resources.Load<Font>("Fonts/hiragino_maru_go_stdn_w6");
-        Title.font = font;
+        Title.font = Resources.Load<Font>("Fonts/hiragino_maru_go_stdn_w6");
         Title.color = new Color(255, 255, 255);
         Title.fontSize = 20;
         Title.GetComponent<RectTransform>().sizeDelta = new Vector2(230, 40);
@@ -2282,8 +2275,7 @@ public class TalkScene : MonoBehaviour
         textObj.AddComponent<Text>();
         Text Title = textObj.GetComponent<Text>();
         Title.text = "LIME " + _talkPartNo;
-        Font font = Resources.Load<Font>("Fonts/hiragino_maru_go_stdn_w6");
-        Title.font = font;
+        Title.font = Resources.Load<Font>("Fonts/hiragino_maru_go_stdn_w6");
         Title.fontSize = 24;
         Title.transform.localPosition = new Vector2(-200, 0.0f);
         Title.GetComponent<RectTransform>().sizeDelta = new Vector2(
@@ -2614,8 +2606,7 @@ public class TalkScene : MonoBehaviour
 
         // The rate is read as a percentage, so 45 fills 0.45 of the bar. fillAmount only covers
         // 0..1, so a rate outside 0..100 would go past the bar's ends.
-        float per = (float)rate / 100.0f;
-        ImageSingleBar.fillAmount = per;
+        ImageSingleBar.fillAmount = (float)rate / 100.0f;
         TextSingleRate.text = rate.ToString() + "%";
     }
 
