@@ -197,7 +197,7 @@ public class AlbumStoryScene : MonoBehaviour
             }
             //エンディングロットが解放されていたら
             //ちなみにエンディングロットは2が期待値
-            bool isEnding = gameManager.IsSingleCharacterEndingRoot(i, 2);
+            bool isEnding = gameManager.IsSingleCharacterEndingRoot(i, (int)SingleLimeEnding.HappyEnd);
             if (isEnding)
             {
                 //エンディングスティルを取得

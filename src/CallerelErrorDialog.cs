@@ -30,13 +30,13 @@ public class CallerelErrorDialog : MonoBehaviour
 
         // Awake runs before a creator can assign these fields on a fresh instance, so the values
         // seen here are the ones already serialized.
-        if (state == 300)
+        if (state == (int)Callerel.GameState.GAME_MAINTENANCE)
         {
             _txtTitle.text = "メンテナンス中";
         }
 		else
 		{
-			if (state == 400)
+			if (state == (int)Callerel.GameState.GAME_DETH)
 			{
 				_txtTitle.text = "サービス停止";
 			}

@@ -128,19 +128,19 @@ public class ChartDialog : MonoBehaviour
             Text keyItemCountText = keyItem.Find("txtKeyItemCount").GetComponent<Text>();
             if (keyName.Equals("keyItemBase1"))
             {
-                itemCount = gameManager.GetKeyItemCount(0);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Green);
             }
             else if (keyName.Equals("keyItemBase2"))
             {
-                itemCount = gameManager.GetKeyItemCount(1);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Orange);
             }
             else if (keyName.Equals("keyItemBase3"))
             {
-                itemCount = gameManager.GetKeyItemCount(2);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Blue);
             }
             else if (keyName.Equals("keyItemBase4"))
             {
-                itemCount = gameManager.GetKeyItemCount(3);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Red);
             }
             keyItemCountText.text = itemCount.ToString();
         }

@@ -177,7 +177,7 @@ public class ChartGroupContents : MonoBehaviour
             itemLabel.gameObject.SetActive(false);
             btnRetry.gameObject.SetActive(false);
         }
-        if (_currentEnding == 0)
+        if (_currentEnding == (int)GroupLimeEnding.Playing)
         {
             imgNow.gameObject.SetActive(true);
             imgFav.gameObject.SetActive(true);
@@ -272,12 +272,12 @@ public class ChartGroupContents : MonoBehaviour
             // Ending root 2 is the left (pink) ending and root 3 is the right (blue) one. The
             // sprite name is the colour plus a two-digit group id, for example
             // "talk_chart_pink01".
-            hit = gameManager.IsGroupEndingRoot(_groupID, 2);
+            hit = gameManager.IsGroupEndingRoot(_groupID, (int)GroupLimeEnding.LeftRoot);
             resourcesPath = string.Format("talk_chart_pink{0:00}", _groupID);
         }
         else
         {
-            hit = gameManager.IsGroupEndingRoot(_groupID, 3);
+            hit = gameManager.IsGroupEndingRoot(_groupID, (int)GroupLimeEnding.RightRoot);
             resourcesPath = string.Format("talk_chart_blue{0:00}", _groupID);
         }
         // The sprite is assigned even when the end is not reached. Only the image's visibility
@@ -310,7 +310,7 @@ public class ChartGroupContents : MonoBehaviour
         bool hit = false;
         // Ending root 4 is the friend ending. Its text comes from the first entry of the chart's
         // "Ends" array.
-        hit = gameManager.IsGroupEndingRoot(_groupID, 4);
+        hit = gameManager.IsGroupEndingRoot(_groupID, (int)GroupLimeEnding.MiddleRoot);
 
         // 情報更新
         Text title = transformBase.Find("txtTitle").GetComponent<Text>();

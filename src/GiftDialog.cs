@@ -155,26 +155,26 @@ public class GiftDialog : MonoBehaviour
                     //各アイテム所持数を追加
                     switch (giftItemID)
                     {
-                        case 1: //1=エナジーバー
-                            GameManager.Instance.AddItemCount(1, giftCount);
+                        case (int)LocalGiftItemID.HPRecovery: //1=エナジーバー
+                            GameManager.Instance.AddItemCount((int)ItemNo.HPRecovery, giftCount);
                             break;
-                        case 2: //2=ヒントメガネ
-                            GameManager.Instance.AddItemCount(2, giftCount);
+                        case (int)LocalGiftItemID.HintGlass: //2=ヒントメガネ
+                            GameManager.Instance.AddItemCount((int)ItemNo.HintGlass, giftCount);
                             break;
-                        case 3: //3=コイン
+                        case (int)LocalGiftItemID.Coin: //3=コイン
                             GameManager.Instance.AddCoinCount(giftCount);
                             break;
-                        case 4: //4=キミドリの鍵
-                            GameManager.Instance.AddKeyItemCount(0, giftCount);
+                        case (int)LocalGiftItemID.KeyItemGreen: //4=キミドリの鍵
+                            GameManager.Instance.AddKeyItemCount((int)KeyItemNo.Green, giftCount);
                             break;
-                        case 5: //5=ダイダイの鍵
-                            GameManager.Instance.AddKeyItemCount(1, giftCount);
+                        case (int)LocalGiftItemID.KeyItemOrange: //5=ダイダイの鍵
+                            GameManager.Instance.AddKeyItemCount((int)KeyItemNo.Orange, giftCount);
                             break;
-                        case 6: //6=ミズイロの鍵
-                            GameManager.Instance.AddKeyItemCount(2, giftCount);
+                        case (int)LocalGiftItemID.KeyItemBlue: //6=ミズイロの鍵
+                            GameManager.Instance.AddKeyItemCount((int)KeyItemNo.Blue, giftCount);
                             break;
-                        case 7: //7=モモイロの鍵
-                            GameManager.Instance.AddKeyItemCount(3, giftCount);
+                        case (int)LocalGiftItemID.KeyItemRed: //7=モモイロの鍵
+                            GameManager.Instance.AddKeyItemCount((int)KeyItemNo.Red, giftCount);
                             break;
                     }
                 }

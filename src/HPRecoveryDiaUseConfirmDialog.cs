@@ -52,7 +52,7 @@ public class HPRecoveryDiaUseConfirmDialog : MonoBehaviour {
             int pointCount = gameManager.GetPointCount("dia");
             // The cost of 3 is checked again here because the balance can change after
             // SetCurrentDia ran.
-            if (pointCount >= 3) {
+            if (pointCount >= Const.HP_RECOVERY_DIA_COST) {
                 int hp = gameManager.GetHP();
                 if (hp >= gameManager.GetPlayerMaxHP()) {
                     AudioManager.Instance.PlaySE("sounds/ses/cancell");
@@ -63,7 +63,7 @@ public class HPRecoveryDiaUseConfirmDialog : MonoBehaviour {
                     Common.sendUnityAnalyze("diaHPRecovery", null);
                     // Diamonds are deducted first, and the refill happens only in the callback, so
                     // the refill waits on the deduction.
-                    gameManager.MinusPointCount(3, "dia", 1, () => {
+                    gameManager.MinusPointCount(Const.HP_RECOVERY_DIA_COST, "dia", 1, () => {
                         gameManager.SetHPFullRecovery();
                     });
                     // The dialog closes right away, without waiting for the deduction callback.
@@ -85,10 +85,10 @@ public class HPRecoveryDiaUseConfirmDialog : MonoBehaviour {
     private void SetCurrentDia() {
         _txtAlert.gameObject.SetActive(false);
         int possessionDia = gameManager.GetPointCount("dia");
-        _txtDia.text = string.Format("消費ダイヤ：{0}\n所持数　　：{1}", 3, possessionDia);
+        _txtDia.text = string.Format("消費ダイヤ：{0}\n所持数　　：{1}", Const.HP_RECOVERY_DIA_COST, possessionDia);
 
         // With fewer than 3 diamonds, the yes button is replaced by the shop button.
-        if (possessionDia >= 3) {
+        if (possessionDia >= Const.HP_RECOVERY_DIA_COST) {
             _btnYes.gameObject.SetActive(true);
             _btnShop.gameObject.SetActive(false);
         } else {

@@ -56,7 +56,7 @@ public class HintDiaUseConfirmDialog : MonoBehaviour
             var currentDia = gameManager.GetPointCount("dia");
             // Checked again at click time, since the count may have changed since the dialog was
             // shown; if too low, the dialog just closes.
-            if(currentDia >= 2)
+            if(currentDia >= Const.HINT_DIA_COST)
             {
                 AudioManager.Instance.PlaySE("sounds/ses/button00");
 
@@ -64,7 +64,7 @@ public class HintDiaUseConfirmDialog : MonoBehaviour
 
                 // The hint opens only in the completion callback, after the 2 diamonds are
                 // deducted.
-                gameManager.MinusPointCount(2, "dia", 1, () => {
+                gameManager.MinusPointCount(Const.HINT_DIA_COST, "dia", 1, () => {
                     // ヒントOPEN発火
                     NotificationCenter.DefaultCenter.PostNotification(null, "SetHintOpenDiaUse");
                 });     
@@ -88,9 +88,9 @@ public class HintDiaUseConfirmDialog : MonoBehaviour
         _txtAlert.gameObject.SetActive(false);
         var count = gameManager.GetPointCount("dia");
         // The cost is fixed at 2, and the ideographic spaces align the two labels.
-        _txtDia.text = string.Format("消費ダイヤ：{0}\n所持数\u3000\u3000：{1}", 2, count);
+        _txtDia.text = string.Format("消費ダイヤ：{0}\n所持数\u3000\u3000：{1}", Const.HINT_DIA_COST, count);
         // With fewer than 2 diamonds, Yes is swapped for the shop button and the alert is shown.
-        if (count >= 2)
+        if (count >= Const.HINT_DIA_COST)
         {
             _btnYes.gameObject.SetActive(true);
             _btnShop.gameObject.SetActive(false);

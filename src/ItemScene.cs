@@ -409,7 +409,7 @@ public class ItemScene : MonoBehaviour
     void OnHPMaxUPConfirmYesClick()
     {
         //3番＝HPMAXUP
-        int itemID = 3;
+        int itemID = (int)ItemNo.HPMaxUP;
         JSONNode item = productInfos["Product" + itemID.ToString()];
 
         int itemCount = gameManager.GetItemCount(itemID);
@@ -423,7 +423,7 @@ public class ItemScene : MonoBehaviour
         if (itemCount < itemMaxCount)
         {
             //HPMaxのアイテムが最大値を越えていなかったら
-            gameManager.MinusPointCount((int)item["DiaCount"], "dia", 1);
+            gameManager.MinusPointCount((int)item["DiaCount"], "dia", (int)CallerelManager.PointUseReason.ITEM);
 
             gameManager.AddItemCount(itemID, 1);
         }

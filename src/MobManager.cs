@@ -47,8 +47,8 @@ public class MobManager : MonoBehaviour
 
 	public void Fever()
 	{
-		speed = 5f;
-		timeScale.Value = 5f;
+		speed = Const.FEVER_SPEED;
+		timeScale.Value = Const.FEVER_SPEED;
 	}
 
 	public void SetSpeed(float sp)
@@ -58,7 +58,7 @@ public class MobManager : MonoBehaviour
 
 	public void Play()
 	{
-		speed = 1;
+		speed = Const.NORMAL_SPEED;
 		timeScale.Value = speed;
 	}
 

@@ -457,19 +457,19 @@ public class MyPageScene : MonoBehaviour
 		_btnTestKeyGreen.onClick.AddListener(delegate() {
 			// Each grant button appends its own digit, from 1 to 8, to the time string. Grants
 			// made from the same time string by different buttons therefore get different ids.
-			GameManager.Instance.AddLocalGift("", 4, 1, DateTimeServer.GetNowTimeStr() + "1", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.KeyItemGreen, 1, DateTimeServer.GetNowTimeStr() + "1", 3, "テスト用");
 		});
 		/* 橙の鍵付与 */
 		_btnTestKeyOrange.onClick.AddListener(delegate() {
-			GameManager.Instance.AddLocalGift("", 5, 1, DateTimeServer.GetNowTimeStr() + "2", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.KeyItemOrange, 1, DateTimeServer.GetNowTimeStr() + "2", 3, "テスト用");
 		});
 		/* 碧の鍵付与 */
 		_btnTestKeyBlue.onClick.AddListener(delegate() {
-			GameManager.Instance.AddLocalGift("", 6, 1, DateTimeServer.GetNowTimeStr() + "3", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.KeyItemBlue, 1, DateTimeServer.GetNowTimeStr() + "3", 3, "テスト用");
 		});
 		/* 紅の鍵付与 */
 		_btnTestKeyPink.onClick.AddListener(delegate() {
-			GameManager.Instance.AddLocalGift("", 7, 1, DateTimeServer.GetNowTimeStr() + "4", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.KeyItemRed, 1, DateTimeServer.GetNowTimeStr() + "4", 3, "テスト用");
 		});
 		/* ダイヤ付与 */
 		_btnTestDia.onClick.AddListener(delegate() {
@@ -479,15 +479,15 @@ public class MyPageScene : MonoBehaviour
 		});
 		/* コイン付与 */
 		_btnTestCoin.onClick.AddListener(delegate() {
-			GameManager.Instance.AddLocalGift("", 3, 1000, DateTimeServer.GetNowTimeStr() + "6", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.Coin, 1000, DateTimeServer.GetNowTimeStr() + "6", 3, "テスト用");
 		});
 		/* ヒントグラス付与 */
 		_btnTestHintGlass.onClick.AddListener(delegate() {
-			GameManager.Instance.AddLocalGift("", 2, 1, DateTimeServer.GetNowTimeStr() + "7", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.HintGlass, 1, DateTimeServer.GetNowTimeStr() + "7", 3, "テスト用");
 		});
 		/* フィーバーボール付与 */
 		_btnTestFever.onClick.AddListener(delegate() {
-			GameManager.Instance.AddLocalGift("", 8, 1, DateTimeServer.GetNowTimeStr() + "8", 3, "テスト用");
+			GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.Fever, 1, DateTimeServer.GetNowTimeStr() + "8", 3, "テスト用");
 		});
 
 		/* サーバー時間/端末時間 */

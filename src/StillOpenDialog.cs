@@ -162,10 +162,10 @@ public class StillOpenDialog : MonoBehaviour
 
             Text itemCountText = child.Find("txtKeyItemCount").GetComponent<Text>();
             // Only children named keyItemBase1–4 map to item indices 0–3; any other child shows 0.
-            if (childName.Equals("keyItemBase1")) { itemCount = gameManager.GetKeyItemCount(0); }
-            else if (childName.Equals("keyItemBase2")) { itemCount = gameManager.GetKeyItemCount(1); }
-            else if (childName.Equals("keyItemBase3")) { itemCount = gameManager.GetKeyItemCount(2); }
-            else if (childName.Equals("keyItemBase4")) { itemCount = gameManager.GetKeyItemCount(3); }
+            if (childName.Equals("keyItemBase1")) { itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Green); }
+            else if (childName.Equals("keyItemBase2")) { itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Orange); }
+            else if (childName.Equals("keyItemBase3")) { itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Blue); }
+            else if (childName.Equals("keyItemBase4")) { itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Red); }
 
             itemCountText.text = itemCount.ToString();
         }

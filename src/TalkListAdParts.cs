@@ -36,7 +36,7 @@ public class TalkListAdParts : MonoBehaviour
                     //ダイヤを1つプラス
                     // The popup is created once the server has added the diamond, so its
                     // before/after balance is right.
-                    GameManager.Instance.AddFreePointCount(1, "dia",2, 0, () =>
+                    GameManager.Instance.AddFreePointCount(1, "dia",(int)CallerelManager.PointGiveReason.MOVIE_REWARD, 0, () =>
                     {
                         Canvas canvas = Common.GetActiveSceneCanvas();
                         GameObject obj = FragmentDiamondDialogCreator.CreateDialog(0);

@@ -309,7 +309,7 @@ public class TalkScene : MonoBehaviour
         }
 
         //シーンの状態を描画中にする
-        SetSceneState(0);
+        SetSceneState((int)TalkSceneStates.SetUp);
 
         //ゲーム情報を取得
         gameManager = GameManager.Instance;
@@ -651,7 +651,7 @@ public class TalkScene : MonoBehaviour
                     // With a saved bad ending (1) the dialog opens only if progress reached the
                     // branch's last entry.
                     int showChara = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
-                    if (showChara == 1)
+                    if (showChara == (int)SingleLimeEnding.BadEnd)
                     {
                         JSONArray choiceBad = talks["Block" + CurrentBlockNo]["Choice" + CurrentChoiceNo].AsArray;
                         if ((CurrentProgressNo + 1) >= choiceBad.Count)
@@ -663,7 +663,7 @@ public class TalkScene : MonoBehaviour
                         }
 
                     }
-                    else if (showChara != 0
+                    else if (showChara != (int)SingleLimeEnding.Playing
                         && gameManager.ShowedSingleEndEvent(Param.CharacterID)
                         && CurrentBlockNo > gameManager.GetSingleLimeMaxBlock(Param.CharacterID))
                     {
@@ -682,7 +682,7 @@ public class TalkScene : MonoBehaviour
                 .Subscribe(_ =>
                 {
                     int showChara = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
-                    if (showChara == 1)
+                    if (showChara == (int)GroupLimeEnding.BadEnd)
                     {
                         JSONArray choiceBad = talks["Block" + CurrentBlockNo]["Choice" + CurrentChoiceNo].AsArray;
                         if ((CurrentProgressNo + 1) >= choiceBad.Count)
@@ -693,7 +693,7 @@ public class TalkScene : MonoBehaviour
                             CreateTalkEndTitle(true);
                         }
                     }
-                    else if (showChara != 0
+                    else if (showChara != (int)GroupLimeEnding.Playing
                         && CurrentBlockNo > gameManager.GetGroupLimeMaxBlock(Param.GroupID)
                         && gameManager.ShowedGroupNakabiEvent(Param.GroupID))
                     {
@@ -891,7 +891,7 @@ public class TalkScene : MonoBehaviour
                 Instantiate(obj, _canvas.transform);
             }
 
-            if (gameManager.GetCurrentGroupLimeEnding(Param.GroupID) != 0)
+            if (gameManager.GetCurrentGroupLimeEnding(Param.GroupID) != (int)GroupLimeEnding.Playing)
             {
                 // Any saved group ending puts the talk in auto progress.
                 IsAutoProgressMode = true;
@@ -929,17 +929,17 @@ public class TalkScene : MonoBehaviour
                         gameManager.SetSingleTutorial(4);
                         _TalkSingleTutorialDialog.gameObject.SetActive(true);
                         gameManager.AddCoinCount(300);
-                        gameManager.AddKeyItemCount(0, 1);
-                        gameManager.AddKeyItemCount(1, 1);
-                        gameManager.AddKeyItemCount(2, 1);
-                        gameManager.AddKeyItemCount(3, 1);
+                        gameManager.AddKeyItemCount((int)KeyItemNo.Green, 1);
+                        gameManager.AddKeyItemCount((int)KeyItemNo.Orange, 1);
+                        gameManager.AddKeyItemCount((int)KeyItemNo.Blue, 1);
+                        gameManager.AddKeyItemCount((int)KeyItemNo.Red, 1);
                     }
                 }
 
                 JSONNode limeInfo = gameManager.GetSingleLime(Param.CharacterID);
                 JSONNode talk = limeInfo["Block" + CurrentBlockNo];
 
-                if (gameManager.GetCurrentSingleLimeEnding(Param.CharacterID) == 1)
+                if (gameManager.GetCurrentSingleLimeEnding(Param.CharacterID) == (int)SingleLimeEnding.BadEnd)
                 {
                     IsAutoProgressMode = true;
                 }
@@ -1421,7 +1421,7 @@ public class TalkScene : MonoBehaviour
         {
             return;
         }
-        SetSceneState(2);
+        SetSceneState((int)TalkSceneStates.UserChoice);
         // The keyboard button is lit only on the first entry into choice mode.
         if (!IsChoiceMode)
         {
@@ -1557,7 +1557,7 @@ public class TalkScene : MonoBehaviour
         // in Update.
         if (talkInfo["BadEnd"] != null)
         {
-            gameManager.SetCurrentSingleLimeEnding(Param.CharacterID, 1);
+            gameManager.SetCurrentSingleLimeEnding(Param.CharacterID, (int)SingleLimeEnding.BadEnd);
             gameManager.SetIsBadEnd("Single", Param.CharacterID, CurrentBlockNo);
             _showSingleBadEndEffect = true;
         }
@@ -1585,7 +1585,7 @@ public class TalkScene : MonoBehaviour
         // ここで投稿されてきたトークイベントを種別ごとに分けて投稿
         if (charaID == 0)
         {
-            SetSceneState(5);
+            SetSceneState((int)TalkSceneStates.Posting);
             Debug.Log("主人公の投稿");
             GameObject postLimePanel = PanelLimeYouPartsCreator.CreateParts(charaID, string.Empty,
                 CurrentBlockNo, CurrentChoiceNo, prog, param);
@@ -1601,14 +1601,14 @@ public class TalkScene : MonoBehaviour
             {
                 SetNextBlock();
             }
-            SetSceneState(1);
+            SetSceneState((int)TalkSceneStates.Wait);
             IsChoiceMode = false;
             ScrollBottom();
             SetSingleFavRating();
         }
         else
         {
-            SetSceneState(5);
+            SetSceneState((int)TalkSceneStates.Posting);
 
             bool isWriting = true;
 
@@ -1666,7 +1666,7 @@ public class TalkScene : MonoBehaviour
                 SetNextBlock();
             }
 
-            SetSceneState(1);
+            SetSceneState((int)TalkSceneStates.Wait);
             IsChoiceMode = false;
             ScrollBottom();
             SetSingleFavRating();
@@ -1764,7 +1764,7 @@ public class TalkScene : MonoBehaviour
         if (talkInfo["BadEnd"] != null)
         {
             Debug.Log("ばっどえんどになりましたーーーーーーーーーーーーーー");
-            gameManager.SetCurrentGroupLimeEnding(Param.GroupID, 1);
+            gameManager.SetCurrentGroupLimeEnding(Param.GroupID, (int)GroupLimeEnding.BadEnd);
             gameManager.SetIsBadEnd("Group", Param.GroupID, CurrentBlockNo);
             _showGroupBadEndEffect = true;
         }
@@ -1792,7 +1792,7 @@ public class TalkScene : MonoBehaviour
         if (charaID == 0)
         {
             //主人公トーク
-            SetSceneState(5);
+            SetSceneState((int)TalkSceneStates.Posting);
             Debug.Log("主人公の投稿");
             GameObject postLimePanel = PanelLimeYouPartsCreator.CreateParts(charaID, string.Empty,
                 CurrentBlockNo, CurrentChoiceNo, prog, param);
@@ -1810,7 +1810,7 @@ public class TalkScene : MonoBehaviour
                 SetNextBlock();
             }
 
-            SetSceneState(1);
+            SetSceneState((int)TalkSceneStates.Wait);
             IsChoiceMode = false;
             ScrollBottom();
             SetFavRating();
@@ -1818,7 +1818,7 @@ public class TalkScene : MonoBehaviour
         else
         {
             //その他キャラトーク
-            SetSceneState(5);
+            SetSceneState((int)TalkSceneStates.Posting);
 
             bool isWriting = true;
             // In group 1's block 0 every line but the last is posted without the typing animation.
@@ -1908,7 +1908,7 @@ public class TalkScene : MonoBehaviour
                 SetNextBlock();
             }
 
-            SetSceneState(1);
+            SetSceneState((int)TalkSceneStates.Wait);
             IsChoiceMode = false;
             ScrollBottom();
             SetFavRating();
@@ -1995,7 +1995,7 @@ public class TalkScene : MonoBehaviour
 
         if (Param.GroupID == 0)
         {
-            if (gameManager.GetCurrentSingleLimeEnding(Param.CharacterID) == 1)
+            if (gameManager.GetCurrentSingleLimeEnding(Param.CharacterID) == (int)SingleLimeEnding.BadEnd)
             {
                 isShowEnd = true;
             }
@@ -2045,7 +2045,7 @@ public class TalkScene : MonoBehaviour
                     }
                 }
             }
-            if (gameManager.GetCurrentGroupLimeEnding(Param.GroupID) == 1)
+            if (gameManager.GetCurrentGroupLimeEnding(Param.GroupID) == (int)GroupLimeEnding.BadEnd)
             {
                 isShowEnd = true;
             }
@@ -2199,15 +2199,15 @@ public class TalkScene : MonoBehaviour
             {
                 switch (gameManager.GetCurrentSingleLimeEnding(Param.CharacterID))
                 {
-                    case 1:
+                    case (int)SingleLimeEnding.BadEnd:
                         Title.text = "Bad End.";
                         Image.transform.localScale = new Vector3(1.0f, 1.0f);
                         break;
-                    case 2:
+                    case (int)SingleLimeEnding.HappyEnd:
                         Title.text = "Happy End.";
                         Image.transform.localScale = new Vector3(1.0f, 1.0f);
                         break;
-                    case 3:
+                    case (int)SingleLimeEnding.NormalEnd:
                         Title.text = "Normal End.";
                         Image.transform.localScale = new Vector3(1.0f, 1.0f);
                         break;
@@ -2225,13 +2225,13 @@ public class TalkScene : MonoBehaviour
             {
                 switch (gameManager.GetCurrentGroupLimeEnding(Param.GroupID))
                 {
-                    case 4:
+                    case (int)GroupLimeEnding.MiddleRoot:
                         Title.text = "Friend End.";
                         break;
-                    case 2:
+                    case (int)GroupLimeEnding.LeftRoot:
                         Title.text = (string)character1["ShortName"] + " ルート";
                         break;
-                    case 3:
+                    case (int)GroupLimeEnding.RightRoot:
                         Title.text = (string)character2["ShortName"] + " ルート";
                         break;
                     // Group ending code 1, the bad end, falls to the default along with any
@@ -2406,7 +2406,7 @@ public class TalkScene : MonoBehaviour
             }
         }
 
-        SetSceneState(1);
+        SetSceneState((int)TalkSceneStates.Wait);
         // The single path also resets the default scroll offset; the group path leaves it as set
         // by Start.
         DefalutSize = new Vector2(0.0f, 173.0f);
@@ -2551,7 +2551,7 @@ public class TalkScene : MonoBehaviour
             }
         }
 
-        SetSceneState(1);
+        SetSceneState((int)TalkSceneStates.Wait);
         ScrollBottom();
 
         // Unlike the single version, this checks progress (not the choice number) on the
@@ -2581,17 +2581,17 @@ public class TalkScene : MonoBehaviour
         // The threshold that switches the single meter to its full sprite depends on the current
         // talk part. Part 1 needs 60, part 2 needs 80, and every other part needs 100. A rate of
         // 65 in part 1 shows single_meter_04; the same 65 in part 2 shows single_meter_02.
-        int nextline = 100;
+        int nextline = Const.TALK_SINGLE_HAPPY_CONDITION_HURDLE_3;
         switch (type)
         {
             case 1:
-                nextline = 60;
+                nextline = Const.TALK_SINGLE_HAPPY_CONDITION_HURDLE_1;
                 break;
             case 2:
-                nextline = 80;
+                nextline = Const.TALK_SINGLE_HAPPY_CONDITION_HURDLE_2;
                 break;
             default:
-                nextline = 100;
+                nextline = Const.TALK_SINGLE_HAPPY_CONDITION_HURDLE_3;
                 break;
         }
 
@@ -2829,7 +2829,7 @@ public class TalkScene : MonoBehaviour
         {
             // Item 2 is the hint item. With at least one, the item dialog opens; otherwise the
             // paid dialog opens.
-            int itemCount = gameManager.GetItemCount(2);
+            int itemCount = gameManager.GetItemCount((int)ItemNo.HintGlass);
             var diaCount = gameManager.GetPointCount("dia");
 
             if (itemCount >= 1)
@@ -3148,7 +3148,7 @@ public class TalkScene : MonoBehaviour
             int endFlg = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
             // Choices are taken only in choice mode, with no keyboard slide running and no ending
             // set, so auto-progress endings cannot be changed.
-            if (IsChoiceMode && !runningKeyboardAnimation && endFlg == 0)
+            if (IsChoiceMode && !runningKeyboardAnimation && endFlg == (int)GroupLimeEnding.Playing)
             {
                 //オートプログレスでメタな動作を防ぐためにエンドフラグを追加
                 if (Param.GroupID == 1 && CurrentBlockNo == 1)
@@ -3232,7 +3232,7 @@ public class TalkScene : MonoBehaviour
                 else if ((favCharaID % 2) == 1)
                 {
                     //左寄りの演出
-                    int tmp = favLeft + 5;
+                    int tmp = favLeft + (int)GroupLimeFav.Left;
                     if (tmp >= 100)
                     {
                         tmp = 100;
@@ -3244,7 +3244,7 @@ public class TalkScene : MonoBehaviour
                 else
                 {
                     //右寄りの演出
-                    int tmp = favLeft + -5;
+                    int tmp = favLeft + (int)GroupLimeFav.Right;
                     if (tmp <= 0)
                     {
                         tmp = 0;
@@ -3264,7 +3264,7 @@ public class TalkScene : MonoBehaviour
                 {
                     if (choiceGroupEffects != null)
                     {
-                        SetSceneState(1);
+                        SetSceneState((int)TalkSceneStates.Wait);
                         IsChoiceMode = false;
                         choiceGroupEffects.GetComponent<CanvasGroup>().DOFade(0.0f, 1.0f).SetEase(Ease.Linear).OnComplete(() =>
                         {
@@ -3297,7 +3297,7 @@ public class TalkScene : MonoBehaviour
             _showedLackLikablirityDialog = false;
             _isLackLikablirity = false;
             int endFlg = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
-            if (IsChoiceMode && !runningKeyboardAnimation && endFlg == 0)
+            if (IsChoiceMode && !runningKeyboardAnimation && endFlg == (int)SingleLimeEnding.Playing)
             {
                 //入力した物を記録しておく
                 //それぞれのブロックにおいて、この回数の会話が行われている。
@@ -3330,7 +3330,7 @@ public class TalkScene : MonoBehaviour
                     if (favType == -1)
                     {
                         //マイナス
-                        int value = favCurrent + -5;
+                        int value = favCurrent + (int)SingleLimeFav.Bad;
                         if (value <= 0)
                         {
                             value = 0;
@@ -3343,7 +3343,7 @@ public class TalkScene : MonoBehaviour
                     else if (favType == 1)
                     {
                         //プラス
-                        int value = favCurrent + 3;
+                        int value = favCurrent + (int)SingleLimeFav.Good;
                         if (value >= 100)
                         {
                             value = 100;
@@ -3354,7 +3354,7 @@ public class TalkScene : MonoBehaviour
                     else
                     {
                         //大幅プラス
-                        int value = favCurrent + 6;
+                        int value = favCurrent + (int)SingleLimeFav.Excelent;
                         if (value >= 100)
                         {
                             value = 100;
@@ -3417,7 +3417,7 @@ public class TalkScene : MonoBehaviour
                     {
                         if (choiceGroupEffects != null)
                         {
-                            SetSceneState(1);
+                            SetSceneState((int)TalkSceneStates.Wait);
                             IsChoiceMode = false;
                             choiceGroupEffects.GetComponent<CanvasGroup>().DOFade(0.0f, 1.0f).SetEase(Ease.Linear).OnComplete(() =>
                             {
@@ -3695,7 +3695,7 @@ public class TalkScene : MonoBehaviour
             // 個人トークなのでグループチュートリアルは現れない
             int endFlgCharacter = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
             // endFlg is true while no ending is set, and the keyboard only works in that state.
-            if (endFlgCharacter == 0)
+            if (endFlgCharacter == (int)SingleLimeEnding.Playing)
             {
                 endFlg = true;
             }
@@ -3703,7 +3703,7 @@ public class TalkScene : MonoBehaviour
         else
         {
             int endFlgGroup = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
-            if (endFlgGroup == 0)
+            if (endFlgGroup == (int)GroupLimeEnding.Playing)
             {
                 endFlg = true;
             }
@@ -3754,7 +3754,7 @@ public class TalkScene : MonoBehaviour
             if (gameManager.GetFinishedGroupTutorial() == 6 && isBadEndChoice)
             {
                 gameManager.SetFinishedGroupTutorial(7);
-                gameManager.AddItemCount(2, 1);
+                gameManager.AddItemCount((int)ItemNo.HintGlass, 1);
                 Observable.Timer(TimeSpan.FromSeconds(1.5f))
                 .Subscribe(_ =>
                 {
