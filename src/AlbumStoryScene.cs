@@ -85,14 +85,14 @@ public class AlbumStoryScene : MonoBehaviour
         NotificationAdd();
         Debug.LogWarning("AlbumStoryScene.OnEnableScene" + param);
         Param.type = param;
-        Hashtable params1 = MultiSceneManager.Instance.parameter;
+        Hashtable parameter = MultiSceneManager.Instance.parameter;
 
         // A value passed through SceneMoveParams overrides the param argument. It must be a boxed
         // int, or the cast throws.
-        if (params1.Contains("SceneMoveParams"))
+        if (parameter.Contains("SceneMoveParams"))
         {
-            Hashtable hash1 = (Hashtable)params1["SceneMoveParams"];
-            Param.type = (int)hash1["param"];
+            Hashtable sceneMoveParams = (Hashtable)parameter["SceneMoveParams"];
+            Param.type = (int)sceneMoveParams["param"];
         }
         // An empty array means every needed atlas is cached and the list is built at once.
         // Otherwise the download scene gets the missing IDs, and AlbumStoryScene with 1 as the

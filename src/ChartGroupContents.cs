@@ -127,20 +127,20 @@ public class ChartGroupContents : MonoBehaviour
         Text title = transformBase.Find("txtTitle").GetComponent<Text>();
         Text message = transformBase.Find("txtMessage").GetComponent<Text>();
         Image imgGray = transformBase.Find("imgGray").GetComponent<Image>();
-        Button btnReset = transformBase.Find("btnRead1").GetComponent<Button>();
+        Button btnRead = transformBase.Find("btnRead1").GetComponent<Button>();
         if (isRead)
         {
             title.text = "Prologue：" + (string)eventPart["Name"];
             message.text = (string)eventPart["Description"];
             imgGray.gameObject.SetActive(false);
-            btnReset.gameObject.SetActive(true);
+            btnRead.gameObject.SetActive(true);
         }
         else
         {
             title.text = "Prologue";
             message.text = string.Empty;
             imgGray.gameObject.SetActive(true);
-            btnReset.gameObject.SetActive(false);
+            btnRead.gameObject.SetActive(false);
         }
     }
 

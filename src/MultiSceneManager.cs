@@ -122,17 +122,17 @@ public class MultiSceneManager : MonoBehaviour
 	/// always get a scene back.
 	/// </summary>
 	Scene GetSceneByName(string sceneName){
-		var team = SceneManager.GetActiveScene();
+		var foundScene = SceneManager.GetActiveScene();
 		for (var i = 0; i < SceneManager.sceneCount; i++) {
 			var scene = SceneManager.GetSceneAt(i);
 
 			if (scene.name.Equals(sceneName)) {
 				Debug.LogWarning ("GetSceneByName:" + sceneName + " ある");
-				team = scene;
+				foundScene = scene;
 				break;
 			}
 		}
-		return team;
+		return foundScene;
 	}
 
 
@@ -298,12 +298,12 @@ public class MultiSceneManager : MonoBehaviour
 			if (param.Contains ("DownloadingScene")) {
 				Debug.Log ("DownloadingScene");
 
-				Hashtable emptyParams = (Hashtable)param ["DownloadingScene"];
-				bool isAll = (bool)emptyParams ["isAll"];
-				bool isForce = (bool)emptyParams ["isForce"];
-				int [] targetCacheFileNO = (int[])emptyParams ["targetCacheFileNO"];
-				string sceneKey = (string)emptyParams ["sceneKey"];
-				int _param = (int)emptyParams ["param"];
+				Hashtable downloadParams = (Hashtable)param ["DownloadingScene"];
+				bool isAll = (bool)downloadParams ["isAll"];
+				bool isForce = (bool)downloadParams ["isForce"];
+				int [] targetCacheFileNO = (int[])downloadParams ["targetCacheFileNO"];
+				string sceneKey = (string)downloadParams ["sceneKey"];
+				int _param = (int)downloadParams ["param"];
 
 				Scene nextScene = GetSceneByName (SceneKeyLoadingScene);
 				GameObject[] obs = nextScene.GetRootGameObjects ();
@@ -466,29 +466,29 @@ public class MultiSceneManager : MonoBehaviour
 		//SceneGroup1
 
 		for(int i = 0; i <= SceneGroup1.Count - 1; i++){
-			string se = (string)SceneGroup1 [i];
-			if(se.Equals(sceneKey)){
+			string sceneName = (string)SceneGroup1 [i];
+			if(sceneName.Equals(sceneKey)){
 				return 1;
 			}
 		}
 		//SceneGroup2
 		for(int i = 0; i <= SceneGroup2.Count - 1; i++){
-			string se = (string)SceneGroup2 [i];
-			if(se.Equals(sceneKey)){
+			string sceneName = (string)SceneGroup2 [i];
+			if(sceneName.Equals(sceneKey)){
 				return 2;
 			}
 		}
 		//SceneGroup3
 		for(int i = 0; i <= SceneGroup3.Count - 1; i++){
-			string se = (string)SceneGroup3 [i];
-			if(se.Equals(sceneKey)){
+			string sceneName = (string)SceneGroup3 [i];
+			if(sceneName.Equals(sceneKey)){
 				return 3;
 			}
 		}
 		//SceneGroup4
 		for(int i = 0; i <= SceneGroup4.Count - 1; i++){
-			string se = (string)SceneGroup4 [i];
-			if(se.Equals(sceneKey)){
+			string sceneName = (string)SceneGroup4 [i];
+			if(sceneName.Equals(sceneKey)){
 				return 4;
 			}
 		}
@@ -505,29 +505,29 @@ public class MultiSceneManager : MonoBehaviour
 		Scene nowScene = SceneManager.GetActiveScene ();
 
 		for(int i = 0; i <= SceneGroup1.Count - 1; i++){
-			string se = (string)SceneGroup1 [i];
-			if(se.Equals(nowScene.name)){
+			string sceneName = (string)SceneGroup1 [i];
+			if(sceneName.Equals(nowScene.name)){
 				return 1;
 			}
 		}
 		//SceneGroup2
 		for(int i = 0; i <= SceneGroup2.Count - 1; i++){
-			string se = (string)SceneGroup2 [i];
-			if(se.Equals(nowScene.name)){
+			string sceneName = (string)SceneGroup2 [i];
+			if(sceneName.Equals(nowScene.name)){
 				return 2;
 			}
 		}
 		//SceneGroup3
 		for(int i = 0; i <= SceneGroup3.Count - 1; i++){
-			string se = (string)SceneGroup3 [i];
-			if(se.Equals(nowScene.name)){
+			string sceneName = (string)SceneGroup3 [i];
+			if(sceneName.Equals(nowScene.name)){
 				return 3;
 			}
 		}
 		//SceneGroup4
 		for(int i = 0; i <= SceneGroup4.Count - 1; i++){
-			string se = (string)SceneGroup4 [i];
-			if(se.Equals(nowScene.name)){
+			string sceneName = (string)SceneGroup4 [i];
+			if(sceneName.Equals(nowScene.name)){
 				return 4;
 			}
 		}
@@ -572,10 +572,10 @@ public class MultiSceneManager : MonoBehaviour
 		// overlay. With fadeTime 0.3 it fires after 0.25 s.
 		Observable.Timer (System.TimeSpan.FromSeconds (fadeTime - 0.05f)).Subscribe (_ => {
 
-			var op = SceneManager.GetSceneByName (sceneName);
+			var targetScene = SceneManager.GetSceneByName (sceneName);
 
-			if (op.IsValid ()) {
-				SceneManager.SetActiveScene (op);
+			if (targetScene.IsValid ()) {
+				SceneManager.SetActiveScene (targetScene);
 				FadeIn ();
 				SetSceneActive (sceneName);
 				// SetActiveScene on a scene that is already active raises no activeSceneChanged
@@ -591,11 +591,11 @@ public class MultiSceneManager : MonoBehaviour
 
 				// The target is not loaded yet, so it is loaded additively and becomes the shown
 				// scene once its sceneLoaded event arrives.
-				IList emptyscene = new string[]{
+				IList targetScenes = new string[]{
 					sceneName,
 				};
 
-				SceneLoad (emptyscene, sceneName);
+				SceneLoad (targetScenes, sceneName);
 			}
 
 

@@ -45,7 +45,7 @@ public class MyPageScene : MonoBehaviour
 	[SerializeField]
 	private Image NoticeDialog;
 
-	private string _strCreditKey = "\n" +
+	private string _strCreditText = "\n" +
 		"[企画/開発]\n" +
 		"株式会社SEEC\n" +
 		"\n" +
@@ -147,7 +147,7 @@ public class MyPageScene : MonoBehaviour
 		// 直参シェアを実施した時
 		NotificationCenter.DefaultCenter.AddObserver(this, RelatedSitesDialog.getOnOpenChoidariTwitterKey());
 
-		TextCredit.text = _strCreditKey;
+		TextCredit.text = _strCreditText;
 
 		// Must run after the text is assigned, because preferredHeight is measured from the
 		// current text. The width is kept and only the height grows to fit the credits.

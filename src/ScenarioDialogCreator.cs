@@ -88,14 +88,14 @@ public class ScenarioDialogCreator
 	public static GameObject CreateNanishiDialog(string key, int no, int characterID, int groupID, int nanishiType = 0)
 	{
 		var uiFab = Resources.Load("Prefabs/ScenarioDialog") as GameObject;
-		var t_prefab = UnityEngine.Object.Instantiate(uiFab);
-		ScenarioDialog dialog = t_prefab.GetComponent<ScenarioDialog>();
+		var instance = UnityEngine.Object.Instantiate(uiFab);
+		ScenarioDialog dialog = instance.GetComponent<ScenarioDialog>();
 		dialog.Init(key, no, characterID, groupID, 0, false, 1);
 		dialog.nanishiType = nanishiType;
 		dialog.isStartFade = 1;
 		dialog.isBlack = 1;
 		dialog.isEndEvent = 0;
 		dialog.gameObject.SetActive(true);
-		return t_prefab;
+		return instance;
 	}
 }

@@ -52,22 +52,22 @@ public class SceneTransitionManager : MonoBehaviour
 	// シーン遷移用カバー作る
     private static GameObject AddFadeCanvas()
 	{
-		GameObject objects = new GameObject("FadeCanvas");
+		GameObject canvasObject = new GameObject("FadeCanvas");
 
 		// The Image is added to the canvas object itself. The child named Image gets none, so
 		// GetComponentInChildren in SceneTransition returns this one.
-		Canvas canvas = objects.AddComponent<Canvas>();
+		Canvas canvas = canvasObject.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
 
-        RectTransform rect = objects.GetComponent<RectTransform>();
+        RectTransform rect = canvasObject.GetComponent<RectTransform>();
         rect.sizeDelta = new Vector2(Screen.width, Screen.height);
 
 		GameObject panelObject = new GameObject("Image");
-		Image panel = objects.AddComponent<Image>();
+		Image panel = canvasObject.AddComponent<Image>();
 		panel.color = Color.white;
-		panelObject.transform.SetParent(objects.transform, false);
+		panelObject.transform.SetParent(canvasObject.transform, false);
 
-		return objects;
+		return canvasObject;
 	}
 
     public void SceneTransition(string sceneName, TransitionType transitionType, float duration = 1.5f, Color color = default(Color), UnityAction unityAction = null)

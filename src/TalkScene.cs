@@ -318,7 +318,7 @@ public class TalkScene : MonoBehaviour
         ButtonBack.onClick.AddListener(() => OnBack());
         _btnHurdle.onClick.AddListener(() => OnHurdle());
 
-        ButtonReset.onClick.AddListener(() => OnReset());
+        ButtonReset.onClick.AddListener(() => OnProfile());
         ButtonHint.onClick.AddListener(() => OnHint());
 
         ButtonToggle.onClick.AddListener(() => OnToggle());
@@ -603,10 +603,10 @@ public class TalkScene : MonoBehaviour
 
             TextLeftCharaName.text = (string)character1["Name"];
             TextRightCharaName.text = (string)character2["Name"];
-            string spriteAtlasNameLeft = string.Format("group_name_chara{0:00}", (int)character1["ID"]);
-            ImageLeftCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(spriteAtlasNameLeft);
-            string spriteName = string.Format("group_name_chara{0:00}", (int)character2["ID"]);
-            ImageRightCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(spriteName);
+            string spriteNameLeft = string.Format("group_name_chara{0:00}", (int)character1["ID"]);
+            ImageLeftCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(spriteNameLeft);
+            string spriteNameRight = string.Format("group_name_chara{0:00}", (int)character2["ID"]);
+            ImageRightCharaIcon.sprite = _spriteAtlasLimeTalks.GetSprite(spriteNameRight);
             SetFavRating();
 
             //会話内容
@@ -650,8 +650,8 @@ public class TalkScene : MonoBehaviour
                 {
                     // With a saved bad ending (1) the dialog opens only if progress reached the
                     // branch's last entry.
-                    int showChara = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
-                    if (showChara == (int)SingleLimeEnding.BadEnd)
+                    int ending = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
+                    if (ending == (int)SingleLimeEnding.BadEnd)
                     {
                         JSONArray choiceBad = talks["Block" + CurrentBlockNo]["Choice" + CurrentChoiceNo].AsArray;
                         if ((CurrentProgressNo + 1) >= choiceBad.Count)
@@ -663,7 +663,7 @@ public class TalkScene : MonoBehaviour
                         }
 
                     }
-                    else if (showChara != (int)SingleLimeEnding.Playing
+                    else if (ending != (int)SingleLimeEnding.Playing
                         && gameManager.ShowedSingleEndEvent(Param.CharacterID)
                         && CurrentBlockNo > gameManager.GetSingleLimeMaxBlock(Param.CharacterID))
                     {
@@ -681,8 +681,8 @@ public class TalkScene : MonoBehaviour
                 Observable.Timer(TimeSpan.FromMilliseconds(10))
                 .Subscribe(_ =>
                 {
-                    int showChara = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
-                    if (showChara == (int)GroupLimeEnding.BadEnd)
+                    int ending = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
+                    if (ending == (int)GroupLimeEnding.BadEnd)
                     {
                         JSONArray choiceBad = talks["Block" + CurrentBlockNo]["Choice" + CurrentChoiceNo].AsArray;
                         if ((CurrentProgressNo + 1) >= choiceBad.Count)
@@ -693,7 +693,7 @@ public class TalkScene : MonoBehaviour
                             CreateTalkEndTitle(true);
                         }
                     }
-                    else if (showChara != (int)GroupLimeEnding.Playing
+                    else if (ending != (int)GroupLimeEnding.Playing
                         && CurrentBlockNo > gameManager.GetGroupLimeMaxBlock(Param.GroupID)
                         && gameManager.ShowedGroupNakabiEvent(Param.GroupID))
                     {
@@ -1464,7 +1464,6 @@ public class TalkScene : MonoBehaviour
             // "3+2" and "7+3" sort as "3+2", "7+1", "7+3", so button 2 takes the first saved
             // position, button 1 the second and button 3 the third. Only the positions move; each
             // button keeps its own choice number.
-            int seed = System.Environment.TickCount;
             System.Random rnd = new System.Random();
             SortedList<string, int> slist = new SortedList<string, int>();
             slist.Add(rnd.Next(1, 10) + "+1", 1);
@@ -1506,7 +1505,6 @@ public class TalkScene : MonoBehaviour
             // The stamp buttons use the same string-key shuffle as the text buttons: a random
             // digit 1–9, "+", then the choice number. The sorted order of those keys decides which
             // saved position each stamp button takes.
-            int seed = System.Environment.TickCount;
             System.Random rnd = new System.Random();
             SortedList<string, int> slist = new SortedList<string, int>();
             slist.Add(rnd.Next(1, 10) + "+1", 1);
@@ -2574,15 +2572,15 @@ public class TalkScene : MonoBehaviour
     public void SetSingleFavRating()
     {
         JSONNode decideInfo = gameManager.GetCurrentSingleTalkAndEventPartNo(Param.CharacterID);
-        int type = (int)decideInfo["Talk"];
+        int talkPartNo = (int)decideInfo["Talk"];
         // The favour value is looked up under "Fav" plus the part number, for example "Fav2" in
         // part 2.
-        int rate = (int)decideInfo["Fav" + type];
+        int rate = (int)decideInfo["Fav" + talkPartNo];
         // The threshold that switches the single meter to its full sprite depends on the current
         // talk part. Part 1 needs 60, part 2 needs 80, and every other part needs 100. A rate of
         // 65 in part 1 shows single_meter_04; the same 65 in part 2 shows single_meter_02.
         int nextline = Const.TALK_SINGLE_HAPPY_CONDITION_HURDLE_3;
-        switch (type)
+        switch (talkPartNo)
         {
             case 1:
                 nextline = Const.TALK_SINGLE_HAPPY_CONDITION_HURDLE_1;
@@ -2770,7 +2768,7 @@ public class TalkScene : MonoBehaviour
     /// <summary>
     /// プロフィール確認ボタンを押したとき
     /// </summary>
-    private void OnReset()
+    private void OnProfile()
     {
         AudioManager.Instance.PlaySE("sounds/ses/button00");
         if (Param.GroupID >= 1)
@@ -2941,13 +2939,13 @@ public class TalkScene : MonoBehaviour
         if (Param.GroupID == 0)
         {
             // The hint reads only the first entry of each choice, so FavPoint must sit on entry 0.
-            var contFlag1 = (int)talks["Block" + CurrentBlockNo]["Choice1"][0]["FavPoint"];
-            var contFlag2 = (int)talks["Block" + CurrentBlockNo]["Choice2"][0]["FavPoint"];
-            var contFlag3 = (int)talks["Block" + CurrentBlockNo]["Choice3"][0]["FavPoint"];
+            var favPoint1 = (int)talks["Block" + CurrentBlockNo]["Choice1"][0]["FavPoint"];
+            var favPoint2 = (int)talks["Block" + CurrentBlockNo]["Choice2"][0]["FavPoint"];
+            var favPoint3 = (int)talks["Block" + CurrentBlockNo]["Choice3"][0]["FavPoint"];
 
-            ShowHintSingle(objTarget1, GetSingleLimeChoiceFavPointType(contFlag1));
-            ShowHintSingle(objTarget2, GetSingleLimeChoiceFavPointType(contFlag2));
-            ShowHintSingle(objTarget3, GetSingleLimeChoiceFavPointType(contFlag3));
+            ShowHintSingle(objTarget1, GetSingleLimeChoiceFavPointType(favPoint1));
+            ShowHintSingle(objTarget2, GetSingleLimeChoiceFavPointType(favPoint2));
+            ShowHintSingle(objTarget3, GetSingleLimeChoiceFavPointType(favPoint3));
         }
         else
         {
@@ -2992,14 +2990,14 @@ public class TalkScene : MonoBehaviour
         return tmpFavPoint;
     }
 
-    private void ShowHintGroup(RectTransform target, int choiceNo)
+    private void ShowHintGroup(RectTransform target, int hintType)
     {
         Image odd = target.transform.Find("ImageOddUp").GetComponent<Image>();
         Image even = target.transform.Find("ImageEvenUp").GetComponent<Image>();
         Image keep = target.transform.Find("ImageKEEP").GetComponent<Image>();
         Image bad = target.transform.Find("ImageBad").GetComponent<Image>();
 
-        switch (choiceNo)
+        switch (hintType)
         {
             case 1:
                 odd.gameObject.SetActive(true);
@@ -3031,13 +3029,13 @@ public class TalkScene : MonoBehaviour
         target.gameObject.SetActive(true);
     }
 
-    private void ShowHintSingle(RectTransform target, int choiceNo)
+    private void ShowHintSingle(RectTransform target, int hintType)
     {
         Image good = target.transform.Find("ImageGood").GetComponent<Image>();
         Image excellent = target.transform.Find("ImageExcellent").GetComponent<Image>();
         Image bad = target.transform.Find("ImageBad").GetComponent<Image>();
 
-        switch (choiceNo)
+        switch (hintType)
         {
             case 1:
                 bad.gameObject.SetActive(true);
@@ -3145,10 +3143,10 @@ public class TalkScene : MonoBehaviour
 
         if (Param.GroupID >= 1)
         {
-            int endFlg = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
+            int ending = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
             // Choices are taken only in choice mode, with no keyboard slide running and no ending
             // set, so auto-progress endings cannot be changed.
-            if (IsChoiceMode && !runningKeyboardAnimation && endFlg == (int)GroupLimeEnding.Playing)
+            if (IsChoiceMode && !runningKeyboardAnimation && ending == (int)GroupLimeEnding.Playing)
             {
                 //オートプログレスでメタな動作を防ぐためにエンドフラグを追加
                 if (Param.GroupID == 1 && CurrentBlockNo == 1)
@@ -3296,8 +3294,8 @@ public class TalkScene : MonoBehaviour
         {
             _showedLackLikablirityDialog = false;
             _isLackLikablirity = false;
-            int endFlg = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
-            if (IsChoiceMode && !runningKeyboardAnimation && endFlg == (int)SingleLimeEnding.Playing)
+            int ending = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
+            if (IsChoiceMode && !runningKeyboardAnimation && ending == (int)SingleLimeEnding.Playing)
             {
                 //入力した物を記録しておく
                 //それぞれのブロックにおいて、この回数の会話が行われている。
@@ -3689,15 +3687,15 @@ public class TalkScene : MonoBehaviour
         Image imgHandGroupTutorial = ButtonToggle.transform.Find("imgGroupTutorialHand").GetComponent<Image>();
         imgHandGroupTutorial.gameObject.SetActive(false);
         // グループチュートリアルの2回目以降の開閉無効時間
-        bool endFlg = false;
+        bool noEnding = false;
         if (Param.GroupID == 0)
         {
             // 個人トークなのでグループチュートリアルは現れない
             int endFlgCharacter = gameManager.GetCurrentSingleLimeEnding(Param.CharacterID);
-            // endFlg is true while no ending is set, and the keyboard only works in that state.
+            // noEnding is true while no ending is set, and the keyboard only works in that state.
             if (endFlgCharacter == (int)SingleLimeEnding.Playing)
             {
-                endFlg = true;
+                noEnding = true;
             }
         }
         else
@@ -3705,7 +3703,7 @@ public class TalkScene : MonoBehaviour
             int endFlgGroup = gameManager.GetCurrentGroupLimeEnding(Param.GroupID);
             if (endFlgGroup == (int)GroupLimeEnding.Playing)
             {
-                endFlg = true;
+                noEnding = true;
             }
             // At group tutorial steps 4 and 5 the toggle does nothing, so the tutorial pointer
             // stays in place.
@@ -3717,7 +3715,7 @@ public class TalkScene : MonoBehaviour
         }
 
         //入力中ではなく、会話終了後でもなく、IsChoiceモード以外はキーボードORG以外はボタン動作不許可
-        if (IsChoiceMode && endFlg)
+        if (IsChoiceMode && noEnding)
         {
             AudioManager.Instance.PlaySE("sounds/ses/button00");
             //入力モードを確認
