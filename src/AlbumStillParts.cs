@@ -99,7 +99,7 @@ public class AlbumStillParts : MonoBehaviour
 
                 // An opened still goes straight to the full view. Otherwise the open dialog
                 // receives the same action to run after purchase.
-                bool haveSingleCharacterEndingRoot = gameManager.IsOpenStill((int)stillNo);
+                bool haveSingleCharacterEndingRoot = gameManager.IsOpenStill(stillNo);
                 System.Action action = () =>
                 {
                     Canvas canvas = Common.GetActiveSceneCanvas();
@@ -128,7 +128,7 @@ public class AlbumStillParts : MonoBehaviour
             {
                 AudioManager.Instance.PlaySE("sounds/ses/button00");
 
-                bool haveGroupEndingRoot = gameManager.IsOpenStill((int)stillNo);
+                bool haveGroupEndingRoot = gameManager.IsOpenStill(stillNo);
                 System.Action action = () =>
                 {
                     Canvas canvas = Common.GetActiveSceneCanvas();

@@ -435,7 +435,7 @@ namespace Shop
                 {
                     // The number of coins granted comes from JSON Count, and the "before" value
                     // shown later subtracts that same Count.
-                    GameManager.Instance.AddCoinCount((int)intBuyCount);  //コイン購入
+                    GameManager.Instance.AddCoinCount(intBuyCount);  //コイン購入
 
                     //購入時にマイルームの更新を行うため通知を飛ばす
                     NotificationCenter.DefaultCenter.PostNotification(this, ShopKey.onBuyComplete);
