@@ -21,8 +21,7 @@ public class DaiyaScene : MonoBehaviour
     void Awake()
     {
         // The footer is built in Awake so it exists before any Start logic touches the canvas.
-        var obj = FooterCreator.CreateParts("DaiyaScene");  // パーツ作成
-        Instantiate(obj, _canvas.transform);  // オブジェクトインスタンス生成
+        Instantiate(FooterCreator.CreateParts("DaiyaScene"), _canvas.transform);  // パーツ作成・インスタンス生成
     }
 
     // Start is called before the first frame update
@@ -36,8 +35,7 @@ public class DaiyaScene : MonoBehaviour
         _btnDia.onClick.AddListener(() =>
         {
             var canvas = Common.GetActiveSceneCanvas();
-            var obj = HaveDiaDialogCreator.CreateDialog();  // ダイアログ作成
-            Instantiate(obj, canvas.transform);  // オブジェクトインスタンス生成
+            Instantiate(HaveDiaDialogCreator.CreateDialog(), canvas.transform);  // ダイアログ作成・インスタンス生成
         });
 
         // Buttons are found by child order under "normal", so indices 0 to 4 must match product

@@ -1192,8 +1192,7 @@ public class HomeScene : MonoBehaviour
 				}
 			}
 			string fileName = string.Format(scenarioName, groupID);
-			var sprite = _atlasHome.GetSprite(fileName);
-			btnGroup.image.sprite = sprite;
+			btnGroup.image.sprite = _atlasHome.GetSprite(fileName);
 		}
 	}
 	/// <summary>
@@ -1362,8 +1361,7 @@ public class HomeScene : MonoBehaviour
 				scenarioName = "home_clear_chara{0:00}";
 			}
 			string fileName = string.Format(scenarioName, characterID);
-			var sprite = _atlasHome.GetSprite(fileName);
-			button.image.sprite = sprite;
+			button.image.sprite = _atlasHome.GetSprite(fileName);
 		}
 		// The unlock effect runs once per character. The flag is cleared before the effect starts,
 		// so later redraws skip it.
@@ -1926,8 +1924,7 @@ public class HomeScene : MonoBehaviour
 
 		SceneChangedTutorialCheck();
 
-		var mPageBtn = _imgChangeBtnBatch.transform;
-		RunJump(mPageBtn);
+		RunJump(_imgChangeBtnBatch.transform);
 
 		var giftBtn = _btnGacha.transform;
 		if(GameManager.Instance.CanPlay7DaysFreeGacha())
@@ -1951,9 +1948,7 @@ public class HomeScene : MonoBehaviour
 		if (gameManager.IsGroupOpen(2) && tmp >= 14)
 		{
 			// 連続ログインボーナスの確認(表示前の判定)
-			bool CanGetContinuousLoginBonus = gameManager.CanGetContinuousLoginBonus();
-			
-			if (CanGetContinuousLoginBonus)
+			if (gameManager.CanGetContinuousLoginBonus())
 			{
 				GameObject loginBonusDialog = GameObject.Instantiate(ContinuousLoginBonusDialogCreator.CreateDialog(0), canvas.transform);
 				// On the first day of a streak while the 7-day free gacha is available, the gacha

@@ -252,10 +252,7 @@ public class InheritanceDialog : MonoBehaviour
         // 引き継ぎコード
         var isCodeOk = codeAlnum && code.Length >= 1;
 
-        // ユーザーキー
-        var isUserKey = userKeySnum;
-
-        if (isCodeOk && isUserKey)
+        if (isCodeOk && userKeySnum)
         {
             AudioManager.Instance.PlaySE("sounds/ses/button00");
       

@@ -185,9 +185,7 @@ public class LoadingScene : MonoBehaviour
 
 
 		var tips = Instantiate (Resources.Load ("infos/Tips")) as TextAsset;
-		string strjson = tips.text;
-
-		JSONNode rootnode = JSON.Parse (strjson);
+		JSONNode rootnode = JSON.Parse (tips.text);
 
 
 
@@ -282,8 +280,7 @@ public class LoadingScene : MonoBehaviour
 			// ダウンロード中
 			int progress = CacheFileManager.Instance.GetProgress ();
 			// GetProgress is read as a percentage; 50 becomes a slider value of 0.5.
-			float value = progress / 100f;
-			_sliderProgress.value = value;
+			_sliderProgress.value = progress / 100f;
 		} else if (CacheFileManager.Instance.GetStatus () == (int)CacheFileManager.Status.STATUS_FINISH) {
 			// ダウンロード完了
 			Debug.Log ("部分ダウンロード完了");

@@ -156,7 +156,7 @@ public class Mob : MonoBehaviour, ITap
 	{
 		transform.localPosition = from;
 		var dis = Vector2.Distance(transform.localPosition, to);
-		var tween = transform.DOLocalMove(to, dis / speed, false)
+		return transform.DOLocalMove(to, dis / speed, false)
 			.OnStart(() =>
 			{
 				transform.SetDirectionX(to.x > transform.localPosition.x);
@@ -164,8 +164,6 @@ public class Mob : MonoBehaviour, ITap
 			})
 			.OnComplete(() => simpleAnimation.CrossFade(Const.MOTION_STATES.Default.ToString(), 0.25f))
 			.SetEase(Ease.Linear);
-
-		return tween;
 	}
 
 	/// <summary>

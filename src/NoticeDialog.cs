@@ -19,8 +19,7 @@ public class NoticeDialog : MonoBehaviour
         // The notice is marked as read as soon as the dialog opens, not when it is closed.
         GameManager.Instance.SetReadNotice();
 
-        var rect = getNoticeViewSize();
-        CallerelManager.Instance.ShowNoticeWebView(rect);
+        CallerelManager.Instance.ShowNoticeWebView(getNoticeViewSize());
 
         _btnClose.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/cancell");
@@ -56,8 +55,6 @@ public class NoticeDialog : MonoBehaviour
 
     private Rect getNoticeViewSize()
     {
-        var rect = new Rect();
-
         var canvasRect = Common.GetActiveSceneCanvas().GetComponent<RectTransform>();
 
         // The web view uses 90% of the canvas width with a 5% margin on each side, and the full
@@ -71,8 +68,6 @@ public class NoticeDialog : MonoBehaviour
             canvasRect.sizeDelta.x * 0.9f,
             canvasRect.sizeDelta.y - 80
         );
-        rect = new Rect(offset.x, offset.y, size.x, size.y);
-
-        return rect;
+        return new Rect(offset.x, offset.y, size.x, size.y);
     }
 }

@@ -92,9 +92,7 @@ public class ProfileSingleDialog : MonoBehaviour
 		TextCV.text = "CV:" + (string)j["CharacterVoice"];
 
 		var spPath = string.Format("prof_dialog_chara{0:00}.png", characterID);
-		var sp = FileManager.Instance.GetSpriteFromFile("CharacterDialogs/" + spPath);
-
-		ImageCharacter.sprite = sp;
+		ImageCharacter.sprite = FileManager.Instance.GetSpriteFromFile("CharacterDialogs/" + spPath);
 		ImageCharacter.SetNativeSize();
 		Vector3 tmp;
 		// Each character has its own x offset so the portrait lines up. Any other ID falls back to

@@ -94,8 +94,7 @@ public class QuestListParts : MonoBehaviour
                 break;
         }
 
-        Sprite rewardItemIcon = _spriteAtlas.GetSprite(rewardItemName);
-        _imgRewardItem.sprite = rewardItemIcon;
+        _imgRewardItem.sprite = _spriteAtlas.GetSprite(rewardItemName);
 
         // SetNativeSize gives icons their atlas size, and the fixed 0.6 scale then shrinks every
         // icon by the same ratio.

@@ -297,8 +297,7 @@ public class ResultDialog : MonoBehaviour {
 			// スチルの表情判定
 			int stillNo = 1;
 			TextAsset textAsset = Instantiate(Resources.Load("infos/Still")) as TextAsset;
-			string jsonText = textAsset.text;
-			var json = SimpleJSON.JSONNode.Parse(jsonText);
+			var json = SimpleJSON.JSONNode.Parse(textAsset.text);
 			var _array = json["stills"].AsArray;
 			// Takes the first "Single" entry whose CondVal matches this character. Characters 1
 			// and 5 then override the table value. With no match, stillNo stays 1.

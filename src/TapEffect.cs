@@ -22,8 +22,7 @@ public class TapEffect : MonoBehaviour
 		{
             // mousePosition has z 0. With a camera facing +Z, adding forward*10 places the effect
             // 10 units in front of it.
-            Vector3 tmpPos = _camera.ScreenToWorldPoint(Input.mousePosition + _camera.transform.forward * 10f);
-            tapEffect.transform.position = tmpPos;
+            tapEffect.transform.position = _camera.ScreenToWorldPoint(Input.mousePosition + _camera.transform.forward * 10f);
             tapEffect.Emit(1);
 		}
     }

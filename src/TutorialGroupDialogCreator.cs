@@ -9,7 +9,6 @@ public class TutorialGroupDialogCreator
 {
     public static TutorialGroupDialog CreateDialog()
     {
-        var dialog = UnityEngine.Resources.Load<TutorialGroupDialog>("Prefabs/PartTime/TutorialGroupDialog");
-        return dialog;
+        return UnityEngine.Resources.Load<TutorialGroupDialog>("Prefabs/PartTime/TutorialGroupDialog");
     }
 }

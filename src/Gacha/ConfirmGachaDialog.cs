@@ -161,9 +161,8 @@ namespace Gacha{
 					SetBtnClose();
 				}
 
-				var top = type;
 				var bottom = (string)info["Summary"];
-				SetInfo(null, top, (string)info["Title"], null, bottom, null, null, null, title);
+				SetInfo(null, type, (string)info["Title"], null, bottom, null, null, null, title);
 				_imgIcon.sprite = _spriteIconAtlas.GetSprite(middle);
 
 				// The icon turns on a moment after the dialog appears and turns off again on the
@@ -356,8 +355,7 @@ namespace Gacha{
 
 			_objCountFrame.SetActive(true);
 
-			var top = title;
-			SetInfo(null, top, null, message);
+			SetInfo(null, title, null, message);
 			SetBtnYesNo("いいえ", "はい", yes);
 		}
 

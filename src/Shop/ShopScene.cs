@@ -253,11 +253,8 @@ namespace Shop
 			// Instantiates a copy of the TextAsset so the loaded resource itself is never touched.
 			TextAsset bin = Instantiate(Resources.Load("infos/ShopItem") as TextAsset);
 			
-			//テキスト情報を引っ張る
-			string fileText = bin.text;
-			
-			//文字列分解 → JsonNode
-			JSONNode jsonNode = JSON.Parse(fileText);
+			//テキスト情報を引っ張る → 文字列分解 → JsonNode
+			JSONNode jsonNode = JSON.Parse(bin.text);
 
 			items[ShopTabState.Special] = jsonNode["SpecialItems"].AsArray;
 			items[ShopTabState.Dia] = jsonNode["Dias"].AsArray;
@@ -290,8 +287,7 @@ namespace Shop
 						int indexI = i;
 
 						//RectTransformのセット
-						RectTransform rectContentTmp = _tabContentDic[sPos].getRectTransform();
-						rectContent = rectContentTmp;
+						rectContent = _tabContentDic[sPos].getRectTransform();
 
 						//初回限定パート
 						if (items[sPos][indexI]["BeginnersBuyKey"] != null)
@@ -344,11 +340,8 @@ namespace Shop
 						// Type string.
 						for (int j = 0; j < items[sPos][indexI]["Products"].Count; j++)
 						{
-							//ローカル変数に整数のインデックス置いとく
-							int indexJ = j;
-
 							//アイテムセル
-							JSONNode jsonProduct = items[sPos][indexI]["Products"][indexJ];
+							JSONNode jsonProduct = items[sPos][indexI]["Products"][j];
 
 							//使うもの
 							GameObject cell = null;
@@ -785,8 +778,6 @@ namespace Shop
 		//期間限定商品がすべて購入済みならtrue、購入していないアイテムがあればfalseを返す
 		private bool getIsBuyCompleteLimitedItem(SimpleJSON.JSONNode node)
 		{	
-			bool returnFlg = true;
-
 			// This logs node.Count before the null check below.
 			Debug.Log("セールアイテムの個数："+node.Count);
 
@@ -799,10 +790,7 @@ namespace Shop
 			//全部の購入が完了しているかを確認
 			for (int i = 0; i < node.Count; i++)
 			{
-				//ローカル変数に整数のインデックス置いとく
-				int indexI = i;
-				
-				JSONNode jsonLimitedProduct = node[indexI];
+				JSONNode jsonLimitedProduct = node[i];
 
 				//購入制限フラグ取得
 				int isBuyComplete = SaveData.GetInt(jsonLimitedProduct["OneTimeKey"], 0);
@@ -818,7 +806,7 @@ namespace Shop
 			
 			Debug.Log("ショップ：全部買ってるよ！");
 
-			return returnFlg;
+			return true;
 		}
 		
 		// This function is called just after the object is enabled.
