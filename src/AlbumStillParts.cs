@@ -177,8 +177,9 @@ public class AlbumStillParts : MonoBehaviour
 
         if (condType.Equals("Single"))
         {
-            // The second arguments, 2 here and 4 for Group, are passed to GameManager as given.
-            bool haveSingleCharacterEndingRoot = gameManager.IsSingleCharacterEndingRoot(this.condVal, 2);
+            // The second arguments, HappyEnd (2) here and MiddleRoot (4) for Group, are passed to
+            // GameManager as given.
+            bool haveSingleCharacterEndingRoot = gameManager.IsSingleCharacterEndingRoot(this.condVal, (int)SingleLimeEnding.HappyEnd);
 
 
             // 開放条件が存在しない場合
@@ -213,7 +214,7 @@ public class AlbumStillParts : MonoBehaviour
         }
         else if (condType.Equals("Group"))
         {
-            bool haveGroupEndingRoot = gameManager.IsGroupEndingRoot(this.condVal, 4);
+            bool haveGroupEndingRoot = gameManager.IsGroupEndingRoot(this.condVal, (int)GroupLimeEnding.MiddleRoot);
 
             // 開放条件が存在しない場合
             if (!haveGroupEndingRoot)

@@ -144,7 +144,7 @@ public class FeverDialog : MonoBehaviour
 		_objConfirmFever.SetActive(false);
 		_objConfirmItem.SetActive(true);
 		// Item 4 is the item shown in this dialog; without one, the diamond offer is shown.
-		var itemCount = gameManager.GetItemCount(4);
+		var itemCount = gameManager.GetItemCount((int)ItemNo.Fever);
 		if (itemCount > 0)
 		{
 			UseItem(itemCount);
@@ -179,10 +179,10 @@ public class FeverDialog : MonoBehaviour
 		_objItem.SetActive(false);
 		_txtTitle.text = "マネキネコを持っていません";
 		var diaCount = gameManager.GetPointCount("dia");
-		_txtDiaCount.text = string.Format("消費ダイヤ：{0}\n所持数　　：{1}", 3, diaCount);
+		_txtDiaCount.text = string.Format("消費ダイヤ：{0}\n所持数　　：{1}", Const.FEVER_USE_DIA, diaCount);
 		// 3 diamonds is both the cost shown and the threshold; below it, Yes is hidden and the
 		// shop button is shown.
-		if (diaCount >= 3)
+		if (diaCount >= Const.FEVER_USE_DIA)
 		{
 			_txtShortage.text = string.Empty;
 			_btnYes.gameObject.SetActive(true);

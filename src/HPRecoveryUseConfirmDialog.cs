@@ -47,7 +47,7 @@ public class HPRecoveryUseConfirmDialog : MonoBehaviour {
                 // The refill comes before the item is deducted, and the item count is not checked
                 // here.
                 gameManager.SetHPFullRecovery();
-                gameManager.MinusItemCount(1, 1);
+                gameManager.MinusItemCount((int)ItemNo.HPRecovery, 1);
                 this.gameObject.SetActive(false);
             }
         });
@@ -60,7 +60,7 @@ public class HPRecoveryUseConfirmDialog : MonoBehaviour {
 
     // ダイアログ表示時に回復アイテムの所持を確認する
     private void SetCurrentItemCount() {
-        int possessionNo = gameManager.GetItemCount(1);
+        int possessionNo = gameManager.GetItemCount((int)ItemNo.HPRecovery);
         // Shows the count before and after using one item, so holding 2 reads "所持数:2→1", and
         // holding 0 reads "0→-1".
         _txtVariationPossessionNO.text = string.Format("所持数:{0}→{1}", possessionNo, possessionNo - 1);

@@ -216,7 +216,7 @@ public class HomeScene : MonoBehaviour
 		_btnHPRecovery.onClick.AddListener(() => 
 		{
 			AudioManager.Instance.PlaySE("sounds/ses/button00",null);
-			var hasHPRecoveryCount = gameManager.GetItemCount(1);
+			var hasHPRecoveryCount = gameManager.GetItemCount((int)ItemNo.HPRecovery);
 			var hasDiaNum = gameManager.GetPointCount("dia");
 			// A heart recovery item in stock takes priority. The dia confirm dialog opens only
 			// when the item count is zero. hasDiaNum is not used here.
@@ -1111,7 +1111,7 @@ public class HomeScene : MonoBehaviour
 			bool isReadyLIME = SetGroupLIMEBatchVisible(groupID,imgBatch);
 			int endingNo = gameManager.GetCurrentGroupLimeEnding(groupID);
 			//結果をまだ見ていない
-			if (isReadyLIME || endingNo != 0 && gameManager.IsGroupLimeFinish(groupID) || endingNo == 1)
+			if (isReadyLIME || endingNo != (int)GroupLimeEnding.Playing && gameManager.IsGroupLimeFinish(groupID) || endingNo == (int)GroupLimeEnding.BadEnd)
 			{
 				foreach (Transform child in hearts.transform)
 				{
@@ -1133,7 +1133,7 @@ public class HomeScene : MonoBehaviour
 			if (imgBatch.gameObject.activeSelf)
 				imgBalloon.gameObject.SetActive(false);
 
-			if (endingNo != 0 && gameManager.IsGroupLimeFinish(groupID) || endingNo == 1)
+			if (endingNo != (int)GroupLimeEnding.Playing && gameManager.IsGroupLimeFinish(groupID) || endingNo == (int)GroupLimeEnding.BadEnd)
 			{
 				imgRetry.gameObject.SetActive(true);
 				imgClear.gameObject.SetActive(false);
@@ -1149,7 +1149,7 @@ public class HomeScene : MonoBehaviour
 			if (gameManager.IsSingleCharacterOpen(charID1) && gameManager.IsSingleCharacterOpen(charID2))
 			{
 				// グループ終わって
-				bool[] isGroupEnded = { gameManager.IsGroupEndingRoot(groupID, 4) };
+				bool[] isGroupEnded = { gameManager.IsGroupEndingRoot(groupID, (int)GroupLimeEnding.MiddleRoot) };
 				// グループはトゥービーが読まれいるか
 				var groupEndedAndScenario = isGroupEnded[0] && gameManager.IsReadScenario(string.Format("group{0:00}", groupID), 0);
 
@@ -1158,7 +1158,7 @@ public class HomeScene : MonoBehaviour
 					bool[] bgImgChange = { gameManager.IsGroupBadEndComp(groupID) };
 					if (bgImgChange[0])
 					{
-						if (endingNo != 0 && gameManager.IsGroupLimeFinish(groupID) || endingNo == 1)
+						if (endingNo != (int)GroupLimeEnding.Playing && gameManager.IsGroupLimeFinish(groupID) || endingNo == (int)GroupLimeEnding.BadEnd)
 						{
 							scenarioName = "home_group{0:00}_on";
 							imgRetry.gameObject.SetActive(false);
@@ -1168,20 +1168,20 @@ public class HomeScene : MonoBehaviour
 					}
 
 					bool[] bgImgCompChange = {
-						gameManager.IsSingleCharacterEndingRoot(charID1, 2),
+						gameManager.IsSingleCharacterEndingRoot(charID1, (int)SingleLimeEnding.HappyEnd),
 						gameManager.IsReadScenario(string.Format("chara{0:00}", charID1), 3),
-						gameManager.IsSingleCharacterEndingRoot(charID1, 3),
+						gameManager.IsSingleCharacterEndingRoot(charID1, (int)SingleLimeEnding.NormalEnd),
 						
-						gameManager.IsSingleCharacterEndingRoot(charID2, 2),
+						gameManager.IsSingleCharacterEndingRoot(charID2, (int)SingleLimeEnding.HappyEnd),
 						gameManager.IsReadScenario(string.Format("chara{0:00}", charID2), 3),
-						gameManager.IsSingleCharacterEndingRoot(charID2, 3),
+						gameManager.IsSingleCharacterEndingRoot(charID2, (int)SingleLimeEnding.NormalEnd),
 						gameManager.IsGroupBadEndComp(groupID,charID1,charID2)
 						};
 					if (bgImgCompChange[0] && bgImgCompChange[1] && bgImgCompChange[2] &&
 						bgImgCompChange[3] && bgImgCompChange[4] && bgImgCompChange[5] && bgImgCompChange[6])
 					{
 
-						if (endingNo != 0 && gameManager.IsGroupLimeFinish(groupID) || endingNo == 1)
+						if (endingNo != (int)GroupLimeEnding.Playing && gameManager.IsGroupLimeFinish(groupID) || endingNo == (int)GroupLimeEnding.BadEnd)
 						{
 							txtBalloon.text = string.Empty;
 							imgComplete.gameObject.SetActive(true);
@@ -1260,7 +1260,7 @@ public class HomeScene : MonoBehaviour
 		int progress = (int)currentLimeJson["intProgress"];
 
 		//バッドエンドの場合
-		if (endingNo == 1)
+		if (endingNo == (int)SingleLimeEnding.BadEnd)
 		{
 			imgBatch.gameObject.SetActive(false);
 			hearts.gameObject.SetActive(false);
@@ -1268,7 +1268,7 @@ public class HomeScene : MonoBehaviour
 			txtEnd.gameObject.SetActive(true);
 			txtEnd.text = "Bad End";
 		}
-		else if (endingNo == 0 && (isOpen || blockNo <= gameManager.GetSingleLimeMaxBlock(characterID)))
+		else if (endingNo == (int)SingleLimeEnding.Playing && (isOpen || blockNo <= gameManager.GetSingleLimeMaxBlock(characterID)))
 		{
 			text.gameObject.SetActive(false);
 			txtEnd.gameObject.SetActive(false);
@@ -1322,7 +1322,7 @@ public class HomeScene : MonoBehaviour
                 }
 			}
 		}
-		else if (endingNo == 2)
+		else if (endingNo == (int)SingleLimeEnding.HappyEnd)
 		{
 			imgBatch.gameObject.SetActive(false);
 			hearts.gameObject.SetActive(false);
@@ -1330,7 +1330,7 @@ public class HomeScene : MonoBehaviour
 			txtEnd.gameObject.SetActive(true);
 			txtEnd.text = "Happy End";
 		}
-		else if (endingNo == 3)
+		else if (endingNo == (int)SingleLimeEnding.NormalEnd)
 		{
 			imgBatch.gameObject.SetActive(false);
 			hearts.gameObject.SetActive(false);
@@ -1351,9 +1351,9 @@ public class HomeScene : MonoBehaviour
 			var scenarioName = "home_on_chara{0:00}";
 			//クリアフラグ
 			bool[] bgImgChange = {
-				gameManager.IsSingleCharacterEndingRoot(characterID, 2),
+				gameManager.IsSingleCharacterEndingRoot(characterID, (int)SingleLimeEnding.HappyEnd),
 				gameManager.IsReadScenario(string.Format("chara{0:00}", characterID), 3),
-				gameManager.IsSingleCharacterEndingRoot(characterID, 3),
+				gameManager.IsSingleCharacterEndingRoot(characterID, (int)SingleLimeEnding.NormalEnd),
 				gameManager.IsSingleBadEndComp(characterID)
 				};
 			if (bgImgChange[0] && bgImgChange[1] && bgImgChange[2] && bgImgChange[3])
@@ -1828,7 +1828,7 @@ public class HomeScene : MonoBehaviour
         {
 			gameManager.SetFinishedGroupTutorial(13);
 			gameManager.AddLocalGift("dia", 0, 5, DateTimeServer.GetNowTimeStr() + "1", 4, "チュートリアルクリア");
-			gameManager.AddLocalGift("", 1, 1, DateTimeServer.GetNowTimeStr() + "2", 4, "チュートリアルクリア");
+			gameManager.AddLocalGift("", (int)LocalGiftItemID.HPRecovery, 1, DateTimeServer.GetNowTimeStr() + "2", 4, "チュートリアルクリア");
 			_TutorialFinishBonusDialog.gameObject.SetActive(true);
 		}
 	}

@@ -65,28 +65,28 @@ public class QuestListParts : MonoBehaviour
 
         switch (rewardItemID)
         {
-            case 1:
+            case (int)LocalGiftItemID.HPRecovery:
                 rewardItemName = "image_item01_2";
                 break;
-            case 2:
+            case (int)LocalGiftItemID.HintGlass:
                 rewardItemName = "image_item02_2";
                 break;
-            case 3:
+            case (int)LocalGiftItemID.Coin:
                 rewardItemName = "image_item04_2";
                 break;
-            case 4:
+            case (int)LocalGiftItemID.KeyItemGreen:
                 rewardItemName = "image_keyitem1_02";
                 break;
-            case 5:
+            case (int)LocalGiftItemID.KeyItemOrange:
                 rewardItemName = "image_keyitem2_02";
                 break;
-            case 6:
+            case (int)LocalGiftItemID.KeyItemBlue:
                 rewardItemName = "image_keyitem3_02";
                 break;
-            case 7:
+            case (int)LocalGiftItemID.KeyItemRed:
                 rewardItemName = "image_keyitem4_02";
                 break;
-            case 8:
+            case (int)LocalGiftItemID.Fever:
                 rewardItemName = "image_item03_2";
                 break;
             default:
@@ -157,7 +157,7 @@ public class QuestListParts : MonoBehaviour
                         // For points, the state change and list refresh wait for the callback, so
                         // if the grant never completes the quest stays claimable after the next
                         // rebuild.
-                        gameManager.AddFreePointCount(count,"dia", 4, 0, () =>
+                        gameManager.AddFreePointCount(count,"dia", (int)CallerelManager.PointGiveReason.QUEST, 0, () =>
                         {
                             gameManager.SetQuestState(questID, 2);
                             NotificationCenter.DefaultCenter.PostNotification(this, "ShowDialogRewardReceived");
@@ -167,7 +167,7 @@ public class QuestListParts : MonoBehaviour
                     }
                     else
                     {
-                        gameManager.AddFreePointCount(count,"ticket", 4, 0, () =>
+                        gameManager.AddFreePointCount(count,"ticket", (int)CallerelManager.PointGiveReason.QUEST, 0, () =>
                         {
                             gameManager.SetQuestState(questID, 2);
                             NotificationCenter.DefaultCenter.PostNotification(this, "ShowDialogRewardReceived");

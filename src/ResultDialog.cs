@@ -192,9 +192,9 @@ public class ResultDialog : MonoBehaviour {
 							// only restore the BGM and the flag. Each gift key is the current time
 							// plus 1, 2 or 3 so the three gifts get distinct keys.
 							MovieAdsManager.Instance.AddFragmentDiamondCount();
-							GameManager.Instance.AddLocalGift("", 1, 1, DateTimeServer.GetNowTimeStr() + "1", 2, "グループLIMEクリア時の動画リワード");
-							GameManager.Instance.AddLocalGift("", 2, 1, DateTimeServer.GetNowTimeStr() + "2", 2, "グループLIMEクリア時の動画リワード");
-							GameManager.Instance.AddLocalGift("", 8, 1, DateTimeServer.GetNowTimeStr() + "3", 2, "グループLIMEクリア時の動画リワード");
+							GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.HPRecovery, 1, DateTimeServer.GetNowTimeStr() + "1", (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "グループLIMEクリア時の動画リワード");
+							GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.HintGlass, 1, DateTimeServer.GetNowTimeStr() + "2", (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "グループLIMEクリア時の動画リワード");
+							GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.Fever, 1, DateTimeServer.GetNowTimeStr() + "3", (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "グループLIMEクリア時の動画リワード");
 							// Recording the reward here means the next result screen for this
 							// ending hides the button.
 							MovieAdsManager.Instance.SetGotGroupEndingReward(this._groupID, ending, 1);
@@ -223,13 +223,13 @@ public class ResultDialog : MonoBehaviour {
 				}
 				// Preview icons for item IDs 1, 2 and 8, each count 1, matching the gifts granted
 				// on finish.
-				GameObject item1 = GiftReceivedItemPartsCreator.CreateParts(0, 1, 1);
+				GameObject item1 = GiftReceivedItemPartsCreator.CreateParts(0, (int)LocalGiftItemID.HPRecovery, 1);
 				item1.transform.Find("img").GetComponent<Transform>().localScale = new Vector3(0.8f, 0.8f, 0.8f);
 				Instantiate(item1, this._receiveItems.transform);
-				GameObject item2 = GiftReceivedItemPartsCreator.CreateParts(0, 2, 1);
+				GameObject item2 = GiftReceivedItemPartsCreator.CreateParts(0, (int)LocalGiftItemID.HintGlass, 1);
 				item2.transform.Find("img").GetComponent<Transform>().localScale = new Vector3(0.8f, 0.8f, 0.8f);
 				Instantiate(item2, this._receiveItems.transform);
-				GameObject item3 = GiftReceivedItemPartsCreator.CreateParts(0, 8, 1);
+				GameObject item3 = GiftReceivedItemPartsCreator.CreateParts(0, (int)LocalGiftItemID.Fever, 1);
 				item3.transform.Find("img").GetComponent<Transform>().localScale = new Vector3(0.8f, 0.8f, 0.8f);
 				Instantiate(item3, this._receiveItems.transform);
 			});
@@ -275,7 +275,7 @@ public class ResultDialog : MonoBehaviour {
 			if (this._forceEnding != 0) {
 				ending = this._forceEnding;
 			}
-			if (ending == 2) {
+			if (ending == (int)SingleLimeEnding.HappyEnd) {
 				GameObject recommendDialog = GachaRecommendDialogCreator.CreateDialog(this._characterID);
 				Object.Instantiate(recommendDialog, Common.GetActiveSceneCanvas().transform);
 			}
@@ -291,7 +291,7 @@ public class ResultDialog : MonoBehaviour {
 			ending = this._forceEnding;
 		}
 
-		if (ending == 2) {
+		if (ending == (int)SingleLimeEnding.HappyEnd) {
 			this._txtTitle.text = "Happy End";
 
 			// スチルの表情判定
@@ -350,7 +350,7 @@ public class ResultDialog : MonoBehaviour {
 				}
 			}
 
-		} else if (ending == 3) {
+		} else if (ending == (int)SingleLimeEnding.NormalEnd) {
 			this._txtTitle.text = "Normal End";
 			switch (this._characterID) {
 				case 1:
@@ -401,9 +401,9 @@ public class ResultDialog : MonoBehaviour {
 
 						Common.sendUnityAnalyze("movieClearBonus", null);
 						MovieAdsManager.Instance.AddFragmentDiamondCount();
-						GameManager.Instance.AddLocalGift("", 1, 1, DateTimeServer.GetNowTimeStr() + "1", 2, "個人LIMEクリア時の動画リワード");
-						GameManager.Instance.AddLocalGift("", 2, 1, DateTimeServer.GetNowTimeStr() + "2", 2, "個人LIMEクリア時の動画リワード");
-						GameManager.Instance.AddLocalGift("", 8, 1, DateTimeServer.GetNowTimeStr() + "3", 2, "個人LIMEクリア時の動画リワード");
+						GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.HPRecovery, 1, DateTimeServer.GetNowTimeStr() + "1", (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "個人LIMEクリア時の動画リワード");
+						GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.HintGlass, 1, DateTimeServer.GetNowTimeStr() + "2", (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "個人LIMEクリア時の動画リワード");
+						GameManager.Instance.AddLocalGift("", (int)LocalGiftItemID.Fever, 1, DateTimeServer.GetNowTimeStr() + "3", (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "個人LIMEクリア時の動画リワード");
 						MovieAdsManager.Instance.SetGotSingleEndingReward(this._characterID, ending, 1);
 
 						this._transLight.gameObject.SetActive(true);
@@ -423,13 +423,13 @@ public class ResultDialog : MonoBehaviour {
 				foreach (Transform child in this._receiveItems.transform) {
 					Destroy(child.gameObject);
 				}
-					GameObject item1 = GiftReceivedItemPartsCreator.CreateParts(0, 1, 1);
+					GameObject item1 = GiftReceivedItemPartsCreator.CreateParts(0, (int)LocalGiftItemID.HPRecovery, 1);
 					item1.transform.Find("img").GetComponent<Transform>().localScale = new Vector3(0.8f, 0.8f, 0.8f);
 					Instantiate(item1, this._receiveItems.transform);
-					GameObject item2 = GiftReceivedItemPartsCreator.CreateParts(0, 2, 1);
+					GameObject item2 = GiftReceivedItemPartsCreator.CreateParts(0, (int)LocalGiftItemID.HintGlass, 1);
 					item2.transform.Find("img").GetComponent<Transform>().localScale = new Vector3(0.8f, 0.8f, 0.8f);
 					Instantiate(item2, this._receiveItems.transform);
-					GameObject item3 = GiftReceivedItemPartsCreator.CreateParts(0, 8, 1);
+					GameObject item3 = GiftReceivedItemPartsCreator.CreateParts(0, (int)LocalGiftItemID.Fever, 1);
 					item3.transform.Find("img").GetComponent<Transform>().localScale = new Vector3(0.8f, 0.8f, 0.8f);
 					Instantiate(item3, this._receiveItems.transform);
 			});

@@ -153,7 +153,7 @@ public class SingleTalkPartResetDialog : MonoBehaviour
         }
 
         // 表示
-        if (_resetType == 1)
+        if (_resetType == (int)ResetType.Reset)
         {
             _txtTitle.text = String.Format("{0}からリトライしますか？", limeNumber);
             _txtMessageBlack.text = "以下のアイテムを消費してやり直します";
@@ -286,7 +286,7 @@ public class SingleTalkPartResetDialog : MonoBehaviour
                     // The hurdle is marked open under its zero-based number.
                     GameManager.Instance.SetIsSingleCharacterHurdleOpen(_characterID, hurdleNo, 1);
 
-                    if (_resetType == 1)
+                    if (_resetType == (int)ResetType.Reset)
                     {
                         if (_hurdleInfo["Event"] == null)
                         {
@@ -342,22 +342,22 @@ public class SingleTalkPartResetDialog : MonoBehaviour
 
             if (itemIndex.Equals("keyItemBase1"))
             {
-                itemCount = gameManager.GetKeyItemCount(0);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Green);
                 
             }
             else if (itemIndex.Equals("keyItemBase2"))
             {
-                itemCount = gameManager.GetKeyItemCount(1);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Orange);
                 
             }
             else if(itemIndex.Equals("keyItemBase3"))
             {
-                itemCount = gameManager.GetKeyItemCount(2);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Blue);
                 
             }
             else if (itemIndex.Equals("keyItemBase4"))
             {
-                itemCount = gameManager.GetKeyItemCount(3);
+                itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Red);
                 
 
             }

@@ -16,7 +16,7 @@ public class SingleTalkPartResetDialogCreator
 
         resetOptionDialog.gameObject.SetActive(true);
         // Type 1 means retry, with the reset warning text.
-        resetOptionDialog.Init(characterID, resetNo, 1);
+        resetOptionDialog.Init(characterID, resetNo, (int)ResetType.Reset);
 
         return obj;
     }
@@ -29,7 +29,7 @@ public class SingleTalkPartResetDialogCreator
 
         resetOptionDialog.gameObject.SetActive(true);
         // Type 2 means first start, or unlocking, with no reset warning.
-        resetOptionDialog.Init(characterID, resetNo, 2);
+        resetOptionDialog.Init(characterID, resetNo, (int)ResetType.Start);
 
         return obj;
     }

@@ -302,7 +302,7 @@ namespace Shop
 
                 // The item is granted only inside the success callback of the gem deduction, after
                 // the server accepted the charge.
-                GameManager.Instance.MinusPointCount(price, "dia", 1, () =>
+                GameManager.Instance.MinusPointCount(price, "dia", (int)CallerelManager.PointUseReason.ITEM, () =>
                 {
                     GameManager.Instance.AddItemCount((int)ItemType.hpLimitUp,1);
                     //購入時にマイルームの更新を行うため通知を飛ばす
@@ -431,7 +431,7 @@ namespace Shop
                 _btnYes.interactable = false;
                 _btnNo.interactable = false;
                 _btnRightUp.interactable = false;
-                GameManager.Instance.MinusPointCount(price, "dia", 1, () =>
+                GameManager.Instance.MinusPointCount(price, "dia", (int)CallerelManager.PointUseReason.ITEM, () =>
                 {
                     // The number of coins granted comes from JSON Count, and the "before" value
                     // shown later subtracts that same Count.

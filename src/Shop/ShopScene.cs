@@ -148,7 +148,7 @@ namespace Shop
 			}
 			
 			//すべてのタブを探索
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < (int)ShopTabState.Max; i++)
 			{
 				int sPos = i;
 				ShopTabState tabState = (ShopTabState)i;
@@ -272,7 +272,7 @@ namespace Shop
 			RectTransform rectContent = null;
 			
 			// Relies on the same 0..2 tab ordering as switchAction.
-			for (ShopTabState state = ShopTabState.Special; (int)state < 3 ; state++)
+			for (ShopTabState state = ShopTabState.Special; state < ShopTabState.Max ; state++)
 			{	
 				//ローカル変数にタブのナンバーを置く
 				ShopTabState sPos = state;
@@ -405,10 +405,10 @@ namespace Shop
 
 								case "HpLimitUp":
 									cell = Instantiate(Resources.Load("Prefabs/Shop/NormalItemCell_HpMaxUp")) as GameObject;
-									ticketCount = gameManager.GetItemCount(3);
+									ticketCount = gameManager.GetItemCount((int)ItemNo.HPMaxUP);
 									// Item 3 can be bought four times in all; e.g. owning 1 leaves
 									// 3 more buys.
-									int nowLimitCount = 4 - gameManager.GetItemCount(3);
+									int nowLimitCount = 4 - gameManager.GetItemCount((int)ItemNo.HPMaxUP);
 									strMainLabel = jsonProduct["MainTitle"];
 									strSubLabel = "カレからの返信を促す\n♡の最大数を4つ増やす\n(あと"+nowLimitCount+"回購入可能)";
 									strPriceLabel += "個";
@@ -537,13 +537,13 @@ namespace Shop
 
 								case "HpLimitUp":
 									//残り購入回数
-									int HpMaxNum = 4 - gameManager.GetItemCount(3);
+									int HpMaxNum = 4 - gameManager.GetItemCount((int)ItemNo.HPMaxUP);
 
 									// After each buy the remaining count is recomputed, the button
 									// is disabled at zero, and HP is fully restored.
 									itemCell.setOnBuyCompleteAction(()=>
 									{
-										HpMaxNum = 4 - gameManager.GetItemCount(3);
+										HpMaxNum = 4 - gameManager.GetItemCount((int)ItemNo.HPMaxUP);
 
 										strMainLabel = jsonProduct["MainTitle"];
 										strSubLabel = "カレからの返信を促す\n♡の最大数を4つ増やす";
