@@ -99,14 +99,14 @@ public class AlbumStillParts : MonoBehaviour
 
                 // An opened still goes straight to the full view. Otherwise the open dialog
                 // receives the same action to run after purchase.
-                bool haveSingleCharacterEndingRoot = gameManager.IsOpenStill(stillNo);
+                bool stillOpen = gameManager.IsOpenStill(stillNo);
                 System.Action action = () =>
                 {
                     Canvas canvas = Common.GetActiveSceneCanvas();
                     GameObject dialog = AlbumStillDialogCreator.CreateDialog(this.stillPattern, this.stillPatternNo, this.stillPath);
                     dialog.transform.SetParent(canvas.transform, false);
                 };
-                if (haveSingleCharacterEndingRoot)
+                if (stillOpen)
                 {
                     Debug.Log("Single全画面ダイアログ表示 " + stillPattern);
                     action();
@@ -128,14 +128,14 @@ public class AlbumStillParts : MonoBehaviour
             {
                 AudioManager.Instance.PlaySE("sounds/ses/button00");
 
-                bool haveGroupEndingRoot = gameManager.IsOpenStill(stillNo);
+                bool stillOpen = gameManager.IsOpenStill(stillNo);
                 System.Action action = () =>
                 {
                     Canvas canvas = Common.GetActiveSceneCanvas();
                     GameObject dialog = AlbumStillDialogCreator.CreateDialog(this.stillPattern, this.stillPatternNo, this.stillPath);
                     dialog.transform.SetParent(canvas.transform, false);
                 };
-                if (haveGroupEndingRoot)
+                if (stillOpen)
                 {
                     Debug.Log("Group全画面ダイアログ表示 " + this.stillPath);
                     action();

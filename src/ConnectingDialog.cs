@@ -47,7 +47,7 @@ public class ConnectingDialog : MonoBehaviour
 
     void CallerelConnectingFinished(NotificationCenter.Notification note)
     {
-        int request_result = 0;
+        int requestType = 0;
         if (note.data != null)
         {
             foreach (System.Collections.DictionaryEntry data in note.data)
@@ -55,13 +55,13 @@ public class ConnectingDialog : MonoBehaviour
                 if (data.Key.Equals("requestType"))
                 {
                     // The unboxing cast throws if the value is not a boxed int.
-                    request_result = (int)data.Value;
+                    requestType = (int)data.Value;
                 }
             }
         }
         // A requestType of 4 delays closing by 1 s and ignores notCloseCallerelConnectingFinished.
         // For other values the dialog closes at once unless that flag is set.
-        if (request_result == 4)
+        if (requestType == 4)
         {
             DOVirtual.DelayedCall(1.0f, () =>
             {

@@ -38,12 +38,12 @@ public class GiftListParts : MonoBehaviour
 		var giftCount = 0;
 
 		// If a gift has several contents, only the last one is shown.
-		IList g = (IList)gift["GiftContent"];
-		foreach (IDictionary j in g) {
-			itemName = (string)j["item_name"];
-			pointID = (int)(long)j["point_id"];
-			giftItemID = (int)(long)j["gift_item_id"];
-			 giftCount = (int)(long)j["count"];
+		IList contents = (IList)gift["GiftContent"];
+		foreach (IDictionary content in contents) {
+			itemName = (string)content["item_name"];
+			pointID = (int)(long)content["point_id"];
+			giftItemID = (int)(long)content["gift_item_id"];
+			 giftCount = (int)(long)content["count"];
 		}
 		var message = "";
 		// Both branches produce the same text. The "#,0" format adds thousands separators, so 1200

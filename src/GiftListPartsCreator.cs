@@ -7,11 +7,11 @@ public class GiftListPartsCreator
 {
     public static GameObject CreateParts(int giftID)
     {
-        var instance = Resources.Load("Prefabs/GiftDialog/GiftListParts") as GameObject;
+        var prefab = Resources.Load("Prefabs/GiftDialog/GiftListParts") as GameObject;
 
-        var parts = instance.GetComponent<GiftListParts>();
+        var parts = prefab.GetComponent<GiftListParts>();
         parts.Init(giftID);
 
-        return instance;
+        return prefab;
     }
 }

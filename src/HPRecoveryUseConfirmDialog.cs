@@ -66,11 +66,10 @@ public class HPRecoveryUseConfirmDialog : MonoBehaviour {
         _txtVariationPossessionNO.text = string.Format("所持数:{0}→{1}", possessionNo, possessionNo - 1);
     }
     void startAnimation() {
-        float duration = 0.28235295f;
-        float time = 0.25f;
+        float duration = 0.25f;
 
         rtDialog.SetLocalPositionY(-Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y / 2);
-        rtDialog.DOMoveY(0, time).SetEase(Ease.OutCirc);
+        rtDialog.DOMoveY(0, duration).SetEase(Ease.OutCirc);
         var g = this.GetComponent<CanvasGroup>();
         g.DOFade(1, 0.25f);
     }

@@ -5,11 +5,11 @@ public class HaveDiaDialogCreator {
 	public static GameObject CreateDialog() 
 	{
 		// Returns the prefab asset; the caller instantiates it.
-		var instance = Resources.Load ("Prefabs/HaveDiaDialog") as GameObject;
+		var prefab = Resources.Load ("Prefabs/HaveDiaDialog") as GameObject;
 
-		var dialog = instance.GetComponent<HaveDiaDialog> ();
+		var dialog = prefab.GetComponent<HaveDiaDialog> ();
 		dialog.gameObject.SetActive (true);
 
-		return instance;
+		return prefab;
 	}
 }

@@ -392,9 +392,9 @@ public class HomeScene : MonoBehaviour
 
 		// Only the heart slots named imgHP17 to imgHP24 get the looping animation. Slot names must
 		// exist under imgHPBase or Find returns null.
-		for(var tmp = 17; tmp <= 24; tmp++)
+		for(var slotNo = 17; slotNo <= 24; slotNo++)
 		{
-			var mImgHPBg = imgHPBase.transform.Find("imgHP" + tmp).GetComponent<Image>();
+			var mImgHPBg = imgHPBase.transform.Find("imgHP" + slotNo).GetComponent<Image>();
 			var mImgHP = mImgHPBg.transform.Find("imgHP").GetComponent<Image>();
 			StartHeartLoopAnimation(mImgHP);
 		}
@@ -1290,8 +1290,8 @@ public class HomeScene : MonoBehaviour
 				hearts.gameObject.SetActive(true);
 				imgBatch.gameObject.SetActive(false);
 			}
-			var testGetSingleLimeJson = gameManager.GetSingleLime(characterID);
-			var singleLimeBlockJson = testGetSingleLimeJson["Block" + blockNo];
+			var singleLimeProgJson = gameManager.GetSingleLime(characterID);
+			var singleLimeBlockJson = singleLimeProgJson["Block" + blockNo];
 
 			// A hurdle block overrides the text. The key item text only shows when the talk
 			// condition is met but the hurdle is still closed.
@@ -1746,8 +1746,8 @@ public class HomeScene : MonoBehaviour
 	/// </summary>
 	public void ShowStartDash()
     {
-		int tmp = gameManager.GetFinishedGroupTutorial();
-		Debug.Log("ShowStartDash チュートリアル" + tmp);
+		int groupTutorialStep = gameManager.GetFinishedGroupTutorial();
+		Debug.Log("ShowStartDash チュートリアル" + groupTutorialStep);
 		if (gameManager.GetFinishedGroupTutorial() != 3)
         {
 			_imgTutorialStartDash.gameObject.SetActive(false);
@@ -1788,7 +1788,7 @@ public class HomeScene : MonoBehaviour
         {
 			_imgPartTimeTutorialHand.gameObject.SetActive(false);
 			_btnGacha.gameObject.SetActive(true);
-			if(tmp == 11)
+			if(groupTutorialStep == 11)
             {
 				Debug.Log("チュートリアル11の時 ホームヘルプダイアログ");
 
@@ -1926,13 +1926,13 @@ public class HomeScene : MonoBehaviour
 
 		RunJump(_imgChangeBtnBatch.transform);
 
-		var giftBtn = _btnGacha.transform;
+		var gachaBtn = _btnGacha.transform;
 		if(GameManager.Instance.CanPlay7DaysFreeGacha())
         {
-			giftBtn.Find("imgFreeGachaBalloon").GetComponent<Image>().gameObject.SetActive(true);
+			gachaBtn.Find("imgFreeGachaBalloon").GetComponent<Image>().gameObject.SetActive(true);
 		}else
         {
-			giftBtn.Find("imgFreeGachaBalloon").GetComponent<Image>().gameObject.SetActive(false);
+			gachaBtn.Find("imgFreeGachaBalloon").GetComponent<Image>().gameObject.SetActive(false);
 		}
 	}
 
@@ -1943,9 +1943,8 @@ public class HomeScene : MonoBehaviour
 	{
 		Debug.Log("ログインボーナス表示確認");
 
-		int tmp = gameManager.GetFinishedGroupTutorial();
-		int chartmp = gameManager.GetSingleTutorial();
-		if (gameManager.IsGroupOpen(2) && tmp >= 14)
+		int groupTutorialStep = gameManager.GetFinishedGroupTutorial();
+		if (gameManager.IsGroupOpen(2) && groupTutorialStep >= 14)
 		{
 			// 連続ログインボーナスの確認(表示前の判定)
 			if (gameManager.CanGetContinuousLoginBonus())
@@ -2122,19 +2121,19 @@ public class HomeScene : MonoBehaviour
 	/// </summary>
 	private void SetImmediatelyPoint(RectTransform ImageBase, int currentPoint)
     {
-		int num3 = 1;
-		foreach (Transform child3 in ImageBase.transform)
+		int num = 1;
+		foreach (Transform child in ImageBase.transform)
 		{
-			var imgHeart3 = child3.Find("imgHeartOn").GetComponent<Image>();
-			if (num3 <= currentPoint)
+			var imgHeart = child.Find("imgHeartOn").GetComponent<Image>();
+			if (num <= currentPoint)
 			{
-				imgHeart3.gameObject.SetActive(true);
+				imgHeart.gameObject.SetActive(true);
 			}
 			else
 			{
-				imgHeart3.gameObject.SetActive(false);
+				imgHeart.gameObject.SetActive(false);
 			}
-			num3++;
+			num++;
 		}
 	}
 
@@ -2202,9 +2201,9 @@ public class HomeScene : MonoBehaviour
 
 		if (isTouch)
         {
-			var tmp = gameManager.GetFinishedGroupTutorial();
+			var groupTutorialStep = gameManager.GetFinishedGroupTutorial();
 			// At group tutorial step 12, any touch reopens the help dialog if none is open.
-			if (tmp == 12 && Common.GetActiveSceneCanvas().transform.Find("HomeHelpDialog(Clone)") == null)
+			if (groupTutorialStep == 12 && Common.GetActiveSceneCanvas().transform.Find("HomeHelpDialog(Clone)") == null)
 			{
 				GameObject mLoadingObject = HomeHelpDialogCreator.CreateDialog();
 				mLoadingObject.GetComponent<HomeHelpDialog>().SetPagePoint(1);

@@ -340,11 +340,11 @@ public class InheritanceDialog : MonoBehaviour
     void startAnimation()
     {
         // 72/255, about 0.28, dims the background to a dark grey while alpha stays 1.
-        var alha = 72.0f / 255.0f;
+        var gray = 72.0f / 255.0f;
         var duration = 0.25f;
 
         var image = GetComponent<Image>();
-        image.DOColor(new Color(alha, alha, alha, 1f), duration);
+        image.DOColor(new Color(gray, gray, gray, 1f), duration);
 
         // Starts the dialog half a canvas height below its rest position and slides it up over
         // 0.25 s.

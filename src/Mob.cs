@@ -28,7 +28,7 @@ public class Mob : MonoBehaviour, ITap
 	{
 		// Captures whether this is the first Init so the caller subscribes the pool return only
 		// once per pooled instance.
-		var a = this.isInit;
+		var wasInit = this.isInit;
 		if (!this.isInit)
 		{
 			isInit = true;
@@ -65,7 +65,7 @@ public class Mob : MonoBehaviour, ITap
 		circleCollider2d.enabled = true;
 
 		// True only on the first call for this instance; later calls from reuse return false.
-		return !a;
+		return !wasInit;
 	}
 
 	public void Tap()
@@ -169,22 +169,22 @@ public class Mob : MonoBehaviour, ITap
 	/// <summary>
 	/// アニメーション速度を変更
 	/// </summary>
-	/// <param name="time">速度</param>
-	public void SetTimeScale(float time)
+	/// <param name="timeScale">速度</param>
+	public void SetTimeScale(float timeScale)
 	{
-		speed = time;
+		speed = timeScale;
 		// While fading, only the fade speed changes and the wander tween is left alone.
 		if (fadeSeq != null && fadeSeq.IsPlaying())
 		{
-			fadeSeq.timeScale = time;
+			fadeSeq.timeScale = timeScale;
 			return;
 		}
 		if (moveTween != null)
 		{
 			moveTween.Kill();
-			// A time of 0 means pause: the walk is killed and the animation stopped, and a later
-			// nonzero time starts a fresh leg from the current position.
-			if (time == 0)
+			// A timeScale of 0 means pause: the walk is killed and the animation stopped, and a
+			// later nonzero timeScale starts a fresh leg from the current position.
+			if (timeScale == 0)
 			{
 				simpleAnimation.Stop();
 			}

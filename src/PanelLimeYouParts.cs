@@ -259,8 +259,8 @@ public class PanelLimeYouParts : MonoBehaviour
         Image imageHeight = ImageMiniStillHeight.GetComponent<Image>();
         imageHeight.sprite = sprite;
 
-        RectTransform rtImageHorizontal = this.GetComponent<RectTransform>();
-        rtImageHorizontal.sizeDelta = new Vector2(0,320);
+        RectTransform rtPanel = this.GetComponent<RectTransform>();
+        rtPanel.sizeDelta = new Vector2(0,320);
 
         ImageTextFrame.gameObject.SetActive(false);
         ImageStamp.gameObject.SetActive(false);
@@ -268,8 +268,8 @@ public class PanelLimeYouParts : MonoBehaviour
         ImageMiniStillHeight.gameObject.SetActive(true);
 
         // ローカルの相対位置
-        RectTransform rtImageHorizontalAPI = ImageMiniStillHeight.GetComponent<RectTransform>();
-        Vector3 localPosition = rtImageHorizontalAPI.localPosition;
+        RectTransform rtImageVertical = ImageMiniStillHeight.GetComponent<RectTransform>();
+        Vector3 localPosition = rtImageVertical.localPosition;
 
         
       }

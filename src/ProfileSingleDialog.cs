@@ -77,54 +77,54 @@ public class ProfileSingleDialog : MonoBehaviour
 
 		NotificationCenter.DefaultCenter.AddObserver(this, "CloseProfileDialog");
 
-		var j = gameManager.GetCharacter(characterID);
+		var characterJson = gameManager.GetCharacter(characterID);
 
-		TextName.text = j["Name"];
+		TextName.text = characterJson["Name"];
 		// Character 1 is shown with the saved last name in front of the stored name.
 		if(characterID == 1)
 		{
-			TextName.text = SaveData.GetString("username_last_name", string.Empty) + " " + (string)j["Name"];
+			TextName.text = SaveData.GetString("username_last_name", string.Empty) + " " + (string)characterJson["Name"];
 		}
 
-		TextKana.text = j["Romaji"];
+		TextKana.text = characterJson["Romaji"];
 		// Takes the first letter of the romaji. An empty Romaji string would throw here.
 		TextKanaFirst.text = TextKana.text[0].ToString();
-		TextCV.text = "CV:" + (string)j["CharacterVoice"];
+		TextCV.text = "CV:" + (string)characterJson["CharacterVoice"];
 
 		var spPath = string.Format("prof_dialog_chara{0:00}.png", characterID);
 		ImageCharacter.sprite = FileManager.Instance.GetSpriteFromFile("CharacterDialogs/" + spPath);
 		ImageCharacter.SetNativeSize();
-		Vector3 tmp;
+		Vector3 portraitPos;
 		// Each character has its own x offset so the portrait lines up. Any other ID falls back to
 		// -360.
 		switch(characterID)
 		{
 			case 1:
-				tmp = new Vector3(-360, -320);
+				portraitPos = new Vector3(-360, -320);
 				break;
 			case 2:
-				tmp = new Vector3(-340, -320);
+				portraitPos = new Vector3(-340, -320);
 				break;
 			case 3:
-				tmp = new Vector3(-370, -320);
+				portraitPos = new Vector3(-370, -320);
 				break;
 			case 4:
-				tmp = new Vector3(-420, -320);
+				portraitPos = new Vector3(-420, -320);
 				break;
 			case 5:
-				tmp = new Vector3(-380, -320);
+				portraitPos = new Vector3(-380, -320);
 				break;
 			case 6:
-				tmp = new Vector3(-420, -320);
+				portraitPos = new Vector3(-420, -320);
 				break;
 			case 7:
-				tmp = new Vector3(-340, -320);
+				portraitPos = new Vector3(-340, -320);
 				break;
 			default:
-				tmp = new Vector3(-360, -320);
+				portraitPos = new Vector3(-360, -320);
 				break;
 		}
-		ImageCharacter.rectTransform.localPosition = tmp;
+		ImageCharacter.rectTransform.localPosition = portraitPos;
 
 		// The sash sprite is named by the two-digit ID in the atlas, for example prof_sash_04, and
 		// has no file extension.
@@ -134,11 +134,11 @@ public class ProfileSingleDialog : MonoBehaviour
 		// Sets the colour to opaque white so the sash sprite is shown unchanged.
 		_imgNames.color = new Color(1, 1, 1);
 
-		TextDescription.text = j["Profile"];
-		TextAgeVal.text = j["Age"];
-		TextBirthdayVal.text = j["Birthday"];
-		TextHeightVal.text = j["Height"];
-		TextHobbyVal.text = j["Hobby"];
+		TextDescription.text = characterJson["Profile"];
+		TextAgeVal.text = characterJson["Age"];
+		TextBirthdayVal.text = characterJson["Birthday"];
+		TextHeightVal.text = characterJson["Height"];
+		TextHobbyVal.text = characterJson["Hobby"];
 
 		ButtonRetry.onClick.RemoveAllListeners();
 		ButtonRetry.onClick.AddListener(() =>

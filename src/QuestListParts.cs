@@ -161,8 +161,8 @@ public class QuestListParts : MonoBehaviour
                         {
                             gameManager.SetQuestState(questID, 2);
                             NotificationCenter.DefaultCenter.PostNotification(this, "ShowDialogRewardReceived");
-                            int time = GameManager.Instance.GetPointCount("dia");
-                            Debug.Log("ダイヤ受け取り後の数"+time+" 数"+count);
+                            int diaCount = GameManager.Instance.GetPointCount("dia");
+                            Debug.Log("ダイヤ受け取り後の数"+diaCount+" 数"+count);
                         });
                     }
                     else
@@ -171,8 +171,8 @@ public class QuestListParts : MonoBehaviour
                         {
                             gameManager.SetQuestState(questID, 2);
                             NotificationCenter.DefaultCenter.PostNotification(this, "ShowDialogRewardReceived");
-                            int time = GameManager.Instance.GetPointCount("ticket");
-                            Debug.Log("チケット受け取り後の数"+time+" 数"+count);
+                            int ticketCount = GameManager.Instance.GetPointCount("ticket");
+                            Debug.Log("チケット受け取り後の数"+ticketCount+" 数"+count);
                         });
                     }
                 }

@@ -125,14 +125,13 @@ public class ResultDialog : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The local _clearDialog shadows the public field of the same name, so the field is never set
-	/// here.
+	/// The dialog is held in a local, so the public _clearDialog field is never set here.
 	/// </summary>
 	private void ShowSingleClearDialog () {
 		Observable.Timer(System.TimeSpan.FromMilliseconds(1500)).Subscribe ( _ => {
 			var activeSceneCanvas = Common.GetActiveSceneCanvas();
-			var _clearDialog = ClearDialogCreator.CreateDialog(this._characterID, this._forceEnding);
-			Object.Instantiate(_clearDialog, activeSceneCanvas.transform);
+			var clearDialog = ClearDialogCreator.CreateDialog(this._characterID, this._forceEnding);
+			Object.Instantiate(clearDialog, activeSceneCanvas.transform);
 			this._btnBack.gameObject.SetActive(true);
 			this._btnRetry.gameObject.SetActive(true);
 			this._btnShare.gameObject.SetActive(true);
@@ -469,12 +468,12 @@ public class ResultDialog : MonoBehaviour {
 	/// With false, the dialog shows Yes and No and replaces earlier listeners so one press runs
 	/// yesAction once. With true, it shows only Close and the rotating light.
 	/// </summary>
-	private void setReceiveDialog(bool _isReceived, System.Action yesAction = null) {
-		this._btnReceiveYes.gameObject.SetActive(! _isReceived);
-		this._btnReceiveNo.gameObject.SetActive(! _isReceived);
-		this._btnReceiveClose.gameObject.SetActive(_isReceived);
-		this._transLight.gameObject.SetActive(_isReceived);
-		if (_isReceived) {
+	private void setReceiveDialog(bool isReceived, System.Action yesAction = null) {
+		this._btnReceiveYes.gameObject.SetActive(! isReceived);
+		this._btnReceiveNo.gameObject.SetActive(! isReceived);
+		this._btnReceiveClose.gameObject.SetActive(isReceived);
+		this._transLight.gameObject.SetActive(isReceived);
+		if (isReceived) {
 			this._txtReceiveTitle.text = "ご視聴ありがとうございました";
 			this._txtReceiveMessage.text = "「エナジーバー」「ヒントメガネ」「マネキネコ」\nをひとつずつ入手しました";
 			this._txtReceiveSubMessage.text = "※ホームの「プレゼント」から受け取ることができます";

@@ -335,27 +335,27 @@ public class SingleTalkPartResetDialog : MonoBehaviour
         // to 3. Any other name shows 0.
         foreach (Transform item in _keyItems)
         {
-            string itemIndex = item.name;
+            string itemName = item.name;
             int itemCount = 0;
 
             Text itemCountText = item.Find("txtKeyItemCount").GetComponent<Text>();
 
-            if (itemIndex.Equals("keyItemBase1"))
+            if (itemName.Equals("keyItemBase1"))
             {
                 itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Green);
                 
             }
-            else if (itemIndex.Equals("keyItemBase2"))
+            else if (itemName.Equals("keyItemBase2"))
             {
                 itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Orange);
                 
             }
-            else if(itemIndex.Equals("keyItemBase3"))
+            else if(itemName.Equals("keyItemBase3"))
             {
                 itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Blue);
                 
             }
-            else if (itemIndex.Equals("keyItemBase4"))
+            else if (itemName.Equals("keyItemBase4"))
             {
                 itemCount = gameManager.GetKeyItemCount((int)KeyItemNo.Red);
                 

@@ -10,8 +10,8 @@ public class TalkListAdPartsCreator
     /// </summary>
     public static GameObject CreateParts()
     {
-        GameObject debugOption = (GameObject)Resources.Load("Prefabs/TalkListScene/TalkListAdParts");
-        TalkListAdParts script = debugOption.GetComponent<TalkListAdParts>();
-        return debugOption;
+        GameObject prefab = (GameObject)Resources.Load("Prefabs/TalkListScene/TalkListAdParts");
+        TalkListAdParts script = prefab.GetComponent<TalkListAdParts>();
+        return prefab;
     }
 }

@@ -120,26 +120,26 @@ namespace Shop
 			{
 				rgb = 1;
 			}
-			Color successButtonColor = new Color(rgb, rgb, rgb, 1);
+			Color buttonColor = new Color(rgb, rgb, rgb, 1);
 
 			//ボタン自体を利用不可にする
 			_btnBuy.interactable = isActive;
 			//値段の色を設定
 			if(_txtPrice != null)
 			{
-				_txtPrice.color = successButtonColor;
+				_txtPrice.color = buttonColor;
 			}
 			//コインアイコンの色を設定
 			if(_imgBuyButtonItemIcon != null)
 			{
-				_imgBuyButtonItemIcon.color = successButtonColor;
+				_imgBuyButtonItemIcon.color = buttonColor;
 			}
 			if (!isActive)
 			{
 				// ColorBlock is a struct, so it is copied, changed, and assigned back for the
 				// change to apply.
 				ColorBlock _colors = _btnBuy.colors;
-				_colors.disabledColor = successButtonColor;
+				_colors.disabledColor = buttonColor;
 				_btnBuy.colors = _colors;
 			}
 		}

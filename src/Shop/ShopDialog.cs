@@ -597,7 +597,7 @@ namespace Shop
             // 各状態になったときにやる処理
             //------------------------------------------------------------
             float brushColor = 72 / 255f;
-            float brushAlpha = 0.25f;
+            float fadeDuration = 0.25f;
             switch (state)
             {
                 // NotActive resets itself to Wait at once. The subscription fires again for Wait,
@@ -615,9 +615,9 @@ namespace Shop
                 case ShopDialogState.Open:
                     _recttransformDialog.gameObject.SetActive(true);
                     _imgBackGround.gameObject.SetActive(true);
-                    // brushAlpha is used as the tween duration in seconds, not as alpha. The
-                    // backdrop fades to an opaque grey of 72/255.
-                    _imgBackGround.DOColor(new Color(brushColor, brushColor, brushColor, 1.0f), brushAlpha);
+                    // fadeDuration is the tween duration in seconds. The backdrop fades to an opaque
+                    // grey of 72/255.
+                    _imgBackGround.DOColor(new Color(brushColor, brushColor, brushColor, 1.0f), fadeDuration);
 
                     _recttransformDialog.DOMoveY(0, 0.5f).SetEase(Ease.OutQuint);
                     break;
@@ -633,7 +633,7 @@ namespace Shop
                     // Fade out, run the queued action while invisible, then slide in from below
                     // with the new content. Wait is set only after the slide, so Change can fire
                     // again after that.
-                    dialogCavasGroup.DOFade(0, brushAlpha).SetEase(Ease.OutQuint).OnComplete(() => {
+                    dialogCavasGroup.DOFade(0, fadeDuration).SetEase(Ease.OutQuint).OnComplete(() => {
                         if(_nextAction != null) {
                             _nextAction();
                             _nextAction = null;

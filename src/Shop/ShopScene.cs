@@ -312,8 +312,8 @@ namespace Shop
 								GameObject cellTitle = Instantiate(Resources.Load("Prefabs/Shop/ShopMenuTitleBar")) as GameObject;
 								ItemCell cell = cellTitle.GetComponent<ItemCell>();
 
-								string beginnersbuySave = SaveData.GetString(items[sPos][indexI]["TimeSaleKey"], string.Empty);
-								DateTime time = DateTimeServer.GetDateTime(beginnersbuySave);
+								string saleStartStr = SaveData.GetString(items[sPos][indexI]["TimeSaleKey"], string.Empty);
+								DateTime time = DateTimeServer.GetDateTime(saleStartStr);
 								// The title shows the end date: registration time plus
 								// ShopKey.firstSaleLimit days.
 								var limitedTime = time.AddDays(ShopKey.firstSaleLimit);
@@ -405,7 +405,6 @@ namespace Shop
 
 								case "HpLimitUp":
 									cell = Instantiate(Resources.Load("Prefabs/Shop/NormalItemCell_HpMaxUp")) as GameObject;
-									ticketCount = gameManager.GetItemCount((int)ItemNo.HPMaxUP);
 									// Item 3 can be bought four times in all; e.g. owning 1 leaves
 									// 3 more buys.
 									int nowLimitCount = 4 - gameManager.GetItemCount((int)ItemNo.HPMaxUP);
@@ -714,10 +713,10 @@ namespace Shop
 				return false;
 			}
 			
-			bool isAngelNow = false;
+			bool isSaleActive = false;
 
 			//保存キー
-			string strSaveKey = string.Empty;
+			string saleStartStr = string.Empty;
 
 			DateTime time = new DateTime();
 
@@ -726,51 +725,51 @@ namespace Shop
 				case "WakeAppSpecialSale":
 
 						//初回起動時のスペシャルセール
-						strSaveKey = SaveData.GetString(timeSaleKey, string.Empty);
+						saleStartStr = SaveData.GetString(timeSaleKey, string.Empty);
 
 						//まだ登録していないなら
-						if (strSaveKey == string.Empty)
+						if (saleStartStr == string.Empty)
 						{
 							//NOWの日時文字列を取得
-							strSaveKey = DateTimeServer.GetNowTimeStr();
-							time = DateTimeServer.GetDateTime(strSaveKey);
+							saleStartStr = DateTimeServer.GetNowTimeStr();
+							time = DateTimeServer.GetDateTime(saleStartStr);
 							
 							//指定したフォーマットで文字列化
-							strSaveKey = DateTimeServer.GetDateTimeToStr(time);
+							saleStartStr = DateTimeServer.GetDateTimeToStr(time);
 
 							//キーに値を格納
-							SaveData.SetString(timeSaleKey, strSaveKey);
+							SaveData.SetString(timeSaleKey, saleStartStr);
 
-							Debug.Log("初回タイムセール登録日 : "+strSaveKey);
+							Debug.Log("初回タイムセール登録日 : "+saleStartStr);
 
 							//セール有効
-							isAngelNow = true;
+							isSaleActive = true;
 						}
 						else//登録済みなら
 						{
-							DateTime testTime = DateTimeServer.GetDateTime(strSaveKey);
+							DateTime saleStartTime = DateTimeServer.GetDateTime(saleStartStr);
 
-							var limitedTime2 = testTime.AddDays(ShopKey.firstSaleLimit);
+							var saleEndTime = saleStartTime.AddDays(ShopKey.firstSaleLimit);
 
-							Debug.Log("初回タイムセール登録日 : "+DateTimeServer.GetDateTimeToStr(testTime));
-							Debug.Log("初回タイムセール期限 : "+DateTimeServer.GetDateTimeToStr(limitedTime2));
+							Debug.Log("初回タイムセール登録日 : "+DateTimeServer.GetDateTimeToStr(saleStartTime));
+							Debug.Log("初回タイムセール期限 : "+DateTimeServer.GetDateTimeToStr(saleEndTime));
 
-							TimeSpan limitedTime3 = (limitedTime2 - DateTimeServer.GetNowTime());
+							TimeSpan remaining = (saleEndTime - DateTimeServer.GetNowTime());
 
-							Debug.Log("残りセール日数 : "+limitedTime3.Days);
+							Debug.Log("残りセール日数 : "+remaining.Days);
 							
 							// Open up to and including the exact end moment; afterwards the sale
 							// stays closed for good because the start date is never reset.
-							if (limitedTime3.TotalSeconds >= 0)
+							if (remaining.TotalSeconds >= 0)
 							{
 								//期限内ならセール有効
-								isAngelNow = true;
+								isSaleActive = true;
 							}
 						}
 					break;
 			}
 			
-			return isAngelNow;
+			return isSaleActive;
 		}
 
 
