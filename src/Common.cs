@@ -418,13 +418,13 @@ public class Common : MonoBehaviour
     /// <returns></returns>
     public static string GetStringTimeFormat(int time)
     {
-        int min = (int)time / 60;
+        int min = time / 60;
         int sec = time % 60;
         string ret = "";
 
         if (min >= 60)
         {
-            int hour = (int)min / 60;
+            int hour = min / 60;
             min = min % 60;
             string str_hour = String.Format("{0:00}", hour);
             string str_min = String.Format("{0:00}", min);

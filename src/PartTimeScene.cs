@@ -796,7 +796,7 @@ public class PartTimeScene : MonoBehaviour
         if (!isMobMax && value > 0)
         {
             // 3秒に1体増加
-            int count = (int)(value / 3);
+            int count = value / 3;
             Debug.LogFormat("{0}キャラ追加",count);
             for (; !isMobMax && !isFever && count > 0; count--)
             {

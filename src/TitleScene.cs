@@ -289,18 +289,18 @@ public class TitleScene : MonoBehaviour
 		_btnInheritance.onClick.AddListener (() => {
 			AudioManager.Instance.PlaySE("sounds/ses/button00");
 			GameObject requestDialo = CommonDialogCreator.CreateDialog ("InheritanceWait", 0);
-			Instantiate (requestDialo, _canvas.transform as Transform, false);
+			Instantiate (requestDialo, _canvas.transform, false);
 		});
 
 		_btnInquiry.onClick.AddListener (() => {
 			AudioManager.Instance.PlaySE("sounds/ses/button00");
 			GameObject requestDialo = ContactDialogCreator.CreateDialog ();
-			Instantiate (requestDialo, _canvas.transform as Transform, false);
+			Instantiate (requestDialo, _canvas.transform, false);
 		});
 
 		_btnAgreement.onClick.AddListener (() => {
 			AudioManager.Instance.PlaySE("sounds/ses/button00");
-			PolicyDialogCreator.CreateDialog( (string)CallerelManager.Instance._game["terms_of_service"], "利用規約", _canvas.transform as Transform);
+			PolicyDialogCreator.CreateDialog( (string)CallerelManager.Instance._game["terms_of_service"], "利用規約", _canvas.transform);
 		});
 	}
 
