@@ -105,9 +105,7 @@ public class AlbumStoryGroupParts : MonoBehaviour
         // mini-story state.
         for(int i = 0; i<GachaList.Count; i++)
         {
-            int j = i;
-
-            JSONNode gacha = GachaList[j];
+            JSONNode gacha = GachaList[i];
             JSONNode gachaInfo = gacha["Info"];
 
             if (gachaInfo["GroupID"] != null)

@@ -185,8 +185,7 @@ public class AlbumStorySingleParts : MonoBehaviour {
 		JSONNode gachaDatas = m_json["Dia_Gacha"];
 		for (int i = 0; i < gachaDatas.Count; i++)
 		{
-			int tmpI = i;
-			JSONNode gachaData = gachaDatas[tmpI];
+			JSONNode gachaData = gachaDatas[i];
 			JSONNode v = gachaData["Info"];
 			// Only entries that carry a CharacterID are considered; the rest of the Dia_Gacha list
 			// is skipped.

@@ -45,8 +45,7 @@ public class CacheFileManager : MonoBehaviour {
 				// keyed by the pack number as a string.
 				TextAsset _cacheFileInfo = Instantiate(Resources.Load("infos/CacheFiles")) as TextAsset;
 
-				string _jsonText = _cacheFileInfo.text;
-				JSONNode node = JSONNode.Parse(_jsonText);
+				JSONNode node = JSONNode.Parse(_cacheFileInfo.text);
 				mInstance._cacheFileList = node.AsObject;
 
 				// Keeps the manager and its download state across scene loads.
@@ -75,13 +74,11 @@ public class CacheFileManager : MonoBehaviour {
 
 	public float GetFileSize(int cacheFileNO)
 	{
-		float _fileSize = (float) 0.00;
 		Debug.Log("CacheFileManager Exists" + cacheFileNO.ToString());
 
 		JSONNode node = this._cacheFileList[cacheFileNO.ToString()];
 		// Always reads the Android size, whatever the platform.
-		_fileSize = node["fileSize_Android"].AsFloat;
-		return _fileSize;
+		return node["fileSize_Android"].AsFloat;
 	}
 
     // 指定したファイルが存在するかどうか
@@ -267,8 +264,7 @@ public class CacheFileManager : MonoBehaviour {
 
 
 		{
-            var caches = _myExports;
-			string json = Json.Serialize(caches);       // JSONにシリアライズ
+			string json = Json.Serialize(_myExports);       // JSONにシリアライズ
 			File.WriteAllText(Application.dataPath + "/Resources/infos/CacheFiles.json", json);   // JSONファイル生成
 		}
 

@@ -36,8 +36,7 @@ public class Common : MonoBehaviour
 
     public static void AdjustTrackEvent(string token)
     {
-        AdjustEvent adjustEvent = new AdjustEvent(token);
-        Adjust.trackEvent(adjustEvent);
+        Adjust.trackEvent(new AdjustEvent(token));
     }
 
     /// <summary>
@@ -105,8 +104,7 @@ public class Common : MonoBehaviour
         while (count-- > 0)
         {
             int index = UnityEngine.Random.Range(0, arrayList.Count);
-            int number = arrayList[index];
-            numberList.Add(number);
+            numberList.Add(arrayList[index]);
             arrayList.RemoveAt(index);
         }
 
@@ -300,8 +298,7 @@ public class Common : MonoBehaviour
     /// <returns></returns>
     public T load<T>(string _path) where T : UnityEngine.Object
     {
-        T data = Resources.Load<T>(_path);
-        return data;
+        return Resources.Load<T>(_path);
     }
 
     /// <summary>

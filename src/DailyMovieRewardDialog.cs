@@ -356,14 +356,11 @@ public class DailyMovieRewardDialog : MonoBehaviour {
 
 	private void startAnimation()
     {
-        float actionTime = _actionSpeed;
-
         rtDialog.SetLocalPositionY(-Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y / 2);
-		rtDialog.DOMoveY(0, actionTime).SetEase(Ease.OutCirc);
+		rtDialog.DOMoveY(0, _actionSpeed).SetEase(Ease.OutCirc);
 
 
-		CanvasGroup canvas = GetComponent<CanvasGroup>();
-		canvas.DOFade(1, _actionSpeed);
+		GetComponent<CanvasGroup>().DOFade(1, _actionSpeed);
 	}
 
 	public void endAnimation(Action action = null)

@@ -48,8 +48,7 @@ public class DialogEffectCommon : MonoBehaviour
         _rtDialog.DOMoveY(0, fadeDuration).SetEase(Ease.OutCirc);
 
         //ダイアログ表示
-        var img = GetComponent<CanvasGroup>();
-        img.DOFade(1f, fadeDuration);
+        GetComponent<CanvasGroup>().DOFade(1f, fadeDuration);
     }
 
     /// <summary>

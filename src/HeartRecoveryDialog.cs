@@ -111,8 +111,7 @@ public class HeartRecoveryDialog : MonoBehaviour {
         // CanvasGroup fades in.
         rtDialog.SetLocalPositionY(-Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y / 2);
         rtDialog.DOMoveY(0, time).SetEase(Ease.OutCirc);
-        var g = this.GetComponent<CanvasGroup>();
-        g.DOFade(1, 0.25f);
+        this.GetComponent<CanvasGroup>().DOFade(1, 0.25f);
     }
 
     /// <summary>

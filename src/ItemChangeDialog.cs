@@ -57,8 +57,7 @@ public class ItemChangeDialog : MonoBehaviour
         // Item.json is scanned for the item with the target ID, then for its product with the
         // target product ID.
         TextAsset textAsset = Instantiate(Resources.Load("infos/Item")) as TextAsset;
-        String json_text = textAsset.text;
-        JSONNode jsonNode = JSON.Parse(json_text);
+        JSONNode jsonNode = JSON.Parse(textAsset.text);
         items = jsonNode["items"].AsArray;
         foreach(JSONNode item in items)
         {
@@ -92,8 +91,7 @@ public class ItemChangeDialog : MonoBehaviour
 
         ImageItem.sprite = Resources.Load<Sprite>(String.Format("items/shop_item{0:00}", targetItemID));
         //確認用
-        string title = "ダイヤ"+ (string)targetProductInfo["DiaCount"] +"コと" + (string)targetProductInfo["Name"] +"を\nを交換しますか？";
-        TextConfirmTitle.text = title;
+        TextConfirmTitle.text = "ダイヤ"+ (string)targetProductInfo["DiaCount"] +"コと" + (string)targetProductInfo["Name"] +"を\nを交換しますか？";
 
         //結果
         TextCompleteDescription.text = (string)targetProductCategory["Effect"];

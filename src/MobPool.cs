@@ -22,7 +22,6 @@ public class MobPool : ObjectPool<Mob>
     /// </summary>
     protected override Mob CreateInstance()
     {
-        var obj = Object.Instantiate(_prefab, _parent);
-        return obj;
+        return Object.Instantiate(_prefab, _parent);
     }
 }

@@ -164,8 +164,7 @@ public class PartTimeScene : MonoBehaviour
 
     private void Start()
     {
-        GameObject obj = FooterCreator.CreateParts("PartTimeScene");
-        footer = Instantiate(obj, dialogCanvas.parent).GetComponent<Footer>();
+        footer = Instantiate(FooterCreator.CreateParts("PartTimeScene"), dialogCanvas.parent).GetComponent<Footer>();
 
         NotificationCenter.DefaultCenter.AddObserver(this, "ShowKeyGetDialog");
 

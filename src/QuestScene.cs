@@ -104,8 +104,7 @@ public class QuestScene : MonoBehaviour
             var state = gameManager.GetQuestState(item["ID"]);
             if (state == 0 || state == 1)
             {
-                var obj = QuestListPartsCreator.CreateParts(item["ID"]);
-                Instantiate(obj, Content.transform);
+                Instantiate(QuestListPartsCreator.CreateParts(item["ID"]), Content.transform);
             }
         }
 
@@ -133,8 +132,7 @@ public class QuestScene : MonoBehaviour
             var state = gameManager.GetQuestState(item["ID"]);
             if (state == 2)
             {
-                var obj = QuestListPartsCreator.CreateParts(item["ID"]);
-                Instantiate(obj, Content.transform);
+                Instantiate(QuestListPartsCreator.CreateParts(item["ID"]), Content.transform);
             }
         }
     }

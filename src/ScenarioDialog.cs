@@ -247,9 +247,7 @@ public class ScenarioDialog : MonoBehaviour
     public void Loading()
     {
         TextAsset file = Instantiate(Resources.Load("infos/mojimoji/scenario")) as TextAsset;
-        string json = file.text;
-
-        scenarios = JSONNode.Parse(json);
+        scenarios = JSONNode.Parse(file.text);
 
         // An unknown group key or scenario number leaves mmScenarios null, and the dialog destroys
         // itself without playing anything.
@@ -265,32 +263,22 @@ public class ScenarioDialog : MonoBehaviour
         }
 
         TextAsset file2 = Instantiate(Resources.Load("infos/mojimoji/Characters")) as TextAsset;
-        string json2 = file2.text;
-
-        JSONNode datas2 = JSONNode.Parse(json2);
-
-        mmCharacters = datas2["character_pattern"].AsObject;
+        mmCharacters = JSONNode.Parse(file2.text)["character_pattern"].AsObject;
 
         TextAsset file3 = Instantiate(Resources.Load("infos/mojimoji/background_img")) as TextAsset;
-        string json3 = file3.text;
-        mmBgImgs = JSONNode.Parse(json3);
+        mmBgImgs = JSONNode.Parse(file3.text);
 
         TextAsset file4 = Instantiate(Resources.Load("infos/mojimoji/display_name")) as TextAsset;
-        string json4 = file4.text;
-        mmDisplayNames = JSONNode.Parse(json4);
+        mmDisplayNames = JSONNode.Parse(file4.text);
 
         TextAsset file5 = Instantiate(Resources.Load("infos/mojimoji/bgm")) as TextAsset;
-        string json5 = file5.text;
-        mmBgms = JSONNode.Parse(json5);
+        mmBgms = JSONNode.Parse(file5.text);
 
         TextAsset file6 = Instantiate(Resources.Load("infos/mojimoji/sound_effect")) as TextAsset;
-        string json6 = file6.text;
-        mmSes = JSONNode.Parse(json6);
+        mmSes = JSONNode.Parse(file6.text);
 
         TextAsset file7 = Instantiate(Resources.Load("infos/mojimoji/voice")) as TextAsset;
-        string json7 = file7.text;
-
-        mmVoices = JSONNode.Parse(json7);
+        mmVoices = JSONNode.Parse(file7.text);
 
         button.onClick.RemoveAllListeners();
         ButtonSkip.onClick.RemoveAllListeners();
@@ -968,8 +956,7 @@ public class ScenarioDialog : MonoBehaviour
             case 35:
             case 36:
             case 38:
-                Sprite spriteF00 = Resources.Load<Sprite>("scenarios/filter00");
-                ImageBgFilter.sprite = spriteF00;
+                ImageBgFilter.sprite = Resources.Load<Sprite>("scenarios/filter00");
                 ImageBgFilter.gameObject.SetActive(true);
                 break;
             case 2:
@@ -977,20 +964,17 @@ public class ScenarioDialog : MonoBehaviour
             case 5:
             case 30:
             case 37:
-                Sprite spriteF01 = Resources.Load<Sprite>("scenarios/filter01");
-                ImageBgFilter.sprite = spriteF01;
+                ImageBgFilter.sprite = Resources.Load<Sprite>("scenarios/filter01");
                 ImageBgFilter.gameObject.SetActive(true);
                 break;
             case 20:
             case 29:
-                Sprite spriteF02 = Resources.Load<Sprite>("scenarios/filter02");
-                ImageBgFilter.sprite = spriteF02;
+                ImageBgFilter.sprite = Resources.Load<Sprite>("scenarios/filter02");
                 ImageBgFilter.gameObject.SetActive(true);
                 break;
             case 23:
             case 34:
-                Sprite spriteF03 = Resources.Load<Sprite>("scenarios/filter03");
-                ImageBgFilter.sprite = spriteF03;
+                ImageBgFilter.sprite = Resources.Load<Sprite>("scenarios/filter03");
                 ImageBgFilter.gameObject.SetActive(true);
                 break;
             case 13:
@@ -1097,11 +1081,10 @@ public class ScenarioDialog : MonoBehaviour
             _imgBlur.color = new Color(1f, 1f, 1f, 1f);
             _imgBlur.gameObject.SetActive(true);
             var val = float.Parse(m2.Groups["Value"].ToString(), CultureInfo.InvariantCulture);
-            Sequence action1 = DOTween.Sequence().Append(_imgBlur.DOFade(0f, val)).AppendCallback(() =>
+            DOTween.Sequence().Append(_imgBlur.DOFade(0f, val)).AppendCallback(() =>
             {
                 _imgBlur.gameObject.SetActive(false);
-            });
-            action1.Play();
+            }).Play();
         }
     }
 

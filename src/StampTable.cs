@@ -16,9 +16,8 @@ public class StampTable : MonoBehaviour
 
     public void Init(int count)
     {
-        Transform trans = transform.Find("Stamps");
         // Order of the child Images is index order; index 5 must exist for ResetStamp.
-        imageStamps = trans.GetComponentsInChildren<Image>();
+        imageStamps = transform.Find("Stamps").GetComponentsInChildren<Image>();
         // Saves the starting position so ResetPosition can return to it after Show moves the
         // table.
         defPosi = transform.localPosition;

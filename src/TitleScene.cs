@@ -233,8 +233,7 @@ public class TitleScene : MonoBehaviour
 				AudioManager.Instance.PlayVoice("sounds/voices/pv_chara0" + voice_rand_num + "_02", () =>
 				{
 					//多重タップしてはいけないので触れなくしてます
-					System.IDisposable disposable =
-						Observable.Timer(TimeSpan.FromSeconds(0))
+					Observable.Timer(TimeSpan.FromSeconds(0))
 						.Subscribe(_ =>
 						{
 							// Refreshes the day when the date rolled over while sitting on the
@@ -247,8 +246,7 @@ public class TitleScene : MonoBehaviour
 							// The home scene loads only after the voice finishes.
 							MultiSceneManager.Instance.EmptySceneLoad("HomeScene",2,1);
 
-						});
-					disposable.AddTo(this);
+						}).AddTo(this);
 					// Releases the block wall once the voice ends so input works again.
 					_imgBlockWall.raycastTarget = false;
 				});

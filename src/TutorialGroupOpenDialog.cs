@@ -42,8 +42,7 @@ public class TutorialGroupOpenDialog : MonoBehaviour
 		rtDialog.DOMoveY(0, duration).SetEase(Ease.OutCirc);
 
 		//背景をフェードしてくるアニメーション
-		var cg = this.GetComponent<CanvasGroup>();
-		cg.DOFade(1, 0.25f);
+		this.GetComponent<CanvasGroup>().DOFade(1, 0.25f);
 	}
 
 	public void endAnimation(System.Action action = null)
