@@ -75,7 +75,7 @@ public class AlbumStoryGroupParts : MonoBehaviour
 
 
         //-------------------友情エンドの処理
-        if (gameManager.IsGroupEndingRoot(targetGroupID, 4) || gameManager._isScenarioTest)
+        if (gameManager.IsGroupEndingRoot(targetGroupID, (int)GroupLimeEnding.MiddleRoot) || gameManager._isScenarioTest)
         {
             // Save key for the friend end, e.g. group 2 gives groupEvent_2_4; a nonzero value
             // means paid.
@@ -177,7 +177,7 @@ public class AlbumStoryGroupParts : MonoBehaviour
         {
 
             // Checked again on tap; the coin lock, when present, lies over this button.
-            if (gameManager.IsGroupEndingRoot(groupID, 4) || gameManager._isScenarioTest)
+            if (gameManager.IsGroupEndingRoot(groupID, (int)GroupLimeEnding.MiddleRoot) || gameManager._isScenarioTest)
             {
                 AudioManager.Instance.PlaySE("sounds/ses/button00");
 

@@ -113,7 +113,7 @@ public class AlbumStorySingleParts : MonoBehaviour {
 		}
 
 		// ノーマルエンド
-		if (gameManager.IsSingleCharacterEndingRoot(targetCharacterID, 3) || gameManager._isScenarioTest)
+		if (gameManager.IsSingleCharacterEndingRoot(targetCharacterID, (int)SingleLimeEnding.NormalEnd) || gameManager._isScenarioTest)
 		{
 			_btnNormalEnd.interactable = true;
 			_btnNormalEnd.transform.Find ("imgDisable").gameObject.SetActive (false);
@@ -134,7 +134,7 @@ public class AlbumStorySingleParts : MonoBehaviour {
 		}
 
 		// ハッピーエンド
-		if (gameManager.IsSingleCharacterEndingRoot(targetCharacterID, 2) || gameManager._isScenarioTest)
+		if (gameManager.IsSingleCharacterEndingRoot(targetCharacterID, (int)SingleLimeEnding.HappyEnd) || gameManager._isScenarioTest)
 		{
 			_btnHappyEnd.interactable = true;
 			_btnHappyEnd.transform.Find ("imgDisable").gameObject.SetActive (false);

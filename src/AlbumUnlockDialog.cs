@@ -71,19 +71,19 @@ public class AlbumUnlockDialog : CommonSelectDialog
 
             if (keyItemName.Equals("keyItemBase1"))
             {
-                cnt = gameManager.GetKeyItemCount(0);
+                cnt = gameManager.GetKeyItemCount((int)KeyItemNo.Green);
             }
             else if (keyItemName.Equals("keyItemBase2"))
             {
-                cnt = gameManager.GetKeyItemCount(1);
+                cnt = gameManager.GetKeyItemCount((int)KeyItemNo.Orange);
             }
             else if (keyItemName.Equals("keyItemBase3"))
             {
-                cnt = gameManager.GetKeyItemCount(2);
+                cnt = gameManager.GetKeyItemCount((int)KeyItemNo.Blue);
             }
             else if (keyItemName.Equals("keyItemBase4"))
             {
-                cnt = gameManager.GetKeyItemCount(3);
+                cnt = gameManager.GetKeyItemCount((int)KeyItemNo.Red);
             }
 
             txtKeyCnt.text = cnt.ToString();

@@ -69,7 +69,7 @@ public class CacheFileManager : MonoBehaviour {
 	}
 
 	public void ResetStatus(){
-		this._status = 0;
+		this._status = (int)Status.STATUS_NONE;
 	}
 
 	public float GetFileSize(int cacheFileNO)
@@ -158,7 +158,7 @@ public class CacheFileManager : MonoBehaviour {
 
 	public IEnumerator DownloadRequest(string path)
 	{
-        this._status = 1;
+        this._status = (int)Status.STATUS_LOADING;
         this._progress = 0;
         string dlPath = downloadDomain + path;
 		WWW www = new WWW( dlPath );
@@ -174,10 +174,10 @@ public class CacheFileManager : MonoBehaviour {
 		if( !string.IsNullOrEmpty( www.error ) )
 		{
 			Debug.Log("ダウンロード失敗");
-            this._status = 3;
+            this._status = (int)Status.STATUS_NG;
 
         }else{
-            this._status = 2;
+            this._status = (int)Status.STATUS_FINISH;
             // 一時フォルダにダウンロードしたファイルを保存する
             string _fileName = System.IO.Path.GetFileName(www.url);
             File.WriteAllBytes(Application.temporaryCachePath + "/" + _fileName, www.bytes);

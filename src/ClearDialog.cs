@@ -51,7 +51,7 @@ public class ClearDialog : MonoBehaviour
 
         // Ending 2 picks the odd CG index and anything else the even one, e.g. character 3 gives 5
         // for happy and 4 otherwise.
-        if (ending == 2)
+        if (ending == (int)SingleLimeEnding.HappyEnd)
         {
             _txtTitle.text = "Happy Endをクリアしました";
             characterCG = _characterID * 2 - 1;
@@ -76,7 +76,7 @@ public class ClearDialog : MonoBehaviour
         switch (_characterID)
         {
             case 1:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 113;
                     description = "〇〇〇…うん。\nこれから呼び慣れてく";
@@ -88,7 +88,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 2:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 65;
                     description = "俺だけのあなたで\nいてください";
@@ -100,7 +100,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 3:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 7;
                     description = "ひどい先輩に好かれて\nきみ、可哀そうだね？";
@@ -112,7 +112,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 4:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 70;
                     description = "ここにふたりきりで\nよかった";
@@ -124,7 +124,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 5:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     // Character 5's non-ending-3 line and face depend on the stored hair colour
                     // choice; only choice 1 gets the first variant.
@@ -147,7 +147,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 6:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 19;
                     description = "お前が楽しそうだと\n俺も楽しい";
@@ -159,7 +159,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 7:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 90;
                     description = "今日はめいっぱい\n楽しみましょう？";
@@ -171,7 +171,7 @@ public class ClearDialog : MonoBehaviour
                 }
                 break;
             case 8:
-                if (ending != 3)
+                if (ending != (int)SingleLimeEnding.NormalEnd)
                 {
                     face = 74;
                     description = "カップル限定パフェ…\nなんてどう？";
@@ -187,7 +187,7 @@ public class ClearDialog : MonoBehaviour
         _txtDescription.text = Common.GetUserNameReplace(description);
 
         // For each ending not yet reached, the open overlay is hidden and the frame tint reset.
-        var happyOpen = gameManager.IsSingleCharacterEndingRoot(_characterID, 2);
+        var happyOpen = gameManager.IsSingleCharacterEndingRoot(_characterID, (int)SingleLimeEnding.HappyEnd);
         if (happyOpen == false)
         {
             // Color takes 0 to 1 components, so 255 is clamped to full white.
@@ -196,7 +196,7 @@ public class ClearDialog : MonoBehaviour
             openImage.gameObject.SetActive(false);
         }
 
-        var normalOpen = gameManager.IsSingleCharacterEndingRoot(_characterID, 3);
+        var normalOpen = gameManager.IsSingleCharacterEndingRoot(_characterID, (int)SingleLimeEnding.NormalEnd);
         if (normalOpen == false)
         {
             _imgNormal.color = new Color(255, 255, 255, 255);
@@ -239,7 +239,7 @@ public class ClearDialog : MonoBehaviour
         _btnClose.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/cancell");
             endAnimation(() => {
-                if (ending == 3 && happyOpen == false)
+                if (ending == (int)SingleLimeEnding.NormalEnd && happyOpen == false)
                 {
                     var nowCanvas = Common.GetActiveSceneCanvas();
                     var dialog = HappyEndRecommendDialogCreator.CreateDialog();
@@ -250,7 +250,7 @@ public class ClearDialog : MonoBehaviour
         _btnCenterClose.onClick.AddListener(() => {
             AudioManager.Instance.PlaySE("sounds/ses/cancell");
             endAnimation(() => {
-                if (ending == 3 && happyOpen == false)
+                if (ending == (int)SingleLimeEnding.NormalEnd && happyOpen == false)
                 {
                     var nowCanvas = Common.GetActiveSceneCanvas();
                     var dialog = HappyEndRecommendDialogCreator.CreateDialog();

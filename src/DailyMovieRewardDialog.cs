@@ -311,19 +311,19 @@ public class DailyMovieRewardDialog : MonoBehaviour {
 				string bonusNameLog = "動画広告視聴ボーナス"+ _todayID.ToString()+"回目";
 				if (wkname.Equals("HPRecovery")) {
 
-					GameManager.Instance.AddLocalGift(string.Empty, 1, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+					GameManager.Instance.AddLocalGift(string.Empty, (int)LocalGiftItemID.HPRecovery, (int)item["Count"], DateTimeServer.GetNowTimeStr(), (int)CallerelManager.PointGiveReason.MOVIE_REWARD, bonusNameLog);
 				} else if (wkname.Equals("HintGlass")) {
 
-					GameManager.Instance.AddLocalGift(string.Empty, 2, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+					GameManager.Instance.AddLocalGift(string.Empty, (int)LocalGiftItemID.HintGlass, (int)item["Count"], DateTimeServer.GetNowTimeStr(), (int)CallerelManager.PointGiveReason.MOVIE_REWARD, bonusNameLog);
 				} else if (wkname.Equals("Dia")) {
 
-					GameManager.Instance.AddLocalGift("dia", 0, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+					GameManager.Instance.AddLocalGift("dia", 0, (int)item["Count"], DateTimeServer.GetNowTimeStr(), (int)CallerelManager.PointGiveReason.MOVIE_REWARD, bonusNameLog);
 				} else if (wkname.Equals("Coin")) {
 
-					GameManager.Instance.AddLocalGift(string.Empty, 3, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+					GameManager.Instance.AddLocalGift(string.Empty, (int)LocalGiftItemID.Coin, (int)item["Count"], DateTimeServer.GetNowTimeStr(), (int)CallerelManager.PointGiveReason.MOVIE_REWARD, bonusNameLog);
 				} else if (wkname.Equals("Fever")) {
 					
-					GameManager.Instance.AddLocalGift(string.Empty, 8, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+					GameManager.Instance.AddLocalGift(string.Empty, (int)LocalGiftItemID.Fever, (int)item["Count"], DateTimeServer.GetNowTimeStr(), (int)CallerelManager.PointGiveReason.MOVIE_REWARD, bonusNameLog);
 				}
 
 				// Marks today's reward as received before SetState runs, so the redraw shows the

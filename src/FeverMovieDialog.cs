@@ -76,7 +76,7 @@ public class FeverMovieDialog : MonoBehaviour
                     _txtEnd.text = $"さらに{coin}コイン入手しました！";
                     // The bonus equals the base amount, so a 100-coin fever grants another 100
                     // here.
-                    GameManager.Instance.AddLocalGift(string.Empty, 3, coin, DateTimeServer.GetNowTimeStr(), 2, "Fever後の動画リワード");
+                    GameManager.Instance.AddLocalGift(string.Empty, (int)LocalGiftItemID.Coin, coin, DateTimeServer.GetNowTimeStr(), (int)CallerelManager.PointGiveReason.MOVIE_REWARD, "Fever後の動画リワード");
                 },
                 () =>
                 {

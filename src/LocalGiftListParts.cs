@@ -55,28 +55,28 @@ public class LocalGiftListParts : MonoBehaviour
 	        itemName = "シナリオガチャチケット";
         }else{
 	        switch(giftItemID) {
-	            case 1:
+	            case (int)LocalGiftItemID.HPRecovery:
 	                itemName = "エナジーバー";
 	                break;
-	            case 2:
+	            case (int)LocalGiftItemID.HintGlass:
 	                itemName = "ヒントメガネ";
 	                break;
-	            case 3:
+	            case (int)LocalGiftItemID.Coin:
 	                itemName = "コイン";
 	                break;
-	            case 4:
+	            case (int)LocalGiftItemID.KeyItemGreen:
 	                itemName = "キミドリの鍵";
 	                break;
-	            case 5:
+	            case (int)LocalGiftItemID.KeyItemOrange:
 	                itemName = "ダイダイの鍵";
 	                break;
-	            case 6:
+	            case (int)LocalGiftItemID.KeyItemBlue:
 	                itemName = "ミズイロの鍵";
 	                break;
-	            case 7:
+	            case (int)LocalGiftItemID.KeyItemRed:
 	                itemName = "モモイロの鍵";
 	                break;
-	            case 8:
+	            case (int)LocalGiftItemID.Fever:
 	                itemName = "マネキネコ";
 	                break;
 	            default:

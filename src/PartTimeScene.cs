@@ -169,7 +169,7 @@ public class PartTimeScene : MonoBehaviour
         NotificationCenter.DefaultCenter.AddObserver(this, "ShowKeyGetDialog");
 
         // 最大までは逐一ゲートに知らせて上限に近い時はレベルアップに知らせる
-        if (MyLv.Value < 80)
+        if (MyLv.Value < Const.MAX_LV)
         {
             MyLv.TakeUntilDestroy(gameObject).Subscribe(level => header.SetLvValue(level));
             MyExp.TakeUntilDestroy(gameObject).Subscribe(value => 
@@ -504,22 +504,22 @@ public class PartTimeScene : MonoBehaviour
                     // ミニキャラのタップ
                     mobCount -= 1;
                     isMobMax = false;
-                    AddCoin(3);
-                    AddExp(3);
+                    AddCoin(Const.MOB_COIN);
+                    AddExp(Const.MOB_EXP);
 
                     // 出る場所違うが、タイミングはどちらも同じ
                     // mob：2 single:3 group:8
-                    effectManager.CoinParticle(2, tap.position, 3);
+                    effectManager.CoinParticle(2, tap.position, Const.MOB_COIN);
                 }
                 else if (tap.isSingle)
                 {
                     // カレのタップ
-                    AddCoin(50);
+                    AddCoin(Const.KARE_COIN);
                     AddKeyStamp(tap.charaId);
 
                     // 出る場所違うが、タイミングはどちらも同じ
                     // mob：2 single:3 group:8
-                    effectManager.CoinParticle(3, tap.position, 50);
+                    effectManager.CoinParticle(3, tap.position, Const.KARE_COIN);
 
                 }
                 else
@@ -622,17 +622,17 @@ public class PartTimeScene : MonoBehaviour
             if (tap.charaId == 0)
             {
                 // ミニキャラのタップ
-                AddCoin(3);
-                AddExp(3);
+                AddCoin(Const.MOB_COIN);
+                AddExp(Const.MOB_EXP);
 
                 // 出る場所違うが、タイミングはどちらも同じ
                 // mob：2 single:3 group:8
-                effectManager.CoinParticle(2, tap.position, 3);
+                effectManager.CoinParticle(2, tap.position, Const.MOB_COIN);
             }
             else if (tap.isSingle)
             {
                 // カレのタップ
-                AddCoin(50);
+                AddCoin(Const.KARE_COIN);
                 int itemID = gameManager.GetKeyItemID(tap.charaId);
                 // In the tutorial, key stamps go straight to the GameManager, so MyKeyItems and
                 // the stamp table are not updated here.
@@ -640,7 +640,7 @@ public class PartTimeScene : MonoBehaviour
 
                 // 出る場所違うが、タイミングはどちらも同じ
                 // mob：2 single:3 group:8
-                effectManager.CoinParticle(3, tap.position, 50);
+                effectManager.CoinParticle(3, tap.position, Const.KARE_COIN);
             }
         });
     }
@@ -740,7 +740,7 @@ public class PartTimeScene : MonoBehaviour
         });
 
         // 経験値獲得・レベルアップ
-        header.kareDebugBtn1.OnClickAsObservable().Where(_ => MyLv.Value < 80).TakeUntilDestroy(gameObject).Subscribe(_ =>
+        header.kareDebugBtn1.OnClickAsObservable().Where(_ => MyLv.Value < Const.MAX_LV).TakeUntilDestroy(gameObject).Subscribe(_ =>
         {
             // This adds exactly the experience still missing, so the next level-up fires.
             AddExp(nextLvExp - MyExp.Value);
@@ -825,7 +825,7 @@ public class PartTimeScene : MonoBehaviour
         isShowKare = true;
         // Range(0,100) returns 0..99. Values 21..99 give a single kare, which is 79 in 100. The
         // remaining 21 in 100 give a group.
-        if (Random.Range(0, 100) > 20)
+        if (Random.Range(0, 100) > Const.KARE_GROUP_PERCENT)
         {
             AddSingle();
         }
@@ -1076,7 +1076,7 @@ public class PartTimeScene : MonoBehaviour
 
     private void ItemFever()
     {
-        gameManager.MinusItemCount(4,1);
+        gameManager.MinusItemCount((int)ItemNo.Fever,1);
         Common.sendUnityAnalyze("itemFever", null);
         Fever();
     }
@@ -1096,7 +1096,7 @@ public class PartTimeScene : MonoBehaviour
         {
             isTapOk = false;
 
-            gameManager.MinusPointCount(3, "dia", 1, () => 
+            gameManager.MinusPointCount(Const.FEVER_USE_DIA, "dia", 1, () => 
             {
                 Common.sendUnityAnalyze("diaFever", null);
                 isTapOk = true;
@@ -1107,7 +1107,7 @@ public class PartTimeScene : MonoBehaviour
     }
 
     // 1回15秒
-    private void Fever(int time = 15)
+    private void Fever(int time = Const.FEVER_TIME)
     {
         // The coin count at the start lets the end of fever work out what fever earned.
         int tempCoin = MyCoin.Value;
@@ -1151,7 +1151,7 @@ public class PartTimeScene : MonoBehaviour
                     else
                     {
                         // 動画広告みるかとうか、動画見るか見ないかはダイアログ側で動かします
-                        mobManager.SetSpeed(1.0f);
+                        mobManager.SetSpeed(Const.NORMAL_SPEED);
                         mobManager.Pause();
                         ShowFeverMovieDialog(coin);
                     }
@@ -1326,35 +1326,35 @@ public class PartTimeScene : MonoBehaviour
                 string itemName = null;
                 switch (type)
                 {
-                    case 1:
+                    case (int)LocalGiftItemID.HPRecovery:
                         spriteName = "image_item01";
                         itemName = "エナジーバー";
                         break;
-                    case 2:
+                    case (int)LocalGiftItemID.HintGlass:
                         spriteName = "image_item02";
                         itemName = "ヒントメガネ";
                         break;
-                    case 3:
+                    case (int)LocalGiftItemID.Coin:
                         spriteName = "image_item04";
                         itemName = "コイン";
                         break;
-                    case 4:
+                    case (int)LocalGiftItemID.KeyItemGreen:
                         spriteName = "image_keyitem1";
                         itemName = "キミドリの鍵";
                         break;
-                    case 5:
+                    case (int)LocalGiftItemID.KeyItemOrange:
                         spriteName = "image_keyitem2";
                         itemName = "ダイダイの鍵";
                         break;
-                    case 6:
+                    case (int)LocalGiftItemID.KeyItemBlue:
                         spriteName = "image_keyitem3";
                         itemName = "ミズイロの鍵";
                         break;
-                    case 7:
+                    case (int)LocalGiftItemID.KeyItemRed:
                         spriteName = "image_keyitem4";
                         itemName = "モモイロの鍵";
                         break;
-                    case 8:
+                    case (int)LocalGiftItemID.Fever:
                         spriteName = "image_item03";
                         itemName = "マネキネコ";
                         break;
@@ -1512,7 +1512,7 @@ public class PartTimeScene : MonoBehaviour
     public void AddExp(int value)
     {
         // 上限突破は許可無し
-        if (MyLv.Value >= 80)
+        if (MyLv.Value >= Const.MAX_LV)
         {
             return;
         }

@@ -616,7 +616,7 @@ namespace Gacha
 
                         // The result is only shown in the success callback, after the points have
                         // been taken.
-                        gameManager.MinusPointCount(need, "dia", 2, () =>
+                        gameManager.MinusPointCount(need, "dia", (int)CallerelManager.PointUseReason.GACHA, () =>
                         {
                             ConfirmGachaResult(GachaType.Dia, roll, need);
                         });
@@ -631,7 +631,7 @@ namespace Gacha
                 {
                     confirmGachaDialog.Hide();
 
-                    gameManager.MinusPointCount(need, "dia", 2, () =>
+                    gameManager.MinusPointCount(need, "dia", (int)CallerelManager.PointUseReason.GACHA, () =>
                     {
                         ConfirmGachaResult(GachaType.Dia, roll, need);
                     });
@@ -651,7 +651,7 @@ namespace Gacha
             {
                 confirmGachaDialog.Hide();
 
-                gameManager.MinusPointCount(need, "ticket", 2, () =>
+                gameManager.MinusPointCount(need, "ticket", (int)CallerelManager.PointUseReason.GACHA, () =>
                 {
                     ConfirmGachaResult(GachaType.Ticket, roll, need);
                 });
