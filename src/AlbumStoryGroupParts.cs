@@ -53,8 +53,8 @@ public class AlbumStoryGroupParts : MonoBehaviour
         _txtName.text = (string)jsonGroup["Name"];
 
         //グループのキャラ
-        string groupId = string.Format("story_chara{0:00}", targetGroupID);
-        _imgCharacter.sprite = _atlasAlbum.GetSprite(groupId);
+        string spriteName = string.Format("story_chara{0:00}", targetGroupID);
+        _imgCharacter.sprite = _atlasAlbum.GetSprite(spriteName);
         _imgCharacter.SetNativeSize();
 
         //日本語のグループ名
@@ -97,9 +97,9 @@ public class AlbumStoryGroupParts : MonoBehaviour
         }
 
 
-        TextAsset mojiJson2 = Instantiate(Resources.Load("infos/GachaProductList")) as TextAsset;
-        var jsonGacha2 = JSONNode.Parse(mojiJson2.text);
-        JSONNode GachaList = jsonGacha2["Dia_Gacha"];
+        TextAsset mojiJson = Instantiate(Resources.Load("infos/GachaProductList")) as TextAsset;
+        var jsonGacha = JSONNode.Parse(mojiJson.text);
+        JSONNode GachaList = jsonGacha["Dia_Gacha"];
 
         // Scans every Dia_Gacha entry; when several match the group, the last one decides the
         // mini-story state.
@@ -113,9 +113,9 @@ public class AlbumStoryGroupParts : MonoBehaviour
                 //ガチャの情報抜き出し
                 int gachaNum = gachaInfo["ID"].AsInt;
                 string gachaType = (string)gachaInfo["Type"];
-                int groupID = gachaInfo["GroupID"].AsInt;
+                int gachaGroupID = gachaInfo["GroupID"].AsInt;
 
-                if (groupID == targetGroupID)
+                if (gachaGroupID == targetGroupID)
                 {
                     // Gacha IDs are one-based and mini-story read flags zero-based, so ID 1 maps
                     // to index 0.
@@ -292,7 +292,7 @@ public class AlbumStoryGroupParts : MonoBehaviour
 
         string messageA = price + "コイン消費して【" + eventName + "】を\nいつでも読み返しますか？";
 
-        Action actionA = () =>
+        Action unlockAction = () =>
         {
 
             // Coins are deducted and the key saved and flushed before the lock is destroyed, so a
@@ -340,7 +340,7 @@ public class AlbumStoryGroupParts : MonoBehaviour
             Debug.Log("はいはい");
         };
 
-        Action actionB = null;
+        Action cancelAction = null;
 
         Dictionary<string, string> texts2 = new Dictionary<string, string>
         {
@@ -350,8 +350,8 @@ public class AlbumStoryGroupParts : MonoBehaviour
         };
         Dictionary<string, Action> actions2 = new Dictionary<string, Action>
         {
-            { "YesAction", actionA },
-            { "NoAction", actionB }
+            { "YesAction", unlockAction },
+            { "NoAction", cancelAction }
         };
         Dictionary<string, bool> drawModes2 = new Dictionary<string, bool>
         {
@@ -389,27 +389,27 @@ public class AlbumStoryGroupParts : MonoBehaviour
     }
 
     //グループ別に文字列変換
-    private string getGroupName(int characterNumber)
+    private string getGroupName(int groupNumber)
     {
-        string characterName = string.Empty;
-        switch (characterNumber)
+        string groupName = string.Empty;
+        switch (groupNumber)
         {
             case 1:
-                characterName = "弟たち";
+                groupName = "弟たち";
                 break;
             case 2:
-                characterName = "ゼミの先輩";
+                groupName = "ゼミの先輩";
                 break;
             case 3:
-                characterName = "飲み会";
+                groupName = "飲み会";
                 break;
             case 4:
-                characterName = "趣味友";
+                groupName = "趣味友";
                 break;
             default:
                 break;
         }
-        return characterName;
+        return groupName;
     }
 
 

@@ -179,25 +179,25 @@ public class AlbumStorySingleParts : MonoBehaviour {
 		_btnGacharaFullVoice.GetComponent<Image>().SetNativeSize();
 
 		// mini story
-		TextAsset jsonTest = Instantiate(Resources.Load("infos/GachaProductList")) as TextAsset;
-		JSONNode m_json = JSONNode.Parse(jsonTest.text);
+		TextAsset gachaListAsset = Instantiate(Resources.Load("infos/GachaProductList")) as TextAsset;
+		JSONNode m_json = JSONNode.Parse(gachaListAsset.text);
 
 		JSONNode gachaDatas = m_json["Dia_Gacha"];
 		for (int i = 0; i < gachaDatas.Count; i++)
 		{
 			JSONNode gachaData = gachaDatas[i];
-			JSONNode v = gachaData["Info"];
+			JSONNode gachaInfo = gachaData["Info"];
 			// Only entries that carry a CharacterID are considered; the rest of the Dia_Gacha list
 			// is skipped.
-			if ( v["CharacterID"] != null)
+			if ( gachaInfo["CharacterID"] != null)
 			{
-				int miniStoryID = v["ID"].AsInt;
-				string type = v["Type"];
-				string subtype = v["SubType"];
-				int miniStoryNo = v["MiniStoryNo"].AsInt;
-				int characterID = v["CharacterID"].AsInt;
+				int miniStoryID = gachaInfo["ID"].AsInt;
+				string type = gachaInfo["Type"];
+				string subtype = gachaInfo["SubType"];
+				int miniStoryNo = gachaInfo["MiniStoryNo"].AsInt;
+				int gachaCharacterID = gachaInfo["CharacterID"].AsInt;
 
-				if (characterID == targetCharacterID)
+				if (gachaCharacterID == targetCharacterID)
 				{
 					Button buttonMiniStory = null;
 					switch (miniStoryNo)
@@ -483,12 +483,12 @@ public class AlbumStorySingleParts : MonoBehaviour {
 		Button btnLockIcon = imgLockIconGo.AddComponent<Button>();
 		btnLockIcon.image = imgLockIcon;
 		// All four states are black at 0.7 or 0.9 alpha, darkening the button beneath.
-		float at = 0;
+		float black = 0;
 		ColorBlock buttonColor = new ColorBlock ();
-        buttonColor.normalColor = new Color (at, at, at, .7f);
-        buttonColor.highlightedColor = new Color (at, at, at, .7f);
-        buttonColor.pressedColor = new Color (at, at, at, .9f);
-        buttonColor.disabledColor = new Color (at, at, at, .9f);
+        buttonColor.normalColor = new Color (black, black, black, .7f);
+        buttonColor.highlightedColor = new Color (black, black, black, .7f);
+        buttonColor.pressedColor = new Color (black, black, black, .9f);
+        buttonColor.disabledColor = new Color (black, black, black, .9f);
         buttonColor.colorMultiplier = 1.0f;
 		btnLockIcon.colors = buttonColor;
 		btnLockIcon.onClick.AddListener (delegate {

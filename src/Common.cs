@@ -226,8 +226,8 @@ public class Common : MonoBehaviour
     /// <returns></returns>
     public static bool isOneByteChar(string str)
     {
-        byte[] Encoding = System.Text.Encoding.UTF8.GetBytes(str);
-        if (Encoding.Length == str.Length) return true;
+        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
+        if (bytes.Length == str.Length) return true;
         return false;
     }
 

@@ -24,7 +24,7 @@ public class DailyMovieRewardDialog : MonoBehaviour {
 
 	[SerializeField] RectTransform rtDialog;
 
-	private const float _actionSpeed = 0.25f;
+	private const float _actionDuration = 0.25f;
 
 	
 	SimpleJSON.JSONNode _items;
@@ -357,16 +357,16 @@ public class DailyMovieRewardDialog : MonoBehaviour {
 	private void startAnimation()
     {
         rtDialog.SetLocalPositionY(-Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y / 2);
-		rtDialog.DOMoveY(0, _actionSpeed).SetEase(Ease.OutCirc);
+		rtDialog.DOMoveY(0, _actionDuration).SetEase(Ease.OutCirc);
 
 
-		GetComponent<CanvasGroup>().DOFade(1, _actionSpeed);
+		GetComponent<CanvasGroup>().DOFade(1, _actionDuration);
 	}
 
 	public void endAnimation(Action action = null)
 	{
 		CanvasGroup canvasGroup = GetComponent<CanvasGroup>();
-		canvasGroup.DOFade(0, _actionSpeed).OnComplete(() =>
+		canvasGroup.DOFade(0, _actionDuration).OnComplete(() =>
 		{
 			if(action != null) action();
 		});

@@ -195,11 +195,10 @@ public class HomeHelpDialog : MonoBehaviour {
     }
 
     void startAnimation() {
-        float duration = 0.28235295f;
-        float time = 0.25f;
+        float duration = 0.25f;
 
         rtDialog.SetLocalPositionY(-Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y / 2);
-        rtDialog.DOMoveY(0, time).SetEase(Ease.OutCirc);
+        rtDialog.DOMoveY(0, duration).SetEase(Ease.OutCirc);
         this.GetComponent<CanvasGroup>().DOFade(1, 0.25f);
     }
 

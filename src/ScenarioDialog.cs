@@ -377,17 +377,17 @@ public class ScenarioDialog : MonoBehaviour
             string activeScene = MultiSceneManager.Instance._activeScene;
             string loadNext = "HomeScene";
 
-            var gameID = 1;
+            var sceneParam = 1;
             //アルバムからはアルバム画面、通常ストーリーは元キャラセル画面、関係性ストーリーはキャラ＆ジャケットセル画面、ホームはホーム画面、バイトはバイト画面
             if (activeScene.Equals("AlbumStoryScene"))
             {
                 loadNext = "AlbumStoryScene";
-                gameID = 1;
+                sceneParam = 1;
             }
             else if (activeScene.Equals("PartTimeScene"))
             {
                 loadNext = "PartTimeScene";
-                gameID = 1;
+                sceneParam = 1;
 
                 // These keys let the part-time scene find and reopen this scenario after the
                 // download reload.
@@ -398,7 +398,7 @@ public class ScenarioDialog : MonoBehaviour
             else if (activeScene.Equals("GachaScene"))
             {
                 loadNext = "GachaScene";
-                gameID = 1;
+                sceneParam = 1;
 
                 // Same resume keys as above, for the gacha scene.
                 PlayerPrefs.SetString("gacha_scenario_key", scenarioGroupKey);
@@ -412,19 +412,19 @@ public class ScenarioDialog : MonoBehaviour
                 if (GroupID >= 1)
                 {
                     loadNext = "TalkScene_Group";
-                    gameID = GroupID;
+                    sceneParam = GroupID;
                 }
                 else
                 {
                     loadNext = "TalkScene_Single";
-                    gameID = CharacterID;
+                    sceneParam = CharacterID;
                 }
 
             }
 
             // The returned scene depends on where the story was opened. Group stories use GroupID,
             // and single stories use CharacterID.
-            MultiSceneManager.Instance.DownloadingScene(loadNext, gameID, false, false, keys);
+            MultiSceneManager.Instance.DownloadingScene(loadNext, sceneParam, false, false, keys);
         }
     }
 
@@ -794,22 +794,22 @@ public class ScenarioDialog : MonoBehaviour
         for (int c = 0; c <= character.Count - 1; c++)
         {
             JSONNode ch = character[c].AsObject;
-            int cid = (int)ch["character_id"];
-            int pid = (int)ch["pattern_id"];
-            int cp = (int)ch["position"];
-            int ca = (int)ch["animation"];
-            float cd = (float)ch["duration"];
-            bool bw = (bool)ch["grayscale"];
-            string tcn = string.Empty;
+            int characterId = (int)ch["character_id"];
+            int patternId = (int)ch["pattern_id"];
+            int position = (int)ch["position"];
+            int animation = (int)ch["animation"];
+            float duration = (float)ch["duration"];
+            bool grayscale = (bool)ch["grayscale"];
+            string tcNote = string.Empty;
             if ((string) ch["tc_note"] != null) {
-                tcn = (string)ch["tc_note"];
+                tcNote = (string)ch["tc_note"];
             }
             bool isShake = true;
 
             ScenarioCharacterParts parts = null;
             // Positions 1 to 3 map to left, center and right. Only the center character takes the
             // shake flag.
-            switch (cp)
+            switch (position)
             {
                 case 1:
                     parts = LeftCharacters.GetComponent<ScenarioCharacterParts>();
@@ -829,15 +829,15 @@ public class ScenarioDialog : MonoBehaviour
                     break;
             }
 
-            parts.SetCharacter(cid, pid, bw, tcn, ca, cd, isShake);
-            if (!bw)
+            parts.SetCharacter(characterId, patternId, grayscale, tcNote, animation, duration, isShake);
+            if (!grayscale)
             {
                 // Non-grayscale characters are moved to sibling index 2, which changes their draw
                 // order among the position slots.
                 parts.transform.SetSiblingIndex(2);
             }
 
-            if (0 <= tcn.IndexOf("画面揺れB"))
+            if (0 <= tcNote.IndexOf("画面揺れB"))
             {
                 CharacterJump(parts.transform);
             }
@@ -845,7 +845,7 @@ public class ScenarioDialog : MonoBehaviour
             // Each character's tween duration blocks tap-to-advance. When there are several
             // characters, the last sequence's flag reset wins.
             isCurrentBoxCharacterEffectFinish = false;
-            _timerAction2 = DOTween.Sequence().AppendInterval(cd).AppendCallback(() =>
+            _timerAction2 = DOTween.Sequence().AppendInterval(duration).AppendCallback(() =>
             {
                 isCurrentBoxCharacterEffectFinish = true;
             });

@@ -135,16 +135,16 @@ public class TitleEffect : MonoBehaviour {
 	private void characterAnimation()
 	{
 		// Canvas height drives all character offsets so the animation scales with screen size.
-		float malt = Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y;
+		float canvasHeight = Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y;
 
 		RectTransform _rt1 =  _imgChara1.GetComponent<RectTransform>();
 		RectTransform _rt2 =  _imgChara2.GetComponent<RectTransform>();
 		RectTransform _rt3 =  _imgChara3.GetComponent<RectTransform>();
 
 		// Start positions relative to centre; with height 1600 they are -800, -200 and about 114.
-		_rt1.SetLocalPositionY(-(malt / 2f));
-		_rt2.SetLocalPositionY(-((malt/8f)));
-		_rt3.SetLocalPositionY(((malt/14f)));
+		_rt1.SetLocalPositionY(-(canvasHeight / 2f));
+		_rt2.SetLocalPositionY(-((canvasHeight/8f)));
+		_rt3.SetLocalPositionY(((canvasHeight/14f)));
 		
 
 		// The first character starts at triple size and shrinks to 1 over one second below.
@@ -164,11 +164,11 @@ public class TitleEffect : MonoBehaviour {
 		_imgWhiteWall.color = new Color(1f,1f,1f,0f);
 
 		//move
-		_rt1.DOLocalMoveY(malt*0.4f - (malt / 2f), 0.7f, true).SetEase(Ease.OutCirc);
-		_rt2.DOLocalMoveY(malt*0.5f - (malt / 2f), 0.7f, true).SetEase(Ease.OutCirc).SetDelay(0.5f);
+		_rt1.DOLocalMoveY(canvasHeight*0.4f - (canvasHeight / 2f), 0.7f, true).SetEase(Ease.OutCirc);
+		_rt2.DOLocalMoveY(canvasHeight*0.5f - (canvasHeight / 2f), 0.7f, true).SetEase(Ease.OutCirc).SetDelay(0.5f);
 		// The third move finishes last (0.7 s delay plus 0.5 s), so the white flash is chained to
 		// it.
-		_rt3.DOLocalMoveY(malt*0.78f - (malt / 2f), 0.5f, true).SetEase(Ease.OutCirc).SetDelay(0.7f)
+		_rt3.DOLocalMoveY(canvasHeight*0.78f - (canvasHeight / 2f), 0.5f, true).SetEase(Ease.OutCirc).SetDelay(0.7f)
 		.OnComplete( () =>  
 		{
 			//演出

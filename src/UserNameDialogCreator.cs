@@ -12,13 +12,13 @@ public class UserNameDialogCreator
     public static GameObject CreateDialog()
     {
         var uiFab = Resources.Load("Prefabs/UserNameDialog") as GameObject;
-		var t_prefab = UnityEngine.Object.Instantiate(uiFab);
-        UserNameDialog dialog = t_prefab.GetComponent<UserNameDialog>();
+		var instance = UnityEngine.Object.Instantiate(uiFab);
+        UserNameDialog dialog = instance.GetComponent<UserNameDialog>();
 
         dialog.firstLaunch = 0;
         dialog.gameObject.SetActive(true);
         dialog.Init();
-        return t_prefab;
+        return instance;
     }
 
     /// <summary>
@@ -28,11 +28,11 @@ public class UserNameDialogCreator
     public static GameObject CreateFirstLaunchDialog()
     {
 		var uiFab = Resources.Load("Prefabs/UserNameDialog") as GameObject;
-		var t_prefab = UnityEngine.Object.Instantiate(uiFab);
-		UserNameDialog dialog = t_prefab.GetComponent<UserNameDialog>();
+		var instance = UnityEngine.Object.Instantiate(uiFab);
+		UserNameDialog dialog = instance.GetComponent<UserNameDialog>();
 
         dialog.firstLaunch = 1;
         dialog.FirstLaunchInit();
-        return t_prefab;
+        return instance;
     }
 }

@@ -142,15 +142,15 @@ namespace Gacha
         {
             // Moves one step back through GachaType and wraps to the last value when it goes below
             // 0. This assumes the enum values run from 0 with no gaps.
-            int l = (int)rpGachaTab.Value;
-            l--;
+            int index = (int)rpGachaTab.Value;
+            index--;
 
-            if (l < 0)
+            if (index < 0)
             {
-                l = Enum.GetNames(typeof(GachaType)).Length - 1;
+                index = Enum.GetNames(typeof(GachaType)).Length - 1;
             }
 
-            rpGachaTab.Value = (GachaType)Enum.ToObject(typeof(GachaType), l);
+            rpGachaTab.Value = (GachaType)Enum.ToObject(typeof(GachaType), index);
         }
 
         /// <summary>
@@ -159,15 +159,15 @@ namespace Gacha
         /// </summary>
         void NextGacha()
         {
-            int l = (int)rpGachaTab.Value;
-            l++;
+            int index = (int)rpGachaTab.Value;
+            index++;
 
-            if (l >= Enum.GetNames(typeof(GachaType)).Length)
+            if (index >= Enum.GetNames(typeof(GachaType)).Length)
             {
-                l = 0;
+                index = 0;
             }
 
-            rpGachaTab.Value = (GachaType)Enum.ToObject(typeof(GachaType), l);
+            rpGachaTab.Value = (GachaType)Enum.ToObject(typeof(GachaType), index);
         }
 
         void Awake()
@@ -555,8 +555,8 @@ namespace Gacha
                 // ダイアログを生成していない場合のみ、生成
                 if (Common.GetActiveSceneCanvas().transform.Find("TitleBackDialog(Clone)") == null)
                 {
-                    var titleBackDialogCreator = TitleBackDialogCreator.CreateDialog();
-                    Instantiate(titleBackDialogCreator, Common.GetActiveSceneCanvas().transform);
+                    var titleBackDialog = TitleBackDialogCreator.CreateDialog();
+                    Instantiate(titleBackDialog, Common.GetActiveSceneCanvas().transform);
                 }
             }
             else
@@ -731,7 +731,7 @@ namespace Gacha
                 {
                     // The prize is drawn, and through ObserveRemove saved, before the animation
                     // plays. Closing early does not lose the prize.
-                    JSONNode info = diaGachaProductInfos[GachaType.Dia.ToString() + GetRandomRemainGachaID(rpRemainDiaGachaListID)];
+                    JSONNode info = diaGachaProductInfos[GachaType.Dia.ToString() + GetRandomRemainListID(rpRemainDiaGachaListID)];
 
                     sp.ShowSmartPhone(() =>
                     {
@@ -755,7 +755,7 @@ namespace Gacha
                     string[] get_gacha_name = new string[5];
                     for (int i = 0; i < 5; i++)
                     {
-                        JSONNode info = diaGachaProductInfos[GachaType.Dia.ToString() + GetRandomRemainGachaID(rpRemainDiaGachaListID)];
+                        JSONNode info = diaGachaProductInfos[GachaType.Dia.ToString() + GetRandomRemainListID(rpRemainDiaGachaListID)];
                         if (info["Type"] == "Scenario")
                         {
                             get_gacha_name[i] = "ミニシナリオ-" + (string)info["Title"];
@@ -780,7 +780,7 @@ namespace Gacha
                 Common.sendUnityAnalyze("gachaPremium", null);
                 // Unlike the dia tab, the ticket prize is saved directly here, because the ticket
                 // ObserveRemove handler only recolours the list item.
-                JSONNode info = ticketGachaProductInfos[GachaType.Ticket.ToString() + GetRandomRemainGachaID(rpRemainTicketGachaID)];
+                JSONNode info = ticketGachaProductInfos[GachaType.Ticket.ToString() + GetRandomRemainListID(rpRemainTicketGachaID)];
 
                 Debug.Log("保存 : " + info["ID"].AsInt);
                 gameManager.SetHaveGacha(info["ID"].AsInt, 1);
@@ -811,13 +811,13 @@ namespace Gacha
         /// return 0, and indexing it then throws, so callers must only draw while the list is
         /// non-empty.
         /// </summary>
-        int GetRandomRemainGachaID(ReactiveCollection<int> list)
+        int GetRandomRemainListID(ReactiveCollection<int> list)
         {
             int index = UnityEngine.Random.Range(0, list.Count);
-            int remainGachaID = list[index];
+            int listID = list[index];
             list.RemoveAt(index);
 
-            return remainGachaID;
+            return listID;
         }
 
         // 景品一覧
