@@ -472,18 +472,18 @@ public class ScenarioCharacterParts : MonoBehaviour
                 // If the first frame has no sprite, the eye is shown with the frame named by the
                 // blink ID itself instead.
                 if ( _blinkNumbers.Length >= 1 ) {
-                    if ( _targetAtlas.GetSprite( GetEyePath(characterID, (int)_blinkNumbers[0]) ) != null ) {
+                    if ( _targetAtlas.GetSprite( GetEyePath(characterID, _blinkNumbers[0]) ) != null ) {
                         noApply = false;
                     }
                 }
                 int applyEyeNo = 0;
                 if (_blinkNumbers.Length >= 1 && _isBlink && noApply == false)
                 {
-                    applyEyeNo = (int)_blinkNumbers[0];
+                    applyEyeNo = _blinkNumbers[0];
                 }
                 else
                 {
-                    applyEyeNo = (int)_blinkID;
+                    applyEyeNo = _blinkID;
                 }
                 string spriteName = GetEyePath(characterID, applyEyeNo);
 

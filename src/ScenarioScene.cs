@@ -426,7 +426,7 @@ public class ScenarioScene : MonoBehaviour
         //1ポジションは2キャラまで表示可能
         for (int i = 0; i <= characters.Count - 1; i++)
         {
-            JSONNode character = (JSONNode)characters[i].AsObject;
+            JSONNode character = characters[i].AsObject;
 
             //パーサーを配置する
             //宣言
