@@ -50,8 +50,7 @@ public class AlbumStillDialog : MonoBehaviour
             int charNo = stillPattern;
 
             TextAsset TheTeiletterMaterial = Instantiate(Resources.Load("infos/mojimoji/Characters")) as TextAsset;
-            string jsonTheTeiletterMaterial = TheTeiletterMaterial.text;
-            var jsonData = JSONNode.Parse(jsonTheTeiletterMaterial);
+            var jsonData = JSONNode.Parse(TheTeiletterMaterial.text);
             
             JSONNode CharactersJson = jsonData["character_pattern"].AsObject;
 

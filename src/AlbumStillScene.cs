@@ -46,8 +46,7 @@ public class AlbumStillScene : MonoBehaviour
     {
         // Expects the Still text asset with a "stills" array whose entries hold an "ID".
         TextAsset jsonFile = Instantiate(Resources.Load("infos/Still")) as TextAsset;
-        string jsonText = jsonFile.text;
-        JSONNode obj = JSONNode.Parse(jsonText);
+        JSONNode obj = JSONNode.Parse(jsonFile.text);
 
         JSONArray stillArrayJSON = obj["stills"].AsArray;
 

@@ -212,10 +212,7 @@ public class CallerelManager : MonoBehaviour {
 							freePoint = CallerelManager.Instance.GetFreePoint(pointKey);
 							paidPoint = CallerelManager.Instance.GetPaidPoint(pointKey);
 							var afterPoint = freePoint + paidPoint;
-							{
-								var obj = CallerelReRequestCompleteDialogCreator.CreateDialog(pointKey, beforePoint, afterPoint);
-								Instantiate(obj, Common.GetActiveSceneCanvas().transform);
-							}
+							Instantiate(CallerelReRequestCompleteDialogCreator.CreateDialog(pointKey, beforePoint, afterPoint), Common.GetActiveSceneCanvas().transform);
 						}, false, pointKey, count, itemId, key, receipt, price, currencyUnit,freeCount,reason, giftID);
 					}
 					break;	//1つ再通信したら終了
@@ -940,8 +937,7 @@ public class CallerelManager : MonoBehaviour {
 	 * 通信エラーダイアログ表示処理
 	 **/
 	void FailedCallback(int state = 0){
-		var obj = CallerelErrorDialogCreator.CreateRequestErrorDialog (state);
-		Instantiate(obj, Common.GetActiveSceneCanvas().transform);
+		Instantiate(CallerelErrorDialogCreator.CreateRequestErrorDialog (state), Common.GetActiveSceneCanvas().transform);
 	}
     /***************************************************************************************************************
     //
@@ -1068,8 +1064,7 @@ public class CallerelManager : MonoBehaviour {
         form.AddField("client_password", password);
         form.AddField("user_key", GetUserKey());
 
-        string myjson = File.ReadAllText(path + fileName);
-        form.AddField("savedata", myjson);
+        form.AddField("savedata", File.ReadAllText(path + fileName));
 
 		UnityWebRequest request = UnityWebRequest.Post(connectUrl, form);
         request.timeout = 20;

@@ -166,11 +166,9 @@ public class ChartSingleContents : MonoBehaviour
 		_currentEnding = gameManager.GetCurrentSingleLimeEnding(_characterID);
 		// Same two-digit pattern as the scenario name; character 5 loads "infos/PersonChart05".
 		TextAsset chartAsset = (Object.Instantiate(Resources.Load($"infos/PersonChart{_characterID:00}")) as TextAsset);
-		string chartText = chartAsset.text;
-		_chart = JSONNode.Parse(chartText);
+		_chart = JSONNode.Parse(chartAsset.text);
 		TextAsset questAsset = (Object.Instantiate(Resources.Load("infos/Quest")) as TextAsset);
-		string questText = questAsset.text;
-		JSONNode quest = JSONNode.Parse(questText);
+		JSONNode quest = JSONNode.Parse(questAsset.text);
 		// This list holds bad endings for every character. SetBadEndView picks out this
 		// character's entries.
 		badEndInfos = quest["badends"].AsArray;

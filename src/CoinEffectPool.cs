@@ -16,7 +16,6 @@ public class CoinEffectPool : ObjectPool<CoinEffect>
     /// </summary>
     protected override CoinEffect CreateInstance()
     {
-        var obj = Object.Instantiate(_prefab, _parent);
-        return obj;
+        return Object.Instantiate(_prefab, _parent);
     }
 }

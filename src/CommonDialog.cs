@@ -113,8 +113,7 @@ public class CommonDialog : MonoBehaviour
 
         //メッセージの一覧が纏めてあるJSON
         TextAsset textAsset = Instantiate(Resources.Load("infos/CommonDialog")) as TextAsset;
-        string jtext = textAsset.text;
-        JSONNode infos = JSONNode.Parse(jtext);
+        JSONNode infos = JSONNode.Parse(textAsset.text);
         JSONNode info = infos[key];
 
         _txtTitle.text = info["Title"];

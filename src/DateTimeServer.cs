@@ -22,8 +22,7 @@ public class DateTimeServer : MonoBehaviour {
 			yield break;
 		}
 
-		string data = request.downloadHandler.text;
-        var jsonData = JSON.Parse(data);
+        var jsonData = JSON.Parse(request.downloadHandler.text);
 
         string datetime = (string)jsonData["datetime"];
         Debug.Log("datetime " + datetime);
@@ -96,9 +95,7 @@ public class DateTimeServer : MonoBehaviour {
     }
 
     public static string GetNowTimeStr() {
-        string dt = SaveData.GetString("datetime", "2018-05-17 17:00:00");
-
-        return dt;
+        return SaveData.GetString("datetime", "2018-05-17 17:00:00");
     }
 
     /// <summary>
@@ -121,9 +118,7 @@ public class DateTimeServer : MonoBehaviour {
         string strMinute = string.Format("{0:00}", minute);
         string strSecond = string.Format("{0:00}", second);
 
-        string str = strYear + "-" + strMonth + "-" + strDay + " " + strHour + ":" + strMinute + ":" + strSecond;
-
-        return str;
+        return strYear + "-" + strMonth + "-" + strDay + " " + strHour + ":" + strMinute + ":" + strSecond;
     }
 
     public static DateTime GetNowTime() {
@@ -142,9 +137,7 @@ public class DateTimeServer : MonoBehaviour {
         int minute = int.Parse(arr3[1]);
         int second = int.Parse(arr3[2]);
 
-        DateTime now = new DateTime(year, month, day, hour, minute, second);
-
-        return now;
+        return new DateTime(year, month, day, hour, minute, second);
     }
 
     public static DateTime GetDateTime(string datetime) {
@@ -153,9 +146,7 @@ public class DateTimeServer : MonoBehaviour {
             return new DateTime(2018, 1, 1, 0, 0, 0);
         }
 
-        string dt = datetime;
-
-        string[] arr1 = dt.Split(' ');
+        string[] arr1 = datetime.Split(' ');
         string[] arr2 = arr1[0].Split('-');
         string[] arr3 = arr1[1].Split(':');
 
@@ -166,8 +157,6 @@ public class DateTimeServer : MonoBehaviour {
         int minute = int.Parse(arr3[1]);
         int second = int.Parse(arr3[2]);
 
-        DateTime now = new DateTime(year, month, day, hour, minute, second);
-
-        return now;
+        return new DateTime(year, month, day, hour, minute, second);
     }
 }

@@ -6,7 +6,6 @@ public class GroupTalkCreator {
     /// Returns the prefab asset itself, not a scene instance. The caller has to instantiate it.
     /// </summary>
     public static GroupTalk CreateTalk() {
-        GroupTalk obj = Resources.Load<GroupTalk>("Prefabs/PartTime/GroupTalk");
-        return obj;
+        return Resources.Load<GroupTalk>("Prefabs/PartTime/GroupTalk");
     }
 }

@@ -88,8 +88,6 @@ public class MovieAdsManager : MonoBehaviour {
 
     public int GetTodayLimitFragmentDiamondCount()
     {
-        int todayShowCount = 0;
-
         System.DateTime now = DateTimeServer.GetNowTime ();
         int year = now.Year;
         int month = now.Month;
@@ -101,9 +99,7 @@ public class MovieAdsManager : MonoBehaviour {
         // Uses hyphens between date parts, unlike the daily movie key, so both getter and adder
         // must keep this exact format.
         string saveName = "today_limit_fragment_dia_" + year_str + "-" + month_str + "-" + day_str;
-        todayShowCount = SaveData.GetInt (saveName, 0);
-
-        return todayShowCount;
+        return SaveData.GetInt (saveName, 0);
     }
 
     public void AddTodayLimitFragmentDiamondCount(int addVal = 1)
@@ -119,8 +115,7 @@ public class MovieAdsManager : MonoBehaviour {
         string saveName = "today_limit_fragment_dia_" + year_str + "-" + month_str + "-" + day_str;
 
         int current = SaveData.GetInt (saveName, 0);
-        int next = current + addVal;
-        SaveData.SetInt (saveName, next);
+        SaveData.SetInt (saveName, current + addVal);
     }
 
     public int GetFragmentDiamondCount()
@@ -156,12 +151,7 @@ public class MovieAdsManager : MonoBehaviour {
     {
         // Keys are per character and ending; any nonzero stored value counts as claimed.
         string savename = string.Format ("got_single_ending_reward_chara{0}_end{1}", characterID, ending);
-        int got = SaveData.GetInt (savename, 0);
-        if (got != 0) {
-            return true;
-        } else {
-            return false;
-        }
+        return SaveData.GetInt (savename, 0) != 0;
     }
 
     public void SetGotSingleEndingReward(int characterID, int ending, int val = 1)
@@ -175,12 +165,7 @@ public class MovieAdsManager : MonoBehaviour {
         // The group key also says "chara", so group and single rewards differ only by their
         // prefix.
         string savename = string.Format ("got_group_ending_reward_chara{0}_end{1}", groupID, ending);
-        int got = SaveData.GetInt (savename, 0);
-        if (got != 0) {
-            return true;
-        } else {
-            return false;
-        }
+        return SaveData.GetInt (savename, 0) != 0;
     }
 
     public void SetGotGroupEndingReward(int groupID, int ending, int val = 1)

@@ -229,8 +229,7 @@ public class PanelLimeCharacterParts : MonoBehaviour
     
     // アイコン
     string name =string.Format("icon_chara{0:00}", (int)talkInfo["CharacterID"]);
-    Sprite sprite = _spriteAtlasCharacterIcon.GetSprite (name);
-    ImageCharacterIcon.sprite = sprite;
+    ImageCharacterIcon.sprite = _spriteAtlasCharacterIcon.GetSprite (name);
 
     // The panel's own image is made fully transparent, so only the child frames show.
     Image panelImage = this.GetComponent<Image>();
@@ -336,8 +335,7 @@ public class PanelLimeCharacterParts : MonoBehaviour
     else if(talkInfo["Stamp"] != null)
     {
       _isWriting = false;
-      Sprite sprite2 = _spriteAtlasLimeTalk.GetSprite ((string)talkInfo["Stamp"]);
-      ImageStamp.sprite = sprite2;
+      ImageStamp.sprite = _spriteAtlasLimeTalk.GetSprite ((string)talkInfo["Stamp"]);
 
       RectTransform rtTall = this.GetComponent<RectTransform>();
       // Stamps use a fixed 320x300 bubble.

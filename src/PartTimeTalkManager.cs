@@ -154,8 +154,7 @@ public class PartTimeTalkManager : MonoBehaviour
     {
         // Prefab names are "0" + id, so an id of 3 loads "03".
         var resource = Resources.Load<Kare>("Prefabs/PartTime/Kare/0" + id);
-        var kare = Instantiate(resource, root2d);
-        return kare;
+        return Instantiate(resource, root2d);
     }
 
     public JSONNode GetFaceData(int id, int faceId = 1)

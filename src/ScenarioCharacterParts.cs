@@ -123,8 +123,7 @@ public class ScenarioCharacterParts : MonoBehaviour
 
         //キャラクターJSONをロードして退避
         var prefabJson = Instantiate(Resources.Load("infos/mojimoji/Characters")) as TextAsset;
-        var jsonText = prefabJson.text;
-        JSONNode json = JSONNode.Parse(jsonText);
+        JSONNode json = JSONNode.Parse(prefabJson.text);
         // This keeps only the "character_pattern" object. SetCharacter indexes it by character ID,
         // then by pattern ID, to get the list of part file names.
         _mmCharacters = json["character_pattern"].AsObject;
@@ -648,8 +647,6 @@ public class ScenarioCharacterParts : MonoBehaviour
     /// <returns>キャラクターの瞬きID</returns>
     private int GetBlinkID(int characterID, string path)
     {
-        int blinkID = _blinkID;
-
         string value = string.Empty;
         // IDs 101–108 and 111–118 map to character 1–8 under their own name prefixes. For example,
         // 103 becomes "cg_chara03_eye". Whatever remains after removing the prefix must be a bare
@@ -682,9 +679,7 @@ public class ScenarioCharacterParts : MonoBehaviour
         }
 
         Debug.Log("GetBlinkID " + value + " path" + path);
-        blinkID = int.Parse(value);
-
-        return blinkID;
+        return int.Parse(value);
     }
 
     /// <summary>

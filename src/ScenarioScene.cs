@@ -185,8 +185,7 @@ public class ScenarioScene : MonoBehaviour
         #region mmScenario JSONを取得、変数に格納
         // ゲーム内設定を取得
         TextAsset file_scenario = Instantiate(Resources.Load("infos/mojimoji/scenario")) as TextAsset;
-        string json_scenario = file_scenario.text;
-        JSONNode jsons_scenario = JSONNode.Parse(json_scenario);
+        JSONNode jsons_scenario = JSONNode.Parse(file_scenario.text);
 
         // The group key is checked first so an unknown key leaves mmScenarios null instead of
         // indexing into a missing node.
@@ -203,29 +202,23 @@ public class ScenarioScene : MonoBehaviour
         }
 
         TextAsset file_mmCharacters = Instantiate(Resources.Load("infos/mojimoji/Characters")) as TextAsset;
-        string json_mmCharacters = file_mmCharacters.text;
-        JSONNode jsons_mmCharacters = JSONNode.Parse(json_mmCharacters);
+        JSONNode jsons_mmCharacters = JSONNode.Parse(file_mmCharacters.text);
         mmCharacters = jsons_mmCharacters["character_pattern"].AsObject;
 
         TextAsset file_mmBgImgs = Instantiate(Resources.Load("infos/mojimoji/background_img")) as TextAsset;
-        string json_mmBgImgs = file_mmBgImgs.text;
-        mmBgImgs = JSONNode.Parse(json_mmBgImgs);
+        mmBgImgs = JSONNode.Parse(file_mmBgImgs.text);
 
         TextAsset file_mmDisplayNames = Instantiate(Resources.Load("infos/mojimoji/display_name")) as TextAsset;
-        string json_mmDisplayNames = file_mmDisplayNames.text;
-        mmDisplayNames = JSONNode.Parse(json_mmDisplayNames);
+        mmDisplayNames = JSONNode.Parse(file_mmDisplayNames.text);
 
         TextAsset file_mmBgms = Instantiate(Resources.Load("infos/mojimoji/bgm")) as TextAsset;
-        string json_mmBgms = file_mmBgms.text;
-        mmBgms = JSONNode.Parse(json_mmBgms);
+        mmBgms = JSONNode.Parse(file_mmBgms.text);
 
         TextAsset file_mmSes = Instantiate(Resources.Load("infos/mojimoji/sound_effect")) as TextAsset;
-        string json_mmSes = file_mmSes.text;
-        mmSes = JSONNode.Parse(json_mmSes);
+        mmSes = JSONNode.Parse(file_mmSes.text);
 
         TextAsset file_mmVoices = Instantiate(Resources.Load("infos/mojimoji/voice")) as TextAsset;
-        string json_mmVoices = file_mmVoices.text;
-        mmVoices = JSONNode.Parse(json_mmVoices);
+        mmVoices = JSONNode.Parse(file_mmVoices.text);
         #endregion
 
         #region ボタン登録
@@ -470,12 +463,10 @@ public class ScenarioScene : MonoBehaviour
         {
             string bg_img = mmBgImgs[(string)bgs[i]];
             bg_img = bg_img.Replace(".jpg", String.Empty);
-            Sprite bgSprite = Resources.Load<Sprite>("scenarios/bgs/" + bg_img);
-            ImageBg.sprite = bgSprite;
+            ImageBg.sprite = Resources.Load<Sprite>("scenarios/bgs/" + bg_img);
             // All non-digit characters are stripped from the image name, so "bg12" gives 12. A
             // name with no digits would make int.Parse throw.
-            string tmp = System.Text.RegularExpressions.Regex.Replace(bg_img, @"[^0-9]+", "");
-            bgNo = int.Parse(tmp);
+            bgNo = int.Parse(System.Text.RegularExpressions.Regex.Replace(bg_img, @"[^0-9]+", ""));
         }
 
         //#背景色調
@@ -757,10 +748,9 @@ public class ScenarioScene : MonoBehaviour
         // isRunning stays true through the loop so ShowText's state does not trigger a second skip
         // path. Each pass advances one entry, and ShowTextAll fills in its text at once.
         isRunning = true;
-        int integer = currentScenarioProg;
         // The loop runs Count minus the starting index times, so the last pass leaves the index
         // one past the end and sets isFinish.
-        for (int i = integer; i <= mmScenarios.Count - 1; i++)
+        for (int i = currentScenarioProg; i <= mmScenarios.Count - 1; i++)
         {
             currentScenarioProg += 1;
             ShowText();
