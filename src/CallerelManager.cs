@@ -417,7 +417,7 @@ public class CallerelManager : MonoBehaviour {
 	}
 
     private IEnumerator GetGiftsRequest(){
-        _requestType = 1;
+        _requestType = (int)Callerel.RequestType.GetGifts;
         SetEventSystemEnabled(false);
         _isConnecting = true;
         string connectUrl = string.Format(SERVER_GIFT_URL,"get_gift",_uniqueId,_platformId,_versionNo);
@@ -446,11 +446,11 @@ public class CallerelManager : MonoBehaviour {
                 if(json.Contains("status")){
                     status = (int)(long) resultJson["status"];
                     switch ((int)(long)resultJson["status"]) {
-                        case 209:
+                        case (int)Callerel.StatusCode.EXIST_GIFT:
                             success = true;
                             _gifts = (IList)resultJson["gifts"];
                             break;
-                        case 407:
+                        case (int)Callerel.StatusCode.EMPTY_GIFT:
                             success = true;
                             _gifts = (IList)resultJson["gifts"];
                             break;
@@ -487,7 +487,7 @@ public class CallerelManager : MonoBehaviour {
 	}
 
 	private IEnumerator ReceiveGiftRequest(bool allReceive, int giftID){
-		_requestType = 2;
+		_requestType = (int)Callerel.RequestType.ReceiveGifts;
 		SetEventSystemEnabled(false);
 		_isConnecting = true;
 		string connectUrl = string.Format(SERVER_GIFT_URL, "receive_gift", _uniqueId, _platformId, _versionNo);
@@ -519,7 +519,7 @@ public class CallerelManager : MonoBehaviour {
 				if(json.Contains("status")){
 					status = (int)(long) resultJson["status"];
 					switch ((int)(long)resultJson["status"]) {
-						case 210:
+						case (int)Callerel.StatusCode.SUCCESS_RECEIVE_GIFT:
 							success = true;
 							_gifts = (IList)resultJson["gifts"];
 							_points = (Dictionary<string, object>)resultJson["point"];
@@ -528,7 +528,7 @@ public class CallerelManager : MonoBehaviour {
 							_receivedGifts = (IList)resultJson["received_gifts"];
 							NotificationCenter.DefaultCenter.PostNotification(this, "GiftReceived");
 							break;
-						case 408:
+						case (int)Callerel.StatusCode.ERROR_RECEIVE_GIFT:
 							NotificationCenter.DefaultCenter.PostNotification(this, "ErrorGiftReceived");
 							break;
 					}
@@ -572,7 +572,7 @@ public class CallerelManager : MonoBehaviour {
     /// ※呼び出し方が特殊なのでPublicメソッドを推奨
     /// <returns>The point request.</returns>
     private IEnumerator LoadPointRequest(){
-        _requestType = 3;
+        _requestType = (int)Callerel.RequestType.LoadPoints;
         SetEventSystemEnabled(false);
         _isConnecting = true;
         string connectUrl = string.Format(SERVER_POINT_URL,"get_point",_uniqueId,_platformId,_versionNo);
@@ -600,7 +600,7 @@ public class CallerelManager : MonoBehaviour {
                 if(json.Contains("status")){
                     status = (int)(long) resultJson["status"];
                     switch ((int)(long)resultJson["status"]) {
-                        case 204:
+                        case (int)Callerel.StatusCode.SUCCESS_GET_POINT:
                             success = true;
                             _isPointLoad = true;
                             _points = (Dictionary<string,object>)resultJson["point"];
@@ -688,9 +688,9 @@ public class CallerelManager : MonoBehaviour {
 	/// <param name="price">Price.</param>
 	private IEnumerator AddPointRequest(string pointKey, int count, string itemId, 
 		string buyDateKey, string receipt, float price, string currencyUnit, int freeCount, int freeGiveReason, int freeGiftID){
-		_requestType = 4;
+		_requestType = (int)Callerel.RequestType.AddBuyPoints;
 		if(count == 0){
-			_requestType = 5;
+			_requestType = (int)Callerel.RequestType.AddPoints;
 		}
 		SetEventSystemEnabled(false);
 		_isConnecting = true;
@@ -747,7 +747,7 @@ public class CallerelManager : MonoBehaviour {
                 if(json.Contains("status")){
                     status = (int)(long) resultJson["status"];
                     switch ((int)(long)resultJson["status"]) {
-                        case 205:
+                        case (int)Callerel.StatusCode.SUCCESS_ADD_SETTLEMENT:
                             success = true;
                             SetRequestComplete(buyDateKey);	//削除処理
                             _isPointLoad = true;
@@ -756,10 +756,10 @@ public class CallerelManager : MonoBehaviour {
                             _gameID = (int)(long)resultJson["game_id"];
                             NotificationCenter.DefaultCenter.PostNotification(this, "ProcessPurchase");
                             break;
-                        case 403:
+                        case (int)Callerel.StatusCode.ERROR_ADD_SETTLEMENT:
                             _isPointLoad = false;
                             break;
-                        case 500:
+                        case (int)Callerel.StatusCode.ERROR_GAME_MISSING:
                             _isPointLoad = false;
                             break;
                         default:
@@ -837,7 +837,7 @@ public class CallerelManager : MonoBehaviour {
 	/// <param name="pointKey">CallerelManagerのPOINT_KEY 定数を利用してください</param>
 	/// <param name="reason">使用理由のenumを利用してください</param>
     private IEnumerator UsePointRequest(string pointKey, int count, int reason, string useDateKey, int freeCount){
-        _requestType = 6;
+        _requestType = (int)Callerel.RequestType.UsePoints;
         SetEventSystemEnabled(false);
         _isConnecting = true;
         _isPointLoad = true;
@@ -887,7 +887,7 @@ public class CallerelManager : MonoBehaviour {
                 if(json.Contains("status")){
                     status = (int)(long) resultJson["status"];
                     switch ((int)(long)resultJson["status"]) {
-                        case 206:
+                        case (int)Callerel.StatusCode.SUCCESS_USE_HISTORY:
                             success = true;
                             SetRequestComplete(useDateKey);	//削除処理
 
@@ -897,10 +897,10 @@ public class CallerelManager : MonoBehaviour {
                             _gameID = (int)(long)resultJson["game_id"];
                             NotificationCenter.DefaultCenter.PostNotification(this, "ProcessPurchase");
                             break;
-                        case 404:
+                        case (int)Callerel.StatusCode.ERROR_USE_HISTORY:
                             _isPointLoad = false;
                             break;
-                        case 500:
+                        case (int)Callerel.StatusCode.ERROR_GAME_MISSING:
                             _isPointLoad = false;
                             break;
                         default:
@@ -975,7 +975,7 @@ public class CallerelManager : MonoBehaviour {
      *  ※呼び出し方が特殊なのでPublicメソッドを推奨
      **/
     private IEnumerator AddClientUserRequest(){
-		_requestType = 7;
+		_requestType = (int)Callerel.RequestType.AddClientUser;
         SetEventSystemEnabled(false);
         _isConnecting = true;
 
@@ -1006,7 +1006,7 @@ public class CallerelManager : MonoBehaviour {
                 Dictionary<string,object> resultJson = Json.Deserialize(json) as Dictionary<string,object>;
                 if(json.Contains("status")){
                     switch ((int)(long)resultJson["status"]) {
-                        case 203:
+                        case (int)Callerel.StatusCode.SUCCESS_ADD_CLIENT_USER:
 							SaveUserKey ((string)resultJson ["user_key"]);
 							//結果をユーザー新規登録時からそのままポイント引き継げるように
 							_isPointLoad = true;
@@ -1053,7 +1053,7 @@ public class CallerelManager : MonoBehaviour {
      *  ※呼び出し方が特殊なのでPublicメソッドを推奨
      **/
 	private IEnumerator SendRequest(string password){
-		_requestType = 8;
+		_requestType = (int)Callerel.RequestType.SendGameData;
         SetEventSystemEnabled(false);
         _isConnecting = true;
 		string connectUrl = string.Format(SERVER_BASE_URL,_uniqueId,_platformId,_versionNo);
@@ -1085,12 +1085,12 @@ public class CallerelManager : MonoBehaviour {
                 Dictionary<string,object> resultJson = Json.Deserialize(json) as Dictionary<string,object>;
                 if(json.Contains("status")){
                     switch ((int)(long)resultJson["status"]) {
-                        case 200:
+                        case (int)Callerel.StatusCode.ADD_INHERITANCE:
                             PlayerPrefs.SetString(CLIENT_PASSWORD_KEY,AESCryption.Encrypt((string)resultJson["client_password"], AES_IV, AES_Key));
                             PlayerPrefs.Save();
                             NotificationCenter.DefaultCenter.PostNotification(this, "AddInheritance");
                             break;
-                        case 400:
+                        case (int)Callerel.StatusCode.ERROR_INHERITANCE:
                             NotificationCenter.DefaultCenter.PostNotification(this, "ErrorInheritance");
                             break;
                     }
@@ -1138,7 +1138,7 @@ public class CallerelManager : MonoBehaviour {
      *  ※呼び出し方が特殊なのでPublicメソッドを推奨
      **/
 	private IEnumerator SendReceiveRequest(string userid, string password){
-		_requestType = 9;
+		_requestType = (int)Callerel.RequestType.ReceiveGameData;
         SetEventSystemEnabled(false);
         _isConnecting = true;
 		string connectUrl = string.Format(SERVER_RECEIVE_URL,_uniqueId,_platformId,_versionNo);
@@ -1170,7 +1170,7 @@ public class CallerelManager : MonoBehaviour {
                 Dictionary<string,object> resultJson = Json.Deserialize(json) as Dictionary<string,object>;
                 if(json.Contains("status")){
                     switch ((int)(long)resultJson["status"]) {
-                        case 201:
+                        case (int)Callerel.StatusCode.RECEIVE_INHERITANCE_DATA:
 							if (GetUserKey ().Equals ((string)resultJson ["user_key"])) {
 								NotificationCenter.DefaultCenter.PostNotification (this, "ReceiveErrorSameUser");
 							}else{
@@ -1198,10 +1198,10 @@ public class CallerelManager : MonoBehaviour {
 								NotificationCenter.DefaultCenter.PostNotification(this, "ReceiveInheritanceData");
 							}
 							break;
-                        case 401:
+                        case (int)Callerel.StatusCode.ERROR_CODE_MISSING:
 							NotificationCenter.DefaultCenter.PostNotification(this, "ErrorCodeMissing");
 							break;
-						case 501:
+						case (int)Callerel.StatusCode.ERROR_CLIENT_USER_MISSING:
 							NotificationCenter.DefaultCenter.PostNotification(this, "ErrorUserMissing");
 							break;
                     }
@@ -1246,7 +1246,7 @@ public class CallerelManager : MonoBehaviour {
      *  ※呼び出し方が特殊なのでPublicメソッドを推奨
      **/
     private IEnumerator SendCompleteRequest(string userid, string password){
-		_requestType = 10;
+		_requestType = (int)Callerel.RequestType.ReceiveComplete;
         SetEventSystemEnabled(false);
         _isConnecting = true;
 
@@ -1279,7 +1279,7 @@ public class CallerelManager : MonoBehaviour {
                 Dictionary<string,object> resultJson = Json.Deserialize(json) as Dictionary<string,object>;
                 if(json.Contains("status")){
                     switch ((int)(long)resultJson["status"]) {
-                        case 202:
+                        case (int)Callerel.StatusCode.COMPLETE_INHERITANCE:
 							_points = (Dictionary<string,object>)resultJson["point"];
 							_isPaidUser = (bool)resultJson["is_paid_user"];
 							_game = (Dictionary<string,object>)resultJson["Game"];
@@ -1322,7 +1322,7 @@ public class CallerelManager : MonoBehaviour {
 	}
 
 	private IEnumerator CheckInheritancedRequest(string password){
-		_requestType = 11;
+		_requestType = (int)Callerel.RequestType.CheckInheritance;
 		SetEventSystemEnabled(false);
 		_isConnecting = true;
 		string connectUrl = string.Format(SERVER_CHECK_COMPLETE_URL,_uniqueId,_platformId,_versionNo);
@@ -1350,7 +1350,7 @@ public class CallerelManager : MonoBehaviour {
                 Dictionary<string,object> resultJson = Json.Deserialize(json) as Dictionary<string,object>;
                 if(json.Contains("status")){
                     switch ((int)(long)resultJson["status"]) {
-                        case 202:
+                        case (int)Callerel.StatusCode.COMPLETE_INHERITANCE:
 							//バックアップとって
 							SavedataBackUp();
 							//引き継ぎあり状態からは削除
@@ -1407,7 +1407,7 @@ public class CallerelManager : MonoBehaviour {
 	 * プラットフォームID取得
 	 **/
 	int GetPlatformId(){
-		return 2;
+		return (int)Callerel.Platform.ANDROID_OS;
 	}
 
 	/**
@@ -1489,11 +1489,11 @@ public class CallerelManager : MonoBehaviour {
 	private static string GetNoticeUrl(){
 		string url = string.Empty;
 		if (Application.platform == RuntimePlatform.IPhonePlayer) {
-			url = string.Format (NOTICE_BASE_URL, CallerelManager.Instance._gameID, 1);
+			url = string.Format (NOTICE_BASE_URL, CallerelManager.Instance._gameID, (int)Callerel.Platform.IOS);
 		} else if (Application.platform == RuntimePlatform.Android) {
-			url = string.Format (NOTICE_BASE_URL, CallerelManager.Instance._gameID, 2);
+			url = string.Format (NOTICE_BASE_URL, CallerelManager.Instance._gameID, (int)Callerel.Platform.ANDROID_OS);
 		} else {
-			url = string.Format (NOTICE_BASE_URL, CallerelManager.Instance._gameID, 99);	
+			url = string.Format (NOTICE_BASE_URL, CallerelManager.Instance._gameID, (int)Callerel.Platform.ALL_DEVICE);	
 		}
 		return WWW.UnEscapeURL (url);
 	}
@@ -1547,9 +1547,9 @@ public class CallerelManager : MonoBehaviour {
 			if (list.Count >= index + 1) {
 				return list [index] ["ad_network_id"];
 			}
-			else return -99;
+			else return (int)Callerel.AdNetwork.NONE;
 		}
-		return -99;
+		return (int)Callerel.AdNetwork.NONE;
 	}
 
 	/// <summary>

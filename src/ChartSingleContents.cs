@@ -257,7 +257,7 @@ public class ChartSingleContents : MonoBehaviour
 		isRead = ((param != 3 && param != 2) ? gameManager.IsReadScenario($"chara{_characterID:00}", 0) : gameManager.IsReadScenario($"chara{_characterID:00}", 1));
 		bool isOpened = false;
 		// Reaching ending root 2 or 3 opens every talk, regardless of the per-talk checks.
-		if (gameManager.IsSingleCharacterEndingRoot(_characterID, 2) || gameManager.IsSingleCharacterEndingRoot(_characterID, 3) || isRead || gameManager.IsSingleTalkPlayed(_characterID, param))
+		if (gameManager.IsSingleCharacterEndingRoot(_characterID, (int)SingleLimeEnding.HappyEnd) || gameManager.IsSingleCharacterEndingRoot(_characterID, (int)SingleLimeEnding.NormalEnd) || isRead || gameManager.IsSingleTalkPlayed(_characterID, param))
 		{
 			isOpened = true;
 		}
@@ -315,7 +315,7 @@ public class ChartSingleContents : MonoBehaviour
 		}
 		// The "now" marker shows only on the current talk and only while no ending has been set
 		// (0).
-		if (_talkPartNo == param && _currentEnding == 0)
+		if (_talkPartNo == param && _currentEnding == (int)SingleLimeEnding.Playing)
 		{
 			imgNow.gameObject.SetActive(value: true);
 		}
@@ -387,7 +387,7 @@ public class ChartSingleContents : MonoBehaviour
 		}
 		// The overlay is cleared only while the current ending is 1 and the entry's block is the
 		// current block; in every other case it is greyed.
-		if (_currentEnding == 1 && isCurrentBlock)
+		if (_currentEnding == (int)SingleLimeEnding.BadEnd && isCurrentBlock)
 		{
 			imgGray.gameObject.SetActive(value: false);
 		}
@@ -404,7 +404,7 @@ public class ChartSingleContents : MonoBehaviour
 	{
 		JSONArray ends = _chart["Ends"].AsArray;
 		JSONNode endInfo = ends[0].AsObject;
-		bool isReached = gameManager.IsSingleCharacterEndingRoot(_characterID, 3);
+		bool isReached = gameManager.IsSingleCharacterEndingRoot(_characterID, (int)SingleLimeEnding.NormalEnd);
 		Text txtTitle = transformBase.Find("txtTitle").GetComponent<Text>();
 		Text txtMessage = transformBase.Find("txtMessage").GetComponent<Text>();
 		Image imgGray = transformBase.Find("imgGray").GetComponent<Image>();
@@ -421,7 +421,7 @@ public class ChartSingleContents : MonoBehaviour
 		}
 		// The grey overlay depends only on whether this ending is the current one, overriding any
 		// state set above.
-		if (_currentEnding == 3)
+		if (_currentEnding == (int)SingleLimeEnding.NormalEnd)
 		{
 			imgNow.gameObject.SetActive(value: true);
 			imgGray.gameObject.SetActive(value: false);
@@ -437,7 +437,7 @@ public class ChartSingleContents : MonoBehaviour
 	{
 		JSONArray ends = _chart["Ends"].AsArray;
 		JSONNode endInfo = ends[1].AsObject;
-		bool isReached = gameManager.IsSingleCharacterEndingRoot(_characterID, 2);
+		bool isReached = gameManager.IsSingleCharacterEndingRoot(_characterID, (int)SingleLimeEnding.HappyEnd);
 		Text txtTitle = transformBase.Find("txtTitle").GetComponent<Text>();
 		Text txtMessage = transformBase.Find("txtMessage").GetComponent<Text>();
 		Image imgGray = transformBase.Find("imgGray").GetComponent<Image>();
@@ -454,7 +454,7 @@ public class ChartSingleContents : MonoBehaviour
 			txtMessage.text = string.Empty;
 			imgGray.gameObject.SetActive(value: true);
 		}
-		if (_currentEnding == 2)
+		if (_currentEnding == (int)SingleLimeEnding.HappyEnd)
 		{
 			imgNow.gameObject.SetActive(value: true);
 			imgGray.gameObject.SetActive(value: false);

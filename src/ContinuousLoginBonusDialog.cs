@@ -164,19 +164,19 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 			// A Key not listed here grants nothing, but the day is still recorded below.
 			if (wkname.Equals("HPRecovery")) {
 
-				gameManager.AddLocalGift(string.Empty, 1, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.HPRecovery, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
 			} else if (wkname.Equals("HintGlass")) {
 
-				gameManager.AddLocalGift(string.Empty, 2, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.HintGlass, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
 			} else if (wkname.Equals("Dia")) {
 
 				gameManager.AddLocalGift("dia", 0, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
 			} else if (wkname.Equals("Coin")) {
 
-				gameManager.AddLocalGift(string.Empty, 3, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.Coin, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
 			} else if (wkname.Equals("Fever")) {
 			
-				gameManager.AddLocalGift(string.Empty, 8, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
+				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.Fever, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
 			}
 
 			isAnimation = true;

@@ -167,7 +167,7 @@ public class GameManager : MonoBehaviour
         JSONNode block = Script(g, id)["Block" + b];
         if (b == max && ch == 0 && ending == 0)
         {
-            ending = g ? GroupEnding(id) : (IsClearSingleTalkCondition(id, HurdleCount(id)) ? 2 : 3);
+            ending = g ? GroupEnding(id) : (IsClearSingleTalkCondition(id, HurdleCount(id)) ? (int)SingleLimeEnding.HappyEnd : (int)SingleLimeEnding.NormalEnd);
             SetEnding(g, id, ending);
             SetBlockChoice(g, id, b, ending);
             ch = ending;
@@ -530,7 +530,7 @@ public class GameManager : MonoBehaviour
     }
 
     // ### hearts ###
-    public int GetPlayerMaxHP() { return BASE_MAX_HP + 4 * GetItemCount(3); }
+    public int GetPlayerMaxHP() { return BASE_MAX_HP + 4 * GetItemCount((int)ItemNo.HPMaxUP); }
 
     // Credits one heart per 15 s since the stored base time and returns the hearts.
     int RecoverHP(out DateTime baseTime)
@@ -703,9 +703,9 @@ public class GameManager : MonoBehaviour
         string name;
         if (pointID == 1) name = "image_item05";
         else if (pointID == 2) name = "image_ticket";
-        else if (giftItemId >= 4 && giftItemId <= 7) name = "image_keyitem" + (giftItemId - 3);
-        else if (giftItemId == 3) name = "image_item04";
-        else if (giftItemId == 8) name = "image_item03";
+        else if (giftItemId >= (int)LocalGiftItemID.KeyItemGreen && giftItemId <= (int)LocalGiftItemID.KeyItemRed) name = "image_keyitem" + (giftItemId - 3);
+        else if (giftItemId == (int)LocalGiftItemID.Coin) name = "image_item04";
+        else if (giftItemId == (int)LocalGiftItemID.Fever) name = "image_item03";
         else name = string.Format("image_item{0:00}", giftItemId);
         return sa != null ? sa.GetSprite(name) : null;
     }
@@ -752,10 +752,10 @@ public class GameManager : MonoBehaviour
             AddFreePointCount(count, pointID == 1 ? CallerelManager.POINT_KEY_1 : CallerelManager.POINT_KEY_2, gift["reason"].AsInt, 0, received);
             return;
         }
-        if (itemID == 1 || itemID == 2) AddItemCount(itemID, count);
-        else if (itemID == 3) AddCoinCount(count);
-        else if (itemID >= 4 && itemID <= 7) AddKeyItemCount(itemID - 4, count);
-        else if (itemID == 8) AddItemCount(4, count);
+        if (itemID == (int)LocalGiftItemID.HPRecovery || itemID == (int)LocalGiftItemID.HintGlass) AddItemCount(itemID, count);
+        else if (itemID == (int)LocalGiftItemID.Coin) AddCoinCount(count);
+        else if (itemID >= (int)LocalGiftItemID.KeyItemGreen && itemID <= (int)LocalGiftItemID.KeyItemRed) AddKeyItemCount(itemID - (int)LocalGiftItemID.KeyItemGreen, count);
+        else if (itemID == (int)LocalGiftItemID.Fever) AddItemCount((int)ItemNo.Fever, count);
         received();
     }
 

@@ -26,7 +26,7 @@ public class HintUseConfirmDialog : MonoBehaviour
             Common.sendUnityAnalyze("itemHint");
 
             // アイテム消費
-            GameManager.Instance.MinusItemCount(2, 1);
+            GameManager.Instance.MinusItemCount((int)ItemNo.HintGlass, 1);
             NotificationCenter.DefaultCenter.PostNotification(this, "SetHintOpenDiaUse");
             gameObject.SetActive(false);
         });
@@ -52,7 +52,7 @@ public class HintUseConfirmDialog : MonoBehaviour
 
     public void SetView()
     {
-        var hint = GameManager.Instance.GetItemCount(2);
+        var hint = GameManager.Instance.GetItemCount((int)ItemNo.HintGlass);
         _txtCurrentHintItemCount.text = string.Format("所持数:{0}", hint);
         
         Debug.Log("チュートリアル番号" + GameManager.Instance.GetFinishedGroupTutorial());

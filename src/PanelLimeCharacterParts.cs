@@ -216,12 +216,12 @@ public class PanelLimeCharacterParts : MonoBehaviour
     // single talk for CharacterID decides.
     if(talkSceneMgr.Param.GroupID >= 1) {
       var isReadLimeChara = gameManager.GetCurrentGroupLimeEnding(talkSceneMgr.Param.GroupID);
-      if(isReadLimeChara == 1) {
+      if(isReadLimeChara == (int)GroupLimeEnding.BadEnd) {
         _isWriting = false;
       }
     } else {
       var isReadLimeChara = gameManager.GetCurrentSingleLimeEnding(talkSceneMgr.Param.CharacterID);
-      if(isReadLimeChara == 1) {
+      if(isReadLimeChara == (int)SingleLimeEnding.BadEnd) {
         _isWriting = false;
       }
     }

@@ -112,7 +112,7 @@ public class PartTimeHeader : MonoBehaviour
 	{
 		TextLv.text = value.ToString();
 		// At level 80 the bar is shown full and the debug text shows 99999/99999.
-		if (value == 80)
+		if (value == Const.MAX_LV)
 		{
 			SetExpValue(1f);
 			SetDebugExp(99999, 99999);

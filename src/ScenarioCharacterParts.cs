@@ -149,11 +149,11 @@ public class ScenarioCharacterParts : MonoBehaviour
         switch (blinkID)
         {
             case 1:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkNormalStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkNormalLoop;
                 }
@@ -163,11 +163,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 2:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkHalfStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkHalfLoop;
                 }
@@ -177,11 +177,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 3:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkNormalAvertStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkNormalAvertLoop;
                 }
@@ -191,11 +191,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 4:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkHalfAvertStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkHalfAvertLoop;
                 }
@@ -205,11 +205,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 5:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkTearsStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkTearsLoop;
                 }
@@ -219,11 +219,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 6:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkSmileStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkSmileLoop;
                 }
@@ -233,11 +233,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 7:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkSurpriseStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkSurpriseLoop;
                 }
@@ -247,11 +247,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 10:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkWinkStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkWinkLoop;
                 }
@@ -261,11 +261,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 12:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkNormalNanishiHappyStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkNormalNanishiHappyLoop;
                 }
@@ -275,11 +275,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 }
                 break;
             case 13:
-                if (blinkState == 1)
+                if (blinkState == (int)BlinkState.BlinkStateStart)
                 {
                     result = _blinkSurpriseNanishiHappyStart;
                 }
-                else if (blinkState == 2)
+                else if (blinkState == (int)BlinkState.BlinkStateLoop)
                 {
                     result = _blinkSurpriseNanishiHappyLoop;
                 }
@@ -316,7 +316,7 @@ public class ScenarioCharacterParts : MonoBehaviour
             // before the new start frames. This closes the old eyes out smoothly. For a new
             // character, no prefix is added and beforeBlinkID is reset to 0, so a fresh blink
             // always starts.
-            faceNumbers = GetBlinkPattern(_blinkID, 3);
+            faceNumbers = GetBlinkPattern(_blinkID, (int)BlinkState.BlinkStateEnd);
         }
         else
         {
@@ -389,11 +389,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                 // pattern stays empty.
                 if (beforeBlinkID != 6)
                 {
-                    blinkNumbers = GetBlinkPattern(_blinkID, 1);
+                    blinkNumbers = GetBlinkPattern(_blinkID, (int)BlinkState.BlinkStateStart);
                 }
                 else
                 {
-                    int[] pattern = GetBlinkPattern(_blinkID, 1);
+                    int[] pattern = GetBlinkPattern(_blinkID, (int)BlinkState.BlinkStateStart);
                     if (pattern.Length >= 1)
                     {
                         int[] newBlinkNumbers = new int[pattern.Length - 1];
@@ -792,7 +792,7 @@ public class ScenarioCharacterParts : MonoBehaviour
                         // _isLoop on, so from then on the loop branch above restarts it after each
                         // pause. Patterns with an empty loop array, such as tears, smile, surprise
                         // and wink, stay on their last start frame.
-                        int[] bp = GetBlinkPattern(_blinkID, 2);
+                        int[] bp = GetBlinkPattern(_blinkID, (int)BlinkState.BlinkStateLoop);
                         if (bp.Length >= 1)
                         {
                             SetBlink(1, bp, true);

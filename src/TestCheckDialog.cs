@@ -107,13 +107,13 @@ public class TestCheckDialog : MonoBehaviour
 
     private void ShowNormalEnd(int characterID)
     {
-        GameObject profileGroup = ResultDialogCreator.CreateDialog(characterID, 3);
+        GameObject profileGroup = ResultDialogCreator.CreateDialog(characterID, (int)SingleLimeEnding.NormalEnd);
         Instantiate(profileGroup, Common.GetActiveSceneCanvas().transform);
     }
 
     private void ShowHappyEnd(int characterID)
     {
-        GameObject profileGroup = ResultDialogCreator.CreateDialog(characterID, 2);
+        GameObject profileGroup = ResultDialogCreator.CreateDialog(characterID, (int)SingleLimeEnding.HappyEnd);
         Instantiate(profileGroup, Common.GetActiveSceneCanvas().transform);
     }
 

@@ -54,12 +54,12 @@ public class VideoAdManager : MonoBehaviour
 
         int networkType = CallerelManager.Instance.GetAdNetwork(AdType.VIDEO);
         //データ取れず
-        if(networkType == -99)
+        if(networkType == (int)AdNetwork.NONE)
         {
-            networkType = 1;
+            networkType = (int)AdNetwork.ADFURIKUN;
         }
         //動画確認
-        if(networkType == 1)
+        if(networkType == (int)AdNetwork.ADFURIKUN)
         {
             if (AdfurikunMovieRewardUtility.instance.isPreparedMovieReward()) //adfu
             {
@@ -92,12 +92,12 @@ public class VideoAdManager : MonoBehaviour
     {
         int networkType = CallerelManager.Instance.GetAdNetwork(AdType.VIDEO);
         //データ取れず
-        if(networkType == -99)
+        if(networkType == (int)AdNetwork.NONE)
         {
-            networkType = 1;
+            networkType = (int)AdNetwork.ADFURIKUN;
         }
         //動画を開始
-        if (networkType == 1) {
+        if (networkType == (int)AdNetwork.ADFURIKUN) {
             if (AdfurikunMovieRewardUtility.instance.isPreparedMovieReward())//adfu
             {
                 Debug.Log("動画広告チェック：アドフリくん：開始");
