@@ -49,8 +49,8 @@ public class AlbumStillDialog : MonoBehaviour
       
             int charNo = stillPattern;
 
-            TextAsset TheTeiletterMaterial = Instantiate(Resources.Load("infos/mojimoji/Characters")) as TextAsset;
-            var jsonData = JSONNode.Parse(TheTeiletterMaterial.text);
+            TextAsset charactersAsset = Instantiate(Resources.Load("infos/mojimoji/Characters")) as TextAsset;
+            var jsonData = JSONNode.Parse(charactersAsset.text);
             
             JSONNode CharactersJson = jsonData["character_pattern"].AsObject;
 

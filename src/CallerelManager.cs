@@ -658,14 +658,14 @@ public class CallerelManager : MonoBehaviour {
 		string data = GetUserKey ();
 		if (!data.Equals (string.Empty)) {
 			if (CanPointRequest ()) {
-				string tmp = buyDateKey;
-				if (!tmp.Contains ("compen")) {
-					tmp += "compen";
+				string requestKey = buyDateKey;
+				if (!requestKey.Contains ("compen")) {
+					requestKey += "compen";
 				}
-				CreateRequestLog2 (0, tmp, pointKey, count, itemId, receipt, price, currencyUnit,freeCount,freeGiveReason, freeGiftID);
+				CreateRequestLog2 (0, requestKey, pointKey, count, itemId, receipt, price, currencyUnit,freeCount,freeGiveReason, freeGiftID);
 				isDebug = DebugMode;
 				callback = func;
-				StartCoroutine(AddPointRequest(pointKey, count, itemId, tmp, receipt, price, currencyUnit,freeCount,freeGiveReason, freeGiftID));	
+				StartCoroutine(AddPointRequest(pointKey, count, itemId, requestKey, receipt, price, currencyUnit,freeCount,freeGiveReason, freeGiftID));	
 			}
 			else
 			{
@@ -815,13 +815,13 @@ public class CallerelManager : MonoBehaviour {
 		if (!data.Equals (string.Empty)) {
 			if (CanPointRequest ()) {
 				if (count >= 1 || freeCount >= 1) {
-					string tmp = useDateKey;
-					if (!tmp.Contains ("compen")) {
-						tmp += "compen";
+					string requestKey = useDateKey;
+					if (!requestKey.Contains ("compen")) {
+						requestKey += "compen";
 					}
 					isDebug = DebugMode;
 					callback = func;
-					StartCoroutine(UsePointRequest(pointKey, count, reason, tmp, freeCount));	
+					StartCoroutine(UsePointRequest(pointKey, count, reason, requestKey, freeCount));	
 				}else{
 					CantRequestCallback();
 				}

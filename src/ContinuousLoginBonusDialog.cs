@@ -21,7 +21,7 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 
 	[SerializeField] RectTransform rtDialog;
 
-	private const float _actionSpeed = 0.25f;
+	private const float _actionDuration = 0.25f;
 
 
 	SimpleJSON.JSONNode _items;
@@ -160,21 +160,21 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 			SimpleJSON.JSONNode item = this._items[_todayID.ToString()];
 		
 			string bonusNameLog = "ログインボーナス"+ _todayID.ToString()+"日目";
-			string wkname = (string)item["Key"];
+			string itemKey = (string)item["Key"];
 			// A Key not listed here grants nothing, but the day is still recorded below.
-			if (wkname.Equals("HPRecovery")) {
+			if (itemKey.Equals("HPRecovery")) {
 
 				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.HPRecovery, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
-			} else if (wkname.Equals("HintGlass")) {
+			} else if (itemKey.Equals("HintGlass")) {
 
 				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.HintGlass, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
-			} else if (wkname.Equals("Dia")) {
+			} else if (itemKey.Equals("Dia")) {
 
 				gameManager.AddLocalGift("dia", 0, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
-			} else if (wkname.Equals("Coin")) {
+			} else if (itemKey.Equals("Coin")) {
 
 				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.Coin, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
-			} else if (wkname.Equals("Fever")) {
+			} else if (itemKey.Equals("Fever")) {
 			
 				gameManager.AddLocalGift(string.Empty, (int)LocalGiftItemID.Fever, (int)item["Count"], DateTimeServer.GetNowTimeStr(), 2, bonusNameLog);
 			}
@@ -272,16 +272,16 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 	
 		// A Key with no match leaves name empty, so no matching sprite is found.
 		string name = string.Empty;
-		string wkname = (string)item["Key"];
-		if (wkname.Equals("HPRecovery")) {
+		string itemKey = (string)item["Key"];
+		if (itemKey.Equals("HPRecovery")) {
 			name = "image_item01_2";
-		} else if (wkname.Equals("HintGlass")) {
+		} else if (itemKey.Equals("HintGlass")) {
 			name = "image_item02_2";
-		} else if (wkname.Equals("Dia")) {
+		} else if (itemKey.Equals("Dia")) {
 			name = "image_item05_2";
-		} else if (wkname.Equals("Coin")) {
+		} else if (itemKey.Equals("Coin")) {
 			name = "image_item04_2";
-		} else if (wkname.Equals("Fever")) {
+		} else if (itemKey.Equals("Fever")) {
 			name = "image_item03_2";
 		}
 		
@@ -290,7 +290,7 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 
 	private void startAnimation()
     {
-        float actionTime = _actionSpeed;
+        float actionTime = _actionDuration;
 
         // Starts the dialog half a canvas height below centre and slides it up while fading in.
         rtDialog.SetLocalPositionY(-Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y / 2);
@@ -298,7 +298,7 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 
 
 		CanvasGroup canvas = GetComponent<CanvasGroup>();
-		canvas.DOFade(1, _actionSpeed);
+		canvas.DOFade(1, _actionDuration);
 	}
 
 	/// <summary>
@@ -307,7 +307,7 @@ public class ContinuousLoginBonusDialog : MonoBehaviour {
 	public void endAnimation(Action action = null)
 	{
 		CanvasGroup canvasGroup = GetComponent<CanvasGroup>();
-		canvasGroup.DOFade(0, _actionSpeed).OnComplete(() =>
+		canvasGroup.DOFade(0, _actionDuration).OnComplete(() =>
 		{
 			if(action != null) action();
 		});

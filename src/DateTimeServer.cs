@@ -126,16 +126,16 @@ public class DateTimeServer : MonoBehaviour {
 
         // Expects "yyyy-MM-dd HH:mm:ss". Any other layout throws from indexing, int.Parse or the
         // DateTime constructor.
-        string[] arr1 = dt.Split(' ');
-        string[] arr2 = arr1[0].Split('-');
-        string[] arr3 = arr1[1].Split(':');
+        string[] dateTimeParts = dt.Split(' ');
+        string[] dateParts = dateTimeParts[0].Split('-');
+        string[] timeParts = dateTimeParts[1].Split(':');
 
-        int year = int.Parse(arr2[0]);
-        int month = int.Parse(arr2[1]);
-        int day = int.Parse(arr2[2]);
-        int hour = int.Parse(arr3[0]);
-        int minute = int.Parse(arr3[1]);
-        int second = int.Parse(arr3[2]);
+        int year = int.Parse(dateParts[0]);
+        int month = int.Parse(dateParts[1]);
+        int day = int.Parse(dateParts[2]);
+        int hour = int.Parse(timeParts[0]);
+        int minute = int.Parse(timeParts[1]);
+        int second = int.Parse(timeParts[2]);
 
         return new DateTime(year, month, day, hour, minute, second);
     }
@@ -146,16 +146,16 @@ public class DateTimeServer : MonoBehaviour {
             return new DateTime(2018, 1, 1, 0, 0, 0);
         }
 
-        string[] arr1 = datetime.Split(' ');
-        string[] arr2 = arr1[0].Split('-');
-        string[] arr3 = arr1[1].Split(':');
+        string[] dateTimeParts = datetime.Split(' ');
+        string[] dateParts = dateTimeParts[0].Split('-');
+        string[] timeParts = dateTimeParts[1].Split(':');
 
-        int year = int.Parse(arr2[0]);
-        int month = int.Parse(arr2[1]);
-        int day = int.Parse(arr2[2]);
-        int hour = int.Parse(arr3[0]);
-        int minute = int.Parse(arr3[1]);
-        int second = int.Parse(arr3[2]);
+        int year = int.Parse(dateParts[0]);
+        int month = int.Parse(dateParts[1]);
+        int day = int.Parse(dateParts[2]);
+        int hour = int.Parse(timeParts[0]);
+        int minute = int.Parse(timeParts[1]);
+        int second = int.Parse(timeParts[2]);
 
         return new DateTime(year, month, day, hour, minute, second);
     }

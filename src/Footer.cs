@@ -27,10 +27,10 @@ public class Footer : MonoBehaviour
         print(transform.childCount);
         // GetComponentInChildren checks this object first, so this is the footer's own transform
         // and the loop below walks its direct children, one per button.
-        var buttons = transform.GetComponentInChildren<Transform>();
-        disposables = new IDisposable[buttons.childCount];
+        var footerTransform = transform.GetComponentInChildren<Transform>();
+        disposables = new IDisposable[footerTransform.childCount];
         int i = 0;
-        foreach (Transform tf in buttons)
+        foreach (Transform tf in footerTransform)
         {
             var btn = tf.GetComponent<Button>();
             // Subscriptions are stored in child order, so RemoveListenerExceptHome relies on the
@@ -315,14 +315,14 @@ public class Footer : MonoBehaviour
     {
         // SaveDataのALBUMSTORYBATCH
         bool value = GameManager.Instance.IsShowAlbumStoryBatch();
-        var btn = transform.Find("btn4").transform.Find("imgBatch").GetComponent<Image>();
-        btn.gameObject.SetActive(value);
+        var imgBatch = transform.Find("btn4").transform.Find("imgBatch").GetComponent<Image>();
+        imgBatch.gameObject.SetActive(value);
     }
 
     public void SetVisibleBatchPartTime(bool batch)
     {
-        var btn = transform.Find("btn1").transform.Find("imgBatch").GetComponent<Image>();
-        btn.gameObject.SetActive(batch);
+        var imgBatch = transform.Find("btn1").transform.Find("imgBatch").GetComponent<Image>();
+        imgBatch.gameObject.SetActive(batch);
     }
     void test()
     {

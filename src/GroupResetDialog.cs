@@ -88,14 +88,14 @@ public class GroupResetDialog : MonoBehaviour
 
     private void startAnimation()
     {
-        var startBackgroundAlpha = 72f/255f;
-        var animationSpeed = 0.25f;
+        var backgroundGray = 72f/255f;
+        var animationDuration = 0.25f;
         var background = gameObject.GetComponent<Image>();
-        background.DOColor(new Color(startBackgroundAlpha, startBackgroundAlpha, startBackgroundAlpha, 1), animationSpeed);
+        background.DOColor(new Color(backgroundGray, backgroundGray, backgroundGray, 1), animationDuration);
 
         var windowHeight = Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y;
         _rtDialog.SetLocalPositionY((-windowHeight) / 2);
-        _rtDialog.DOMoveY(0, animationSpeed).SetEase(Ease.OutCirc);
+        _rtDialog.DOMoveY(0, animationDuration).SetEase(Ease.OutCirc);
     }
 
     private void endAnimation(Action finishAction = null)

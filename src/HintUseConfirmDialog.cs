@@ -75,12 +75,12 @@ public class HintUseConfirmDialog : MonoBehaviour
     {
 
         var startBackgroundAlpha = 72f/255f;
-        var animationSpeed = 0.25f;
+        var animationDuration = 0.25f;
 
         var windowHeight = Common.GetActiveSceneCanvas().GetComponent<RectTransform>().sizeDelta.y;
 
         rtDialog.SetLocalPositionY((-windowHeight) / 2);
-        rtDialog.DOMoveY(0, animationSpeed).SetEase(Ease.OutCirc);
+        rtDialog.DOMoveY(0, animationDuration).SetEase(Ease.OutCirc);
 
         var background = gameObject.GetComponent<CanvasGroup>();
 

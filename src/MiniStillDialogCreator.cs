@@ -11,10 +11,10 @@ public class MiniStillDialogCreator
     public static GameObject CreateDialog(string path)
     {
         GameObject go = (GameObject)Resources.Load("Prefabs/TalkScene/MiniStillDialog");
-        MiniStillDialog lackLikabilityDialog = go.GetComponent<MiniStillDialog>();
-        lackLikabilityDialog.Init(path);
+        MiniStillDialog miniStillDialog = go.GetComponent<MiniStillDialog>();
+        miniStillDialog.Init(path);
 
-        lackLikabilityDialog.gameObject.SetActive(true);
+        miniStillDialog.gameObject.SetActive(true);
 
         return go;
     }

@@ -215,13 +215,13 @@ public class PanelLimeCharacterParts : MonoBehaviour
     // A GroupID of 1 or more means a group talk, so the group ending flag decides. Otherwise the
     // single talk for CharacterID decides.
     if(talkSceneMgr.Param.GroupID >= 1) {
-      var isReadLimeChara = gameManager.GetCurrentGroupLimeEnding(talkSceneMgr.Param.GroupID);
-      if(isReadLimeChara == (int)GroupLimeEnding.BadEnd) {
+      var ending = gameManager.GetCurrentGroupLimeEnding(talkSceneMgr.Param.GroupID);
+      if(ending == (int)GroupLimeEnding.BadEnd) {
         _isWriting = false;
       }
     } else {
-      var isReadLimeChara = gameManager.GetCurrentSingleLimeEnding(talkSceneMgr.Param.CharacterID);
-      if(isReadLimeChara == (int)SingleLimeEnding.BadEnd) {
+      var ending = gameManager.GetCurrentSingleLimeEnding(talkSceneMgr.Param.CharacterID);
+      if(ending == (int)SingleLimeEnding.BadEnd) {
         _isWriting = false;
       }
     }
@@ -376,8 +376,8 @@ public class PanelLimeCharacterParts : MonoBehaviour
         Image imageHeight = ImageMiniStillHeight.GetComponent<Image>();
         imageHeight.sprite = sprite3;
 
-        RectTransform rtImageHorizontal = this.GetComponent<RectTransform>();
-        rtImageHorizontal.sizeDelta = new Vector2(240,320);
+        RectTransform rtBubble = this.GetComponent<RectTransform>();
+        rtBubble.sizeDelta = new Vector2(240,320);
 
         ImageTextFrame.gameObject.SetActive(false);
         ImageStamp.gameObject.SetActive(false);
@@ -487,13 +487,13 @@ public class PanelLimeCharacterParts : MonoBehaviour
 
     GameObject[] gameObjectList = SceneManager.GetActiveScene().GetRootGameObjects();
 
-    foreach(var gameObject in gameObjectList)
+    foreach(var rootObject in gameObjectList)
     {
       // The dialog goes under the canvas of the root object named "GameObject" that holds
       // TalkScene. If there is no such object, nothing opens.
-      if(gameObject.name.Equals("GameObject"))
+      if(rootObject.name.Equals("GameObject"))
       {
-        TalkScene talkScene = gameObject.GetComponent<TalkScene>();
+        TalkScene talkScene = rootObject.GetComponent<TalkScene>();
 
         GameObject imageDialog = MiniStillDialogCreator.CreateDialog(strPath);
      
@@ -576,17 +576,17 @@ public class PanelLimeCharacterParts : MonoBehaviour
 
         
         // ペンのアニメーション
-        Sequence ease  = DOTween.Sequence();
-        ease.OnStart(() => 
+        Sequence pencilSequence  = DOTween.Sequence();
+        pencilSequence.OnStart(() => 
         {
             DOVirtual.DelayedCall(0.2f, () => 
             {
                     
             });
         });
-        ease.Append(rtPencil.DOLocalRotate(new Vector3(0f, 0f,14f),0.125f));
-        ease.Append(rtPencil.DOLocalRotate(new Vector3(0f, 0f,35f),0.125f));
-        ease.Play().SetLoops(-1);
+        pencilSequence.Append(rtPencil.DOLocalRotate(new Vector3(0f, 0f,14f),0.125f));
+        pencilSequence.Append(rtPencil.DOLocalRotate(new Vector3(0f, 0f,35f),0.125f));
+        pencilSequence.Play().SetLoops(-1);
 
       }
       

@@ -22,20 +22,20 @@ public class ScenarioBgDialog : MonoBehaviour {
 			NotificationCenter.DefaultCenter.AddObserver (this, "ScenarioDialogFinishScenarioFadeStart");
 			NotificationCenter.DefaultCenter.AddObserver (this, "ScenarioDialogFinishScenario");
 
-			float startA = 0.0f;
+			float fadeInDuration = 0.0f;
 			if (isStartFade == 1) {
-				startA = 0.8f;
+				fadeInDuration = 0.8f;
 				// Blocks touches until the opening fade finishes.
 				_imgBg.raycastTarget = true;
 				if (isBlack == 1) {
 					_imgBg.color = new Color (0.0f, 0.0f, 0.0f, 0.0f);
 				} else {
-					startA = 1.5f;
+					fadeInDuration = 1.5f;
 					_imgBg.color = new Color (1.0f, 1.0f, 1.0f, 0.0f);
 				}
 				// Fades in over 0.8s for black or 1.5s for white, then reports completion and
 				// fades back out over 1.2s.
-				_imgBg.DOFade (1.0f, startA).OnComplete (() => {
+				_imgBg.DOFade (1.0f, fadeInDuration).OnComplete (() => {
 					_imgBg.raycastTarget = false;
 					NotificationCenter.DefaultCenter.PostNotification (this, "ScenarioBgDialogStartFadeComplete");
 					_imgBg.DOFade (0.0f, 1.2f);

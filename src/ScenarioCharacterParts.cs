@@ -405,11 +405,11 @@ public class ScenarioCharacterParts : MonoBehaviour
                     }
                 }
 
-                // This local array shadows the _blinkNumbers field. The field is only filled later
-                // through SetBlink, which also drops frames that have no sprite in the atlas.
-                int[] _blinkNumbers = new int[faceNumbers.Length + blinkNumbers.Length];
-                faceNumbers.CopyTo(_blinkNumbers, 0);
-                blinkNumbers.CopyTo(_blinkNumbers, faceNumbers.Length);
+                // blinkFrames is a local array, not the _blinkNumbers field. The field is only filled
+                // later through SetBlink, which also drops frames that have no sprite in the atlas.
+                int[] blinkFrames = new int[faceNumbers.Length + blinkNumbers.Length];
+                faceNumbers.CopyTo(blinkFrames, 0);
+                blinkNumbers.CopyTo(blinkFrames, faceNumbers.Length);
 
                 var baseobj = new GameObject();
                 baseobj.transform.SetParent(this.transform);
@@ -470,15 +470,15 @@ public class ScenarioCharacterParts : MonoBehaviour
                 bool noApply = true;
                 // If the first frame has no sprite, the eye is shown with the frame named by the
                 // blink ID itself instead.
-                if ( _blinkNumbers.Length >= 1 ) {
-                    if ( _targetAtlas.GetSprite( GetEyePath(characterID, _blinkNumbers[0]) ) != null ) {
+                if ( blinkFrames.Length >= 1 ) {
+                    if ( _targetAtlas.GetSprite( GetEyePath(characterID, blinkFrames[0]) ) != null ) {
                         noApply = false;
                     }
                 }
                 int applyEyeNo = 0;
-                if (_blinkNumbers.Length >= 1 && _isBlink && noApply == false)
+                if (blinkFrames.Length >= 1 && _isBlink && noApply == false)
                 {
-                    applyEyeNo = _blinkNumbers[0];
+                    applyEyeNo = blinkFrames[0];
                 }
                 else
                 {
@@ -496,7 +496,7 @@ public class ScenarioCharacterParts : MonoBehaviour
                 if (beforeBlinkID != _blinkID || beforeBlinkID == 0)
                 {
                     _blinkCurrentIndex = 0;
-                    SetBlink(1, _blinkNumbers,false);
+                    SetBlink(1, blinkFrames,false);
                 }
 
             }

@@ -635,26 +635,26 @@ public class ScenarioScene : MonoBehaviour
         {
             nextScenarioGroupKey = "chara05";
             nextCharacterID = 5;
-            int retSingleLime = gameManager.GetSingleLimeBlogkChoice(5, 5);
+            int choice = gameManager.GetSingleLimeBlogkChoice(5, 5);
             if(Param.scenarioNo == 2)
             {
-                if(retSingleLime == 1)
+                if(choice == 1)
                     nextScenarioNo = 4;
                 else
                     nextScenarioNo = 3;
             }
             else if(Param.scenarioNo == 3 || Param.scenarioNo == 4)
             {
-                if(retSingleLime == 1)
+                if(choice == 1)
                     nextScenarioNo = 5;
-                else if (retSingleLime == 2)
+                else if (choice == 2)
                     nextScenarioNo = 6;
                 else
                     nextScenarioNo = 7;
             }
             else if (Param.scenarioNo == 5 || Param.scenarioNo == 6 || Param.scenarioNo == 7)
             {
-                if (retSingleLime == 1)
+                if (choice == 1)
                     nextScenarioNo = 9;
                 else
                     nextScenarioNo = 8;

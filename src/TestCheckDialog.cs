@@ -43,10 +43,10 @@ public class TestCheckDialog : MonoBehaviour
        // and later groups get no listeners.
        foreach(Transform con in bonus.transform) {
           // Declared inside the loop so each lambda captures its own ID rather than the last one.
-          int groupID = int.Parse(con.name);
+          int characterID = int.Parse(con.name);
 
           Button btn = con.GetComponent<Button>();
-          btn.onClick.AddListener(() => ShowLoginBonus(groupID));
+          btn.onClick.AddListener(() => ShowLoginBonus(characterID));
        }
 
        foreach(Transform con in profileGroups.transform) {
@@ -93,28 +93,28 @@ public class TestCheckDialog : MonoBehaviour
 
     private void ShowProfileSingle(int characterID)
     {
-        GameObject profileGroup = ProfileSingleDialogCreator.CreateDialog(characterID);
-        Instantiate(profileGroup, Common.GetActiveSceneCanvas().transform);
+        GameObject dialog = ProfileSingleDialogCreator.CreateDialog(characterID);
+        Instantiate(dialog, Common.GetActiveSceneCanvas().transform);
     }
 
     private void ShowFriendEnd(int groupID)
     {
         // Group endings are built with kind 4, single endings below with 3 for normal and 2 for
         // happy.
-        GameObject profileGroup = ResultDialogCreator.CreateGroupDialog(groupID, 4);
-        Instantiate(profileGroup, Common.GetActiveSceneCanvas().transform);
+        GameObject dialog = ResultDialogCreator.CreateGroupDialog(groupID, 4);
+        Instantiate(dialog, Common.GetActiveSceneCanvas().transform);
     }
 
     private void ShowNormalEnd(int characterID)
     {
-        GameObject profileGroup = ResultDialogCreator.CreateDialog(characterID, (int)SingleLimeEnding.NormalEnd);
-        Instantiate(profileGroup, Common.GetActiveSceneCanvas().transform);
+        GameObject dialog = ResultDialogCreator.CreateDialog(characterID, (int)SingleLimeEnding.NormalEnd);
+        Instantiate(dialog, Common.GetActiveSceneCanvas().transform);
     }
 
     private void ShowHappyEnd(int characterID)
     {
-        GameObject profileGroup = ResultDialogCreator.CreateDialog(characterID, (int)SingleLimeEnding.HappyEnd);
-        Instantiate(profileGroup, Common.GetActiveSceneCanvas().transform);
+        GameObject dialog = ResultDialogCreator.CreateDialog(characterID, (int)SingleLimeEnding.HappyEnd);
+        Instantiate(dialog, Common.GetActiveSceneCanvas().transform);
     }
 
     private void ShowLoginBonus(int characterID)

@@ -143,14 +143,14 @@ public class UserNameDialog : MonoBehaviour
         // The confirm text is set before validation, but it is only shown if validation passes.
         TextUserName.text = lastName + "  " + firstName;
 
-        bool isLastName = Common.IsHiraganaOrKatakana(lastName);
-        bool isFirstName = Common.IsHiraganaOrKatakana(firstName);
+        bool isLastNameKana = Common.IsHiraganaOrKatakana(lastName);
+        bool isFirstNameKana = Common.IsHiraganaOrKatakana(firstName);
         int lastNameLength = lastName.Length;
         int firstNameLength = firstName.Length;
 
         // Each part must be kana only and 1 to 5 characters long. For example, "アヤセ" (3) passes
         // and "アヤセアヤセ" (6) fails.
-        if (isLastName && isFirstName && lastNameLength <= 5 && firstNameLength <= 5 && lastNameLength >= 1 && firstNameLength >= 1)
+        if (isLastNameKana && isFirstNameKana && lastNameLength <= 5 && firstNameLength <= 5 && lastNameLength >= 1 && firstNameLength >= 1)
         {
             AudioManager.Instance.PlaySE("sounds/ses/button00", null);
 
@@ -168,7 +168,7 @@ public class UserNameDialog : MonoBehaviour
 
             // An empty name passes both of these checks, so the error texts keep whatever they
             // showed before.
-            if (!isLastName || !isFirstName)
+            if (!isLastNameKana || !isFirstNameKana)
             {
                 _txtErrorTitle.text = "入力できない文字が含まれています";
                 _txtError.text = "ひらがな、またはカタカナで\n入力してください";
