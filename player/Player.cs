@@ -261,7 +261,7 @@ public static class Player
         {
             // The received items and their close button sit in the received dialog, hidden until gifts are received.
             var received = dialog.transform.Find("_receivedDialog");
-            foreach (var name in new[] { "_receiveItems", "_btnReceiveClose" }) dialog.transform.Find(name).SetParent(received, false);
+            Move(dialog.transform, received, "_receiveItems", "_btnReceiveClose");
             received.gameObject.SetActive(false);
         },
         ["Prefabs/TalkScene/ResultDialog"] = dialog =>
