@@ -21,9 +21,7 @@ public class GiftReceivedItemParts : MonoBehaviour {
 		this.count = count;
 	}
 	private void Start() {
-		// The formatted count is overwritten on the next line, so the label stays empty.
 		_txtCount.text = "×"+count.ToString("#,0");
-		_txtCount.text = string.Empty;
 		SpriteAtlas sa = FileManager.Instance.GetSpriteAtlas ("SpriteAtlas/Item");
 		_image.sprite = GameManager.Instance.GetLocalGiftItemSprite(pointID,  localGiftItemNo, sa);
 		_image.SetNativeSize();

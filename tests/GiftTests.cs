@@ -52,7 +52,8 @@ public class GiftTests
         Assert.Equal((0, 10), game.Server.GetBalance(user, "dia"));
         Assert.Equal(10, GM.GetPointCount("dia"));
         Assert.Equal(2, game.Find<GiftDialog>().GetComponentsInChildren<GiftReceivedItemParts>().Length);
-        Assert.NotNull(Player.Find("_receivedDialog")); // the received items are shown
+        Assert.NotNull(Player.Find("_receivedDialog")); // the received items are shown, with their amounts
+        Assert.Contains("_txtCount: ×10\n", game.Show());
         Assert.DoesNotContain("_btnReceive\n", game.Show());
 
         Open(game, "_btnReceiveClose");
