@@ -239,13 +239,14 @@ public static class Player
         },
         ["Prefabs/UserNameDialog"] = dialog =>
         {
-            // Three panels, only the input one shown at first.
+            // Three panels, only the input one shown at first; saved inactive, as its creators set it up before activating it.
             var t = dialog.transform;
             Move(t, t.Find("inputs"), "InputFieldLastName", "InputFieldFirstName", "ButtonInputYes");
             Move(t, t.Find("errors"), "_txtErrorTitle", "_txtError", "ButtonErrorYes");
             Move(t, t.Find("confirms"), "TextUserName", "ButtonNameYes", "ButtonNameNo");
             t.Find("errors").gameObject.SetActive(false);
             t.Find("confirms").gameObject.SetActive(false);
+            dialog.SetActive(false);
         },
         ["Prefabs/ScenarioDialog"] = dialog =>
         {

@@ -22,8 +22,8 @@ public class UserNameDialogCreator
     }
 
     /// <summary>
-    /// Never calls SetActive, so the instance shows only if the prefab is saved active;
-    /// FirstLaunchInit runs after its OnEnable.
+    /// Sets firstLaunch before activation, so that OnEnable's startAnimation uses the first-launch
+    /// target, and calls FirstLaunchInit after activation.
     /// </summary>
     public static GameObject CreateFirstLaunchDialog()
     {
@@ -32,6 +32,7 @@ public class UserNameDialogCreator
 		UserNameDialog dialog = instance.GetComponent<UserNameDialog>();
 
         dialog.firstLaunch = 1;
+        dialog.gameObject.SetActive(true);
         dialog.FirstLaunchInit();
         return instance;
     }
