@@ -350,7 +350,13 @@ public static class Player
             Unset(group, "talkManager", "kareL", "kareR");
         }
         var tutorial = Resources.Load<PartTimeTutorial>("Prefabs/PartTime/PartTimeTutorial");
-        if (prefabsSetUp.Add(tutorial.gameObject)) { Unset(tutorial, "_scene", "talkManager", "kare"); SetField(tutorial, "nextOk", true); }
+        if (prefabsSetUp.Add(tutorial.gameObject))
+        {
+            Unset(tutorial, "_scene", "talkManager", "kare");
+            SetField(tutorial, "nextOk", true);
+            // Each character icon has one face part, as its face data gives one after the base.
+            foreach (var icon in new[] { "_transCharaIcon7", "_transCharaIcon8" }) tutorial.transform.Find(icon + "/faceParts/face").GetComponent<Image>();
+        }
     }
 
     // Fields the code fills at run time from the scene: the prefab holds no object for them.

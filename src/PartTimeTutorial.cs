@@ -430,16 +430,15 @@ public class PartTimeTutorial : MonoBehaviour
     {
         string tmpName;
         int i = 1;
-        for (; i < node.Count - 1; i++)
+        for (; i < node.Count; i++)
         {
             tmpName = node[i];
             faceParts[i - 1].sprite = atlas.GetSprite(tmpName.Remove(tmpName.Length - 4, 4)); // 拡張子を外す
         }
-        // Clears any leftover parts, continuing from the same i; this never reaches the last
-        // faceParts element.
-        for (; i < faceParts.Length; i++)
+        // Clears the parts after the last one filled.
+        for (i--; i < faceParts.Length; i++)
         {
-            faceParts[i - 1].sprite = null;
+            faceParts[i].sprite = null;
         }
     }
 
