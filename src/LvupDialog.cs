@@ -137,7 +137,7 @@ public class LvupDialog : MonoBehaviour
         }
         _btnNo.onClick.AddListener(() =>
         {
-            AudioManager.Instance.PlaySE("sounds/ses/cancel");
+            AudioManager.Instance.PlaySE("sounds/ses/cancell");
             Close(no);
         });
     }
