@@ -122,22 +122,7 @@ public class DateTimeServer : MonoBehaviour {
     }
 
     public static DateTime GetNowTime() {
-        string dt = SaveData.GetString("datetime", "2018-05-17 17:00:00");
-
-        // Expects "yyyy-MM-dd HH:mm:ss". Any other layout throws from indexing, int.Parse or the
-        // DateTime constructor.
-        string[] dateTimeParts = dt.Split(' ');
-        string[] dateParts = dateTimeParts[0].Split('-');
-        string[] timeParts = dateTimeParts[1].Split(':');
-
-        int year = int.Parse(dateParts[0]);
-        int month = int.Parse(dateParts[1]);
-        int day = int.Parse(dateParts[2]);
-        int hour = int.Parse(timeParts[0]);
-        int minute = int.Parse(timeParts[1]);
-        int second = int.Parse(timeParts[2]);
-
-        return new DateTime(year, month, day, hour, minute, second);
+        return ParseDateTime(SaveData.GetString("datetime", "2018-05-17 17:00:00"));
     }
 
     public static DateTime GetDateTime(string datetime) {
@@ -146,6 +131,14 @@ public class DateTimeServer : MonoBehaviour {
             return new DateTime(2018, 1, 1, 0, 0, 0);
         }
 
+        return ParseDateTime(datetime);
+    }
+
+    /// <summary>
+    /// Expects "yyyy-MM-dd HH:mm:ss". Any other layout throws from indexing, int.Parse or the
+    /// DateTime constructor.
+    /// </summary>
+    static DateTime ParseDateTime(string datetime) {
         string[] dateTimeParts = datetime.Split(' ');
         string[] dateParts = dateTimeParts[0].Split('-');
         string[] timeParts = dateTimeParts[1].Split(':');
